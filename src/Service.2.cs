@@ -14,6 +14,7 @@ using System.Linq;
 using System.ServiceModel.Activation;
 using System.Threading;
 using System.Threading.Tasks;
+namespace ServicioDatos.Azure;
 
 public partial class Service : IService
 {

@@ -23,10 +23,9 @@ using System.Data.Entity.Infrastructure;
 using Npgsql;
 using Microsoft.ApplicationInsights.Extensibility.Implementation;
 using EFExtensions;
+namespace ServicioDatos.Azure;
 
-[AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-[InspectorMensajesAtributo]
-public class Service : IService
+public partial class Service : IService
 {
   
 public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobanteProveedor> dets, List<LineaPago> lineasPago, decimal totalValores,

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+namespace ServicioDatos.Azure;
 
 public partial class Service : IService
 {

@@ -1,7 +1,9 @@
+using ModeloDatos;
 using ModeloDatos.Tipos;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace ServicioDatos.Azure;
 
 public partial class Service
 {

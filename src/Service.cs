@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+namespace ServicioDatos.Azure;
 
 public partial class Service : IService
 {

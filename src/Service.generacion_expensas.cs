@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading;
+namespace ServicioDatos.Azure;
 
 public partial class Service
 {

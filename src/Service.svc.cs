@@ -11,6 +11,7 @@ using System.ServiceModel;
 using System.ServiceModel.Activation;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
+namespace ServicioDatos.Azure;
 
 public partial class Service : IService {
 

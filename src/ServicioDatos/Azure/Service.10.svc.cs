@@ -13,8 +13,6 @@ using System.Data.Entity;
 
 namespace ServicioDatos.Azure
 {
-    [InspectorMensajesAtributo]
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
     public partial class Service : IService
     {
         public proveed_cbtes GuardarComprobante(string schema, int idProveedor, DateTime emision, DateTime vence,

@@ -11,7 +11,6 @@ using System.Web;
 using System.Transactions;
 using System.Data.Entity.Core.Objects;
 using System.Data;
-using EntityFramework.Extensions;
 using Newtonsoft.Json;
 using System.Globalization;
 using System.Threading;

@@ -1,14 +1,7 @@
-using Binner.Tipos;
-using Facturacion.ContieneFacturacion;
 using ModeloDatos;
 using ModeloDatos.FacturacionBruta;
 using ModeloDatos.Tipos;
 using Npgsql;
-using ReglasValidacion;
-using ReglasValidacion.ConAcceso;
-using ServicioDatos.Azure.CodigoExterno;
-using ServicioDatos.Azure.CodigoExterno.ExpensasOnline;
-using ServicioDatos.Azure.CodigoExterno.Tango;
 using ServicioDatos.Azure.Code;
 using System;
 using System.Collections.Generic;
@@ -28,18 +21,10 @@ using Tipos.Metadata;
 using Tipos.Reclamos;
 using Tipos.Records;
 using Tipos.Records.Expensas;
-using Z.EntityFramework.Extensions;
-using static ServicioDatos.Azure.CodigoExterno.BcoProvincia;
-using static ServicioDatos.Azure.CodigoExterno.ModoPago;
-using static ServicioDatos.Azure.CodigoExterno.ModoPago.PdfGenerator.Common;
-using static ServicioDatos.Azure.CodigoExterno.ModoPago.PdfGenerator.ResumenEleftronico;
-using static ServicioDatos.Azure.CodigoExterno.ServicioEleftronicoProvincia;
-using static Tipos.Tipos;
+using Tipos.Tipos;
 
 namespace ServicioDatos.Azure
 {
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [InspectorMensajesAtributo]
     public partial class Service : IService
     {
         #region Anulaciones

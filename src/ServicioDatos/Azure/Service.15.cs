@@ -7,8 +7,6 @@ using System.Dynamic;
 
 namespace ServicioDatos.Azure
 {
-    [System.ServiceModel.Activation.AspNetCompatibilityRequirements(RequirementsMode = System.ServiceModel.Activation.AspNetCompatibilityRequirementsMode.Allowed)]
-    [ServicioDatos.Azure.Code.InspectorMensajesAtributo]
     public partial class Service : IService
     {
         #region Reporte de egresos

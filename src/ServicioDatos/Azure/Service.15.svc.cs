@@ -19,9 +19,7 @@ using ServicioDatos.Azure.Code;
 
 namespace ServicioDatos.Azure
 {
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [InspectorMensajesAtributo]
-    public class Service : IService
+    public partial class Service : IService
     {
         #region tipo de movimiento, id recibo, valores
 

@@ -13,7 +13,6 @@ using Npgsql;
 using Microsoft.ApplicationInsights.DataContracts;
 using System.Web;
 using System.ServiceModel.Web;
-using Seguridad.Tipos;
 using ModeloDatos;
 using ModeloDatos.Tipos;
 using ModeloDatos.vistas;
@@ -27,8 +26,6 @@ using ServicioDatos.Azure.Code;
 namespace ServicioDatos.Azure
 {
     //------------------[Service]
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [InspectorMensajesAtributo]
     public partial class Service : IService
     {
         public async System.Threading.Tasks.Task<TDistribucionExpensas> DistribucionExpensas(string schema, string idPeriodo, int idConsorcio)

@@ -9,8 +9,6 @@ using System.ServiceModel.Activation;
 
 namespace ServicioDatos.Azure
 {
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [InspectorMensajesAtributo()]
     public partial class Service : IService
     {
         public List<TReporteCobranza> ReporteCobranzaNuevo(string schema, int idConsorcio, string periodo, int usuario, int especial, string unidad, DateTime desde, DateTime hasta)

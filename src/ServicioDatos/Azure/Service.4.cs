@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ModeloDatos;
-using Tipos = ModeloDatos.Tipos;
 
 
 
 namespace ServicioDatos.Azure
 {
+	using Tipos = ModeloDatos.Tipos;
 	public partial class Service : IService
 	{
         public IList<ModeloDatos.Tipos.ComboItem> ObtenerConsorciosParaExpensas(string schema, bool mostrarTodos, bool mostrarExpensaGenerada)

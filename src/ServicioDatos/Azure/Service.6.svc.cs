@@ -21,10 +21,7 @@ namespace ServicioDatos.Azure
     using System.Text.RegularExpressions;
     using Tipos;
     using Tipos.Tipos;
-    using Utilidades;
 
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [InspectorMensajesAtributo()]
     public partial class Service : IService
     {
 

@@ -13,7 +13,6 @@ using System.Data;
 using System.Data.Entity;
 using System.Drawing.Imaging;
 using System.Linq;
-using System.Linq.Dynamic;
 using System.ServiceModel.Activation;
 using System.Transactions;
 using System.Threading.Tasks;
@@ -25,9 +24,7 @@ using System.Linq.Expressions;
 
 namespace ServicioDatos.Azure
 {
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [InspectorMensajesAtributo]
-    public class Service : IService
+    public partial class Service : IService
     {
         /// <summary>
         /// Records one miscellaneous income (tipo 0) or expense movement: a header, one detail per

@@ -18,8 +18,6 @@ using System.ServiceModel.Activation;
 
 namespace ServicioDatos.Azure
 {
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [InspectorMensajesAtributo()]
     public partial class Service : IService
     {
         public IList<IDictionary<string, object>> ListadoMovimientosPorConsorcio(string schema, string idPeriodo, string fechaDesde, string fechaHasta, string cdValor, int tipoMov, string paramSort, string origenMov, int idUsuario, int idConsorcio)

@@ -5,11 +5,9 @@ using System.Data;
 using System.Data.Entity;
 using System.Linq;
 using System.ServiceModel;
-using EntityFramework.Extensions;
 using Microsoft.Data.Extensions;
 using System.Globalization;
 using System.Threading;
-using Dapper;
 using System.Collections;
 
 namespace ServicioDatos.Azure

@@ -31,7 +31,6 @@ namespace ServicioDatos.Azure
 
 
         private static readonly Materializer<IDictionary<string, object>> IDictionaryMaterializer = Materializer.CreateSpecification(MaterializeIDictionaryAsync);
-        private static readonly Func<IDataRecord, IDictionary<string, object>> FuncMaterializeIDictionary = MaterializeIDictionary;
 
 
         #region "administraciones"

@@ -7,30 +7,11 @@ using System.ServiceModel.Activation;
 using System.Threading.Tasks;
 using AdministracionGlobal;
 using AdministracionGlobal.Ayudantes;
-using AdministracionGlobal.Entidades;
-using AdministracionGlobalAccesoADatos.Dao;
-using AdministracionGlobalAccesoADatos.Dao.Impl;
-using AdministracionGlobalAccesoADatos.Integracion;
-using AdministracionGlobalAccesoADatos.Load.Base;
-using AdministracionGlobalAccesoADatos.Load.Impl;
-using AdministracionGlobalAccesoADatos.QueryBuilders;
-using AdministracionGlobalAccesoADatos.QueryBuilders.Base;
-using AdministracionGlobalAccesoADatos.Save.Base;
-using AdministracionGlobalAccesoADatos.Save.Impl;
-using AdministracionGlobalAccesoADatos.Search.Base;
-using AdministracionGlobalAccesoADatos.Search.Detalles;
-using AdministracionGlobalAccesoADatos.Search.Impl;
-using AdministracionGlobalAccesoADatos.Utiles;
-using AdministracionGlobalEntidades;
-using AdministracionGlobalUI2.Clases.Ayudantes;
-using AdministracionGlobalUI2.Entidades;
 using ModeloDatos;
 using ModeloDatos.Filters;
 using ModeloDatos.Tipos;
-using ODBCCaller;
 using ServicioDatos.Azure.Code;
 using System.Dynamic;
-using AdministracionGlobalEntidades.Garantias;
 
 namespace ServicioDatos.Azure
 {

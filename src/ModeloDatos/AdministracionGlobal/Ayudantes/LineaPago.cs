@@ -1,0 +1,6 @@
+namespace AdministracionGlobal.Ayudantes
+{
+    public class LineaPago
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ModeloDatos
+{
+    public class archivos_cobranzas
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ModeloDatos
+{
+    public class cuentas_tipo
+    {
+    }
+}

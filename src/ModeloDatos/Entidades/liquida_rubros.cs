@@ -1,0 +1,6 @@
+namespace ModeloDatos
+{
+    public class liquida_rubros
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ModeloDatos
+{
+    public class movimientos_por_grupo
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ModeloDatos.Reportes
+{
+    public class Report
+    {
+    }
+}

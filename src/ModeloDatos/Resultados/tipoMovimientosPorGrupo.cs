@@ -1,0 +1,6 @@
+namespace ModeloDatos
+{
+    public enum tipoMovimientosPorGrupo
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ModeloDatos.Tipos
+{
+    public class TLiquidacionFinanciera
+    {
+    }
+}

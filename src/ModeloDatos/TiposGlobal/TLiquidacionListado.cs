@@ -1,0 +1,6 @@
+namespace Tipos
+{
+    public class TLiquidacionListado
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Tipos.Tipos
+{
+    public class UsuarioConectado
+    {
+    }
+}

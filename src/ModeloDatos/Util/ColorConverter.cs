@@ -1,0 +1,6 @@
+namespace ModeloDatos.Util
+{
+    public class ColorConverter
+    {
+    }
+}
