@@ -1,4 +1,3 @@
-using CierreMensual.Azure.Code;
 using ModeloDatos;
 using ModeloDatos.Tipos;
 using ServicioDatos.Azure;

@@ -33,6 +33,7 @@ namespace ModeloDatos
         public virtual DbSet<estilos_impresion> estilos_impresion { get; set; }
         public virtual DbSet<factura_cheques> factura_cheques { get; set; }
         public virtual DbSet<formulas> formulas { get; set; }
+        public virtual DbSet<formulas_detalle> formulas_detalle { get; set; }
         public virtual DbSet<horarios> horarios { get; set; }
         public virtual DbSet<incidente> incidente { get; set; }
         public virtual DbSet<incidente_detalle> incidente_detalle { get; set; }
@@ -61,6 +62,7 @@ namespace ModeloDatos
         public virtual DbSet<proveed_cbtes_detalle> proveed_cbtes_detalle { get; set; }
         public virtual DbSet<proveed_opago> proveed_opago { get; set; }
         public virtual DbSet<proveed_opago_detalles> proveed_opago_detalles { get; set; }
+        public virtual DbSet<provincias> provincias { get; set; }
         public virtual DbSet<relaciones> relaciones { get; set; }
         public virtual DbSet<reporte_cobranzas> reporte_cobranzas { get; set; }
         public virtual DbSet<saldos_grupos> saldos_grupos { get; set; }
@@ -69,6 +71,7 @@ namespace ModeloDatos
         public virtual DbSet<sitiva> sitiva { get; set; }
         public virtual DbSet<telefonos> telefonos { get; set; }
         public virtual DbSet<tipo> tipo { get; set; }
+        public virtual DbSet<tipotelefonos> tipotelefonos { get; set; }
         public virtual DbSet<unidades> unidades { get; set; }
         public virtual DbSet<unidades_cbtes> unidades_cbtes { get; set; }
         public virtual DbSet<unidades_recibo> unidades_recibo { get; set; }

@@ -3,7 +3,6 @@ namespace ModeloDatos.Ayudantes.Liquidaciones { internal class _Temp0 { } }
 namespace ModeloDatos.Ayudantes.Liquidaciones.Impresion { internal class _Temp1 { } }
 namespace ModeloDatos.Ayudantes.Unidades { internal class _Temp2 { } }
 namespace ModeloDatos.Ayudantes.Util { internal class _Temp3 { } }
-namespace ModeloDatos.Ayudantes.Variables { internal class _Temp4 { } }
 namespace ModeloDatos.Bancos { internal class _Temp5 { } }
 namespace ModeloDatos.Dao { internal class _Temp6 { } }
 namespace ModeloDatos.Enumerados { internal class _Temp7 { } }
@@ -18,7 +17,6 @@ namespace ModeloDatos.Reportes { internal class _Temp15 { } }
 namespace ModeloDatos.Reportes { internal class _Temp16 { } }
 namespace ModeloDatos.Tipo { internal class _Temp17 { } }
 namespace ModeloDatos.Tipos.CabaSideral { internal class _Temp18 { } }
-namespace ModeloDatos.Tipos.Enum { internal class _Temp19 { } }
 namespace ModeloDatos.Tipos.Firma_Ceb { internal class _Temp20 { } }
 namespace ModeloDatos.Tipos.Listados { internal class _Temp21 { } }
 namespace ModeloDatos.Tipos.Presupuestos { internal class _Temp22 { } }

@@ -1,6 +1,24 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Newtonsoft.Json;
+
 namespace ModeloDatos
 {
     public class escalas_salariales
     {
+        [Key, DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public int Id { get; set; }
+        public string Nombre { get; set; }
+        public bool Activa { get; set; }
+        public bool Vigente { get; set; }
+        public string Data { get; set; }
+
+        // Scale amounts kept as JSON in Data.
+        [NotMapped]
+        public ExtraDataEscalasSalariales ExtraData
+        {
+            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<ExtraDataEscalasSalariales>(Data); }
+            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+        }
     }
 }

@@ -1,6 +1,22 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Newtonsoft.Json;
+
 namespace ModeloDatos
 {
     public class notas_periodo
     {
+        [Key, Column(Order = 0)]
+        public int consorcio { get; set; }
+        [Key, Column(Order = 1)]
+        public string periodo { get; set; }
+        public string Data { get; set; }
+
+        [NotMapped]
+        public DataNotasPeriodo ExtraData
+        {
+            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<DataNotasPeriodo>(Data); }
+            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+        }
     }
 }

@@ -1,6 +1,14 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
 namespace ModeloDatos
 {
     public class tipo
     {
+        [Key, DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int id { get; set; }
+        public string nombre { get; set; }
+        public int id_administracion { get; set; }
+        public bool activo { get; set; }
     }
 }

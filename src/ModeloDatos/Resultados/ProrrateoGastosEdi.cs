@@ -2,5 +2,9 @@ namespace ModeloDatos
 {
     public class ProrrateoGastosEdi
     {
+        public int IdConsorcio { get; set; }
+        public string NombreConsorcio { get; set; }
+        public decimal Porcentaje { get; set; }
+        public decimal Importe { get; set; }
     }
 }

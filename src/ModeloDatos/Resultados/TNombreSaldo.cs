@@ -2,5 +2,7 @@ namespace ModeloDatos
 {
     public class TNombreSaldo
     {
+        public string Nombre { get; set; }
+        public decimal Saldo { get; set; }
     }
 }

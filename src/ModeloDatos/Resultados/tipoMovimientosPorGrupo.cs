@@ -2,5 +2,7 @@ namespace ModeloDatos
 {
     public enum tipoMovimientosPorGrupo
     {
+        ingreso = 0,
+        egreso = 1
     }
 }

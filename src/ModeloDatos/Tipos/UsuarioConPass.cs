@@ -2,5 +2,7 @@ namespace ModeloDatos.Tipos
 {
     public class UsuarioConPass
     {
+        public string Nombre { get; set; }
+        public string Pass { get; set; }
     }
 }

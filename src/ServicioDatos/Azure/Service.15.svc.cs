@@ -4,7 +4,6 @@ using System.Threading;
 using System.Globalization;
 using ModeloDatos;
 using ModeloDatos.Bancos;
-using ServicioDatos.Azure.Models;
 using ModeloDatos.Tipos;
 using System.Linq;
 using System.ServiceModel;

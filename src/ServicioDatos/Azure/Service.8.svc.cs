@@ -22,7 +22,7 @@ namespace ServicioDatos.Azure
         public Nullable<int> SepararYGuardarMovimientosVarios(string schema, int tipo, IList<TMovimientoVario> detalles, IList<LineaPago> lineasPago, int idUsuario, int idCaja) 
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            using (var context = this.Modelo.ObtenerContexto(schema))
+            using (var context = Modelo.ObtenerContexto(schema))
             {
                 using (var dbContextTransaction = context.Database.BeginTransaction(IsolationLevel.ReadCommitted))
                 {
@@ -440,7 +440,7 @@ namespace ServicioDatos.Azure
         {
             try
             {
-                using (var context = this.Modelo.ObtenerContexto(schema))
+                using (var context = Modelo.ObtenerContexto(schema))
                 {
                     using (var dbContextTransaction = context.Database.BeginTransaction(IsolationLevel.ReadCommitted))
                     {

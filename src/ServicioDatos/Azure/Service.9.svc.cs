@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Globalization;
 using System.Threading;
 using System.Data.Entity;
-using ServicioDatos.Azure.Utils;
 using System.Data;
 using EFExtensions;
 using Microsoft.Data.Extensions;

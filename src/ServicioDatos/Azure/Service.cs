@@ -19,7 +19,6 @@ using ModeloDatos.Tipos;
 using ModeloDatos.Tipos.Enum;
 
 using ServicioDatos.Azure.Code;
-using ServicioDatos.Helpers;
 
 using EFExtensions;
 

@@ -1,6 +1,10 @@
 namespace Tipos.Tipos
 {
-    public class EstadoReclamo
+    public enum EstadoReclamo
     {
+        NoIngresado = 0,
+        Nuevo = 1,
+        Cerrado = 2,
+        Rechazado = 3
     }
 }

@@ -27,6 +27,7 @@ namespace ServicioDatos.Azure
 
         public void ApplyDispatchBehavior(OperationDescription description, DispatchOperation dispatch)
         {
+            // El formateador de la operación se arma con los serializadores que preservan las referencias
             IOperationBehavior comportamiento = new ReferencePreservingDataContractSerializerOperationBehavior(description);
             comportamiento.ApplyDispatchBehavior(description, dispatch);
         }

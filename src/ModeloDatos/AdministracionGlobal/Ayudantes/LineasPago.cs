@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace AdministracionGlobal.Ayudantes
+{
+    public class LineasPago : List<LineaPago>
+    {
+    }
+}

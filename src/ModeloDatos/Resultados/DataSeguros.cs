@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace ModeloDatos
+{
+    public class DataSeguros
+    {
+        public string Tipo { get; set; }
+        public List<DetalleSeguros> Detalles { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ModeloDatos
+{
+    public class ExtraDataConceptosFacturacion
+    {
+        public string EncabezadoColumna { get; set; }
+    }
+}

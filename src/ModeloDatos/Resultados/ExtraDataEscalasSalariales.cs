@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ModeloDatos
+{
+    public class ExtraDataEscalasSalariales
+    {
+        public List<global::Tipos.ConceptoSalarialEnEscala> Conceptos { get; set; }
+    }
+}

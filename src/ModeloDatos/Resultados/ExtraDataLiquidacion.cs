@@ -1,0 +1,7 @@
+namespace ModeloDatos
+{
+    public class ExtraDataLiquidacion
+    {
+        public int IdEscala { get; set; }
+    }
+}

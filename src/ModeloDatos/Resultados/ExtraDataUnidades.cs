@@ -1,0 +1,7 @@
+namespace ModeloDatos
+{
+    public class ExtraDataUnidades
+    {
+        public bool Imprimir { get; set; }
+    }
+}
