@@ -23,14 +23,22 @@ namespace ModeloDatos
     /// - usarTransaccion: the call runs in a transaction of its own, committed after reading (needed
     ///   by functions that return refcursors, or that write); ignored when the context or an ambient
     ///   TransactionScope already has one.
-    /// - singleColumn: the function's value is read as one column, "SELECT nombre(...)", and each
-    ///   row's item is that value; singleRow: only the first row is read.
+    /// - singleColumn: the function is called as "SELECT nombre(...)", its value in one column;
+    ///   singleRow: only the first row is read.
     /// </summary>
     public static partial class Modelo
     {
         /// <summary>Search types of the result sets of EjecutarFuncionConMultiplesResultados.</summary>
         public const string TIPO_BUSQUEDA_TEXTO = "T";
         public const string TIPO_BUSQUEDA_NUMERICO = "N";
+
+        // Composite types that functions return as one column (read with GetFieldValue<T>); each
+        // schema has its own copy of the type, resolved by name.
+        static Modelo()
+        {
+            NpgsqlConnection.GlobalTypeMapper.MapComposite<ModeloDatos.Tipos.TAdministracion>("tadministracion");
+            NpgsqlConnection.GlobalTypeMapper.MapComposite<ModeloDatos.Tipos.ComboItem>("tcomboitem");
+        }
 
         public static ModeloDatosContext ObtenerContexto(string schema)
         {
@@ -149,8 +157,10 @@ namespace ModeloDatos
         /// <summary>
         /// Runs the command (a function named by CreateStoreCommand is called with its parameters by
         /// name). A function returning refcursors gives their rows as consecutive result sets.
+        /// The result sets are read in full before returning, so a caller may commit its
+        /// transaction while it still holds the reader.
         /// </summary>
-        public static Task<DbDataReader> EjecutarReader(DbCommand comando, DbConnection conexion, DbTransaction transaccion)
+        public static async Task<DbDataReader> EjecutarReader(DbCommand comando, DbConnection conexion, DbTransaction transaccion)
         {
             comando.Connection = conexion;
             comando.Transaction = transaccion;
@@ -159,7 +169,22 @@ namespace ModeloDatos
                 comando.CommandText = LlamadaFuncion(comando.CommandText, comando.Parameters, false);
                 comando.CommandType = CommandType.Text;
             }
-            return Leer(comando);
+            var tablas = new List<DataTable>();
+            using (var reader = await Leer(comando).ConfigureAwait(false))
+                do
+                {
+                    var tabla = new DataTable();
+                    for (int i = 0; i < reader.FieldCount; i++)
+                        tabla.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
+                    var valores = new object[reader.FieldCount];
+                    while (await reader.ReadAsync().ConfigureAwait(false))
+                    {
+                        reader.GetValues(valores);
+                        tabla.Rows.Add(valores);
+                    }
+                    tablas.Add(tabla);
+                } while (await reader.NextResultAsync().ConfigureAwait(false));
+            return new DataTableReader(tablas.ToArray());
         }
 
         /// <summary>Attaches the entity to its set marked as modified, so SaveChanges updates every column.</summary>

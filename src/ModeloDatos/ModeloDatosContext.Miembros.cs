@@ -21,6 +21,9 @@ namespace ModeloDatos
         private static readonly System.Reflection.PropertyInfo[] conjuntos = typeof(ModeloDatosContext).GetProperties()
             .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)).ToArray();
 
+        // Read once: the start reads it before any request.
+        private static readonly string cadenaConexion = ConfigurationManager.ConnectionStrings["ModeloDatos"].ConnectionString;
+
         static ModeloDatosContext()
         {
             Database.SetInitializer<ModeloDatosContext>(null);
@@ -32,7 +35,7 @@ namespace ModeloDatos
         /// schema's. Entities are plain objects (no proxies, no lazy loading): they cross the WCF boundary.
         /// </summary>
         public ModeloDatosContext(string schema)
-            : base(new NpgsqlConnection(new NpgsqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["ModeloDatos"].ConnectionString) { SearchPath = schema }.ConnectionString), true)
+            : base(new NpgsqlConnection(new NpgsqlConnectionStringBuilder(cadenaConexion) { SearchPath = schema }.ConnectionString), true)
         {
             Configuration.ProxyCreationEnabled = false;
             Configuration.LazyLoadingEnabled = false;

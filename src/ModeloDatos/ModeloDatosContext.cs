@@ -11,7 +11,10 @@ namespace ModeloDatos
         public virtual DbSet<archivos_cobranzas> archivos_cobranzas { get; set; }
         public virtual DbSet<bancos> bancos { get; set; }
         public virtual DbSet<bancos_cuentas> bancos_cuentas { get; set; }
+        public virtual DbSet<boca_cobranza> boca_cobranza { get; set; }
+        public virtual DbSet<bocas_cobranza> bocas_cobranza { get; set; }
         public virtual DbSet<caja_movim_valores> caja_movim_valores { get; set; }
+        public virtual DbSet<caja_movimientos> caja_movimientos { get; set; }
         public virtual DbSet<caja_valores> caja_valores { get; set; }
         public virtual DbSet<cajas> cajas { get; set; }
         public virtual DbSet<categoria> categoria { get; set; }
@@ -63,13 +66,16 @@ namespace ModeloDatos
         public virtual DbSet<proveed_opago> proveed_opago { get; set; }
         public virtual DbSet<proveed_opago_detalles> proveed_opago_detalles { get; set; }
         public virtual DbSet<provincias> provincias { get; set; }
+        public virtual DbSet<recibos> recibos { get; set; }
         public virtual DbSet<relaciones> relaciones { get; set; }
         public virtual DbSet<reporte_cobranzas> reporte_cobranzas { get; set; }
+        public virtual DbSet<saldo_a_pagar_mensual> saldo_a_pagar_mensual { get; set; }
         public virtual DbSet<saldos_grupos> saldos_grupos { get; set; }
         public virtual DbSet<seguros> seguros { get; set; }
         public virtual DbSet<sindicatos> sindicatos { get; set; }
         public virtual DbSet<sitiva> sitiva { get; set; }
         public virtual DbSet<telefonos> telefonos { get; set; }
+        public virtual DbSet<tgasto_proveedor_relations> tgasto_proveedor_relations { get; set; }
         public virtual DbSet<tipo> tipo { get; set; }
         public virtual DbSet<tipotelefonos> tipotelefonos { get; set; }
         public virtual DbSet<unidades> unidades { get; set; }
@@ -77,12 +83,14 @@ namespace ModeloDatos
         public virtual DbSet<unidades_recibo> unidades_recibo { get; set; }
         public virtual DbSet<unidades_recibos> unidades_recibos { get; set; }
         public virtual DbSet<unidades_tipos> unidades_tipos { get; set; }
+        public virtual DbSet<usuario_titular> usuario_titular { get; set; }
         public virtual DbSet<usuarios> usuarios { get; set; }
         public virtual DbSet<usuarios_caja> usuarios_caja { get; set; }
         public virtual DbSet<valores> valores { get; set; }
         public virtual DbSet<variables> variables { get; set; }
         public virtual DbSet<ModeloDatos.Tipos.Reclamo> Reclamo { get; set; }
         public virtual DbSet<tsaldosunidad> tsaldosunidads { get; set; }
+        public virtual DbSet<TSelectEgresosPeriodo> TSelectEgresosPeriodos { get; set; }
         public IQueryable<administraciones> administracions => administraciones;
     }
 }

@@ -33,7 +33,7 @@ namespace ServicioDatos.Inicio
             ReferenceLoopHandling = ReferenceLoopHandling.Serialize,
             DateParseHandling = DateParseHandling.None
         };
-        static readonly JsonSerializer serializador = JsonSerializer.Create(ajustes);
+        static readonly FieldInfo sistemaConfiguracion = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
         static readonly Dictionary<string, SessionStateItemCollection> sesiones = new Dictionary<string, SessionStateItemCollection>();
 
         static void Main()
@@ -96,6 +96,8 @@ namespace ServicioDatos.Inicio
                 string texto;
                 using (var lector = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
                     texto = lector.ReadToEnd();
+                // One serializer per call: the ids of preserved references start again at 1
+                var serializador = JsonSerializer.Create(ajustes);
                 var cuerpo = string.IsNullOrWhiteSpace(texto) ? new JObject() : JsonConvert.DeserializeObject<JObject>(texto, ajustes);
 
                 // Como el estilo Wrapped: cada miembro va al parametro de su nombre; el que falta queda en default(T)
@@ -157,8 +159,12 @@ namespace ServicioDatos.Inicio
                 ctx.Response.AppendCookie(new Cookie(CookieSesion, id, "/"));
             }
 
+            // Under Mono the first HttpContext switches the configuration system to ASP.NET's, which
+            // outside a web host answers nothing: the application's own configuration is put back.
+            var sistema = sistemaConfiguracion.GetValue(null);
             var contexto = new HttpContext(new HttpRequest("", ctx.Request.Url.GetLeftPart(UriPartial.Path), ctx.Request.Url.Query.TrimStart('?')),
                 new HttpResponse(TextWriter.Null));
+            sistemaConfiguracion.SetValue(null, sistema);
             SessionStateUtility.AddHttpSessionStateToContext(contexto, new HttpSessionStateContainer(id, sesiones[id],
                 new HttpStaticObjectsCollection(), 20, false, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             return contexto;

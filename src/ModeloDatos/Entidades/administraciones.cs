@@ -38,6 +38,8 @@ namespace ModeloDatos
         public string fuente_texto_superior { get; set; }
         public string fuente_texto_medio { get; set; }
         public string fuente_texto_inferior { get; set; }
+        public int ID_ADMINISTRACION { get; set; }
+        public short administracion_especifico { get; set; }
 
         public static administraciones Createadministraciones(int id, string nombre, decimal ancho_columna_izquierda, decimal ancho_columna_centro, decimal ancho_columna_derecha, int tamanio_fuente_texto_superior, int tamanio_fuente_texto_medio, int tamanio_fuente_texto_inferior, string fuente_texto_superior, string fuente_texto_medio, string fuente_texto_inferior)
         {

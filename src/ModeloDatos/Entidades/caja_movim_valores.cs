@@ -22,8 +22,21 @@ namespace ModeloDatos
         public int id_cheque { get; set; }
         public bool conciliado { get; set; }
         public string comentario { get; set; }
+        public int ID_CAJAMOVIM { get; set; }
+        [Column(Order = 0)]
+        public int? ID_CUENTA { get; set; }
+        [Column(Order = 1)]
+        public int? ID_CONSORCIO { get; set; }
+        public decimal IMPORTE { get; set; }
+
+        [NotMapped]
+        public decimal importe { get { return IMPORTE; } }
 
         [ForeignKey("ID_MOVIM")]
         public virtual movimientos movimientos { get; set; }
+        [ForeignKey("ID_CAJAMOVIM")]
+        public virtual caja_movimientos caja_movimientos { get; set; }
+        [ForeignKey("ID_CUENTA,ID_CONSORCIO")]
+        public virtual cuentas cuentas { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -52,5 +53,12 @@ namespace ModeloDatos
         public string encabezado_liquidacion { get; set; }
         public string encabezado_distribucion { get; set; }
         public bool liquida_periodo_adelantado { get; set; }
+        public int ID_CONSORCIO { get; set; }
+
+        [NotMapped]
+        public int ID_ADMINISTRACION { get { return idAdministracion; } }
+
+        [ForeignKey("id_consorcio")]
+        public virtual ICollection<usuario_titular> usuario_titular { get; set; } = new HashSet<usuario_titular>();
     }
 }

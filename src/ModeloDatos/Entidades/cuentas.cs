@@ -13,5 +13,7 @@ namespace ModeloDatos
         public bool LG_LIQ_TOTAL_SUBRUBRO { get; set; }
         public bool LG_LIQ_TOTAL_PROVEEDOR { get; set; }
         public bool LG_LIQ_MOSTRAR_CBTE { get; set; }
+        public int ID_CUENTA { get; set; }
+        public string NUMERO_CUENTA { get; set; }
     }
 }

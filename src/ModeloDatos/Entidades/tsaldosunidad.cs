@@ -7,5 +7,9 @@ namespace ModeloDatos
     {
         [Key, DatabaseGenerated(DatabaseGeneratedOption.Identity)]
         public int id { get; set; }
+        public int? idfila { get; set; }
+
+        [ForeignKey("idfila")]
+        public virtual tgasto_proveedor_relations fila { get; set; }
     }
 }

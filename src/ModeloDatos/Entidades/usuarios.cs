@@ -40,6 +40,8 @@ namespace ModeloDatos
         public DateTime? ultima_actividad { get; set; }
         public bool online { get; set; }
         public string Data { get; set; }
+        public int ID { get; set; }
+        public int ID_ADMINISTRACION { get; set; }
 
         [NotMapped]
         public ExtraDataUsuarios ExtraData

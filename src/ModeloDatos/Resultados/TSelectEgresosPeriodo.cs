@@ -1,11 +1,15 @@
 using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace ModeloDatos
 {
     public class TSelectEgresosPeriodo
     {
         public int? idImporte { get; set; }
+        [Key, Column(Order = 0)]
         public int? idMovimiento { get; set; }
+        [Key, Column(Order = 1)]
         public int? nroLinea { get; set; }
         public int? idCbteDetalle { get; set; }
         public int? idUnidadOperativa { get; set; }

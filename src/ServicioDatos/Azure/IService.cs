@@ -1,8 +1,6 @@
 using ModeloDatos;
 using ModeloDatos.Reportes;
 using ModeloDatos.Tipos;
-using ModeloDatos.Validacion;
-using Modelos.Grilla;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

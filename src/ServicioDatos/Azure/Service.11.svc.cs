@@ -13,7 +13,6 @@ using ModeloDatos;
 using Newtonsoft.Json;
 using ModeloDatos.Tipos;
 using System.Runtime.Serialization.Json;
-using ModeloDatos.Dao;
 using Microsoft.Data.Extensions;
 using System.Web.Script.Serialization;
 using System.Data.Common;
@@ -23,8 +22,6 @@ using System.Data.Entity.Core.Objects;
 using Npgsql;
 using Microsoft;
 using NLog;
-using ModeloDatos.Tipos.Presupuestos;
-using ModeloDatos.Tipos.WSAfip;
 
 namespace ServicioDatos.Azure
 {

@@ -15,11 +15,7 @@ using Newtonsoft.Json;
 using System.Globalization;
 using System.Threading;
 using Npgsql;
-using ModeloDatos.Tipo;
-using ModeloDatos.Tipos.Listados;
-using ModeloDatos.Tipos.Firma_Ceb;
 using Tipos.Tipos;
-using ModeloDatos.Tipos.CabaSideral;
 using System.ServiceModel;
 
 

@@ -1,5 +1,4 @@
 using ModeloDatos;
-using ModeloDatos.FacturacionBruta;
 using ModeloDatos.Tipos;
 using Npgsql;
 using ServicioDatos.Azure.Code;
@@ -12,15 +11,7 @@ using System.ServiceModel.Activation;
 using System.Web;
 using System.Xml.Serialization;
 using Tipos;
-using Tipos.Delegados;
-using Tipos.Extensions;
-using Tipos.Filtros;
-using Tipos.Geolocalizacion;
-using Tipos.Listados;
-using Tipos.Metadata;
 using Tipos.Reclamos;
-using Tipos.Records;
-using Tipos.Records.Expensas;
 using Tipos.Tipos;
 
 namespace ServicioDatos.Azure

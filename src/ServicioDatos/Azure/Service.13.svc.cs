@@ -1,5 +1,4 @@
 using ModeloDatos;
-using ModeloDatos.Enumerados;
 using ModeloDatos.Tipos;
 using Newtonsoft.Json;
 using NLog;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Globalization;
 using ModeloDatos;
-using ModeloDatos.Bancos;
 using ModeloDatos.Tipos;
 using System.Linq;
 using System.ServiceModel;

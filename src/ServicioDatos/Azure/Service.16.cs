@@ -345,7 +345,7 @@ namespace ServicioDatos.Azure
 
             // Orphan tsaldosunidad rows with no fila are queued for removal. This method never
             // calls SaveChanges, so they are deleted only if a later save on this context happens.
-            this.context.tsaldosunidads.RemoveRange(this.context.tsaldosunidads.Where(a => !a.fila.Any()));
+            this.context.tsaldosunidads.RemoveRange(this.context.tsaldosunidads.Where(a => a.fila == null));
 
             // Movements are first grouped into one key per receipt, type, date and unit. They are
             // then joined back to all of that receipt's movements and values to build totals.
@@ -381,13 +381,13 @@ namespace ServicioDatos.Azure
 
                            select new
                            {
-                               primero = final_query,
+                               primero = caja_movimiento_filtrado,
                                grupo = calculo_suma,
                                recibo,
                                unidadInfo,
                                boca = e,
                                bocaInfo = e.bocas_cobranza
-                           }).GroupBy(x => x.primero).AsEnumerable().Select(a => new TReporteCobranza
+                           }).GroupBy(x => x.primero).AsEnumerable().SelectMany(b => b.Take(1), (b, a) => new TReporteCobranza
                            {
                                Id = a.primero.idMovimiento,
                                IdRecibo = a.primero.idRecibo,
@@ -395,7 +395,7 @@ namespace ServicioDatos.Azure
                                Fecha = a.primero.fecha,
                                Descripcion = a.primero.descripcion,
                                PeriodoCaja = a.primero.idPeriodo,
-                               Total = a.Select(g => g.grupo).Sum(x => x.importe),
+                               Total = b.Select(g => g.grupo).Sum(x => x.importe),
                                FechaAlta = a.recibo.fecha,
                                Anulado = a.primero.anulado ?? false,
                                IdCaja = a.primero.idCaja,
@@ -496,7 +496,7 @@ namespace ServicioDatos.Azure
                 // missing), rounded to 2 places, does not exceed the line total. Example: total
                 // 10000, rate 100 gives 100.00, so a line of 100 or more qualifies. Without a
                 // group row this is false.
-                bool esUsdOPesos = m != null && Math.Round(m.total/ (m.cotizacion ?? 1), 2) <= d.TotalLinea;
+                bool esUsdOPesos = m != null && Math.Round(m.total.Value/ (m.cotizacion ?? 1), 2) <= d.TotalLinea;
                 // Unit of measure "P" marks the line as pesos whether or not a group row exists.
                 d.EnPesos = d.UnidadMedida == "P" || esUsdOPesos;
                 d.GastosPorGrupo = new GastosPorGrupo(grupos.Select(grupo => new { grupo, monto = movsPorGrupo.FirstOrDefault(g => g.idMovimiento == d.IdMovimiento && g.nroLinea == d.Cuenta_Detalle && g.idGrupo == grupo.id) })

@@ -15,7 +15,6 @@ using System.Web;
 using System.ServiceModel.Web;
 using ModeloDatos;
 using ModeloDatos.Tipos;
-using ModeloDatos.vistas;
 using Microsoft.Data.Extensions;
 using NLog;
 using Tipos;
@@ -303,7 +302,7 @@ namespace ServicioDatos.Azure
                         // procedure.
                         if (c.ExtraData != null && !string.IsNullOrWhiteSpace(c.ExtraData.EncabezadoColumna))
                         {
-                            var it = Distribucion.Conceptos.FirstOrDefault(x => x.ID == c.codigo);
+                            var it = Distribucion.Conceptos.FirstOrDefault(x => x.ID == c.id);
                             if (it != null)
                                 it.Nombre = c.codigo + "|" + c.ExtraData.EncabezadoColumna;
                         }

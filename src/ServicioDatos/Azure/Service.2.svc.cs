@@ -3,7 +3,6 @@ using Microsoft.Data.Extensions;
 using Npgsql;
 using NLog;
 using ModeloDatos;
-using ModeloDatos.Extensions;
 using ModeloDatos.Tipos;
 using ServicioDatos.Azure.Code;
 using System;

@@ -24,9 +24,7 @@ namespace ServicioDatos.Azure
     using EFExtensions;
     using ModeloDatos.Tipos;
     using NLog;
-    using static ModeloDatos.Tipos.ConsultasFacturasTipos;
     using Microsoft.ApplicationInsights;
-    using Tipos.Atributos;
 
     public partial class Service : IService
     {

@@ -9,13 +9,10 @@ using ModeloDatos.Tipos;
 using System.Globalization;
 using System.Threading;
 using System.Data.Entity;
-using ModeloDatos.Tipos.ResumenUnidadExpensa;
 using System.Transactions;
 using System.Drawing.Imaging;
 using System.Drawing;
 using ModeloDatos.Util;
-using ModeloDatos.Ayudantes.Liquidaciones;
-using ModeloDatos.Ayudantes.Liquidaciones.Impresion;
 using System.Web.Configuration;
 using ServicioDatos.Azure.Code;
 using ModeloDatos.Ayudantes.Variables;
@@ -24,8 +21,6 @@ using Npgsql;
 using System.ServiceModel.Activation;
 using Newtonsoft.Json;
 using System.ServiceModel.Web;
-using ModeloDatos.Ayudantes.Util;
-using ModeloDatos.Ayudantes.Unidades;
 using ColorConverter = ModeloDatos.Util.ColorConverter;
 
 namespace ServicioDatos.Azure

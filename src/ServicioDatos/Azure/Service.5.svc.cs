@@ -23,7 +23,6 @@ using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Core.Objects;
 using NLog;
 using System.IO;
-using ModeloDatos.Etiquetas;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using IDbCommand=System.Data.IDbCommand;
@@ -33,7 +32,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Transactions;
 using System.Web.SessionState;
-using ModeloDatos.Liquidaciones;
 using DataTable = System.Data.DataTable;
 using Object = System.Object;
 using System.ServiceModel.Activation;
@@ -311,7 +309,7 @@ namespace ServicioDatos.Azure
         }
         public async Task<TDistribucionExpensas> CargarDistribucion(string schema, int idConsorcio, string idPeriodo)
         {
-            return await ObtenerDistribucion(schema, idConsorcio, idPeriodo);
+            return await DistribucionExpensas(schema, idPeriodo, idConsorcio);
         }
         #endregion
 

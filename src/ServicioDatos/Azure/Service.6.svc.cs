@@ -2,8 +2,6 @@ namespace ServicioDatos.Azure
 {
     using Microsoft.Data.Extensions;
     using ModeloDatos;
-    using ModeloDatos.Extension;
-    using ModeloDatos.Extension.Objetos;
     using ModeloDatos.Tipos;
     using Newtonsoft.Json;
     using ServicioDatos.Azure;

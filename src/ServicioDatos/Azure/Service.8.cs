@@ -695,9 +695,9 @@ namespace ServicioDatos.Azure
                     var data = new List<IDictionary<string, object>>();
                     foreach (var row2 in resDecCab2)
                     {
+                        var dd = new ExpandoObject();
                         foreach (var r in row2)
                         {
-                            var dd = new ExpandoObject();
                             if (r.Key == NombresPropiedades.Propiedades.NO_LINEA) //Importante
                             {
                                 // Line numbers are kept as strings so they compare with the header
@@ -711,8 +711,8 @@ namespace ServicioDatos.Azure
 
                             ((IDictionary<string, object>)dd).TryAdd(NombresPropiedades.Propiedades.ORDEN,
                                 string.Empty);
-                            data.Add(dd);
                         }
+                        data.Add(dd);
                     }
 
                     //+ borrar los valores de la cabecera (no los necesito, para nada) --> cuando hago la comparacion, mantengo los valores de sesion...

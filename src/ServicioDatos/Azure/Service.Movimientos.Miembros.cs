@@ -9,11 +9,15 @@ namespace ServicioDatos.Azure
     public partial class Service
     {
         /// <summary>
-        /// Ámbito de transacción read committed con la opción dada. Fluye entre los await: quien lo
-        /// crea espera consultas antes de desecharlo, en otro hilo.
+        /// Ámbito de transacción read committed con la opción dada, que fluye entre los await: quien
+        /// lo crea espera consultas antes de desecharlo, en otro hilo. En Mono el TransactionScope no
+        /// fluye entre await (el flujo asíncrono no está implementado) y solo uno sin transacción se
+        /// puede desechar en otro hilo, así que ahí el ámbito suprime la transacción ambiente.
         /// </summary>
         private static TransactionScope CreateTransaction(TransactionScopeOption opcion)
         {
+            if (Type.GetType("Mono.Runtime") != null)
+                return new TransactionScope(TransactionScopeOption.Suppress);
             return new TransactionScope(opcion, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }, TransactionScopeAsyncFlowOption.Enabled);
         }
 

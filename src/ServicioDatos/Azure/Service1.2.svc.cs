@@ -11,7 +11,6 @@ using AdministracionGlobalAccesoADatos.Dao.Impl;
 using AdministracionGlobalAccesoADatos.QueryBuilders;
 using AdministracionGlobalEntidades;
 using ModeloDatos;
-using ModeloDatos.Filters;
 using ModeloDatos.Tipos;
 using ServicioDatos.Azure.Code;
 using System.Dynamic;

@@ -15,7 +15,6 @@ using Microsoft.ApplicationInsights.DataContracts;
 using ServicioDatos.Azure.Code;
 using ModeloDatos.Tipos;
 using System.Collections;
-using ModeloDatos.View;
 using Tipos;
 using Npgsql;
 
