@@ -12,17 +12,18 @@
 --   state 1 or 2 are in progress.
 -- Functions read by Npgsql as one composite column return a refcursor over ROW(...)::type, so the
 -- column keeps the type (a set of a composite type would be expanded into its fields); the types
--- are mapped in Modelo (fields named as the member names in snake case).
+-- are mapped in Modelo (fields named as the member names in snake case). They are created once, in
+-- the schema public that every tenant shares, so Npgsql finds each name once.
 
 DO $$
 BEGIN
-    CREATE TYPE tadministracion AS (id integer, nombre text, nombre_db text);
+    CREATE TYPE public.tadministracion AS (id integer, nombre text, nombre_db text);
 EXCEPTION WHEN duplicate_object THEN NULL;
 END $$;
 
 DO $$
 BEGIN
-    CREATE TYPE tcomboitem AS (id integer, nombre text, activo boolean);
+    CREATE TYPE public.tcomboitem AS (id integer, nombre text, activo boolean);
 EXCEPTION WHEN duplicate_object THEN NULL;
 END $$;
 
@@ -42,7 +43,7 @@ RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
 DECLARE
     c refcursor;
 BEGIN
-    OPEN c FOR SELECT ROW(a.id, a.nombre, a."nombreDb")::tadministracion FROM administraciones a ORDER BY a.nombre;
+    OPEN c FOR SELECT ROW(a.id, a.nombre, a."nombreDb")::public.tadministracion FROM administraciones a ORDER BY a.nombre;
     RETURN NEXT c;
 END $$;
 
@@ -52,7 +53,7 @@ RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
 DECLARE
     c refcursor;
 BEGIN
-    OPEN c FOR SELECT ROW(a.id, a.nombre, a.activa)::tcomboitem FROM administraciones a ORDER BY a.nombre;
+    OPEN c FOR SELECT ROW(a.id, a.nombre, a.activa)::public.tcomboitem FROM administraciones a ORDER BY a.nombre;
     RETURN NEXT c;
 END $$;
 
