@@ -30,9 +30,7 @@ namespace ServicioDatos.Azure
             using (ModeloDatosContext contexto = Modelo.ObtenerContexto(schema))
             {
                 short _estado = (short)(estado == -2 ? -1 : estado);
-                return (from detalle in contexto.incidente_detalle
-                        join incidente in contexto.incidente on detalle.id_incidente equals incidente.id
-                        where detalle.id_administracion == idAdministracion
+                var detalles = contexto.incidente_detalle.Where(detalle => detalle.id_administracion == idAdministracion
                             && (idConsorcio > -1 ? detalle.id_consorcio == idConsorcio : true)
                             && (idResponsable > -1 ? detalle.id_responsable == idResponsable || detalle.id_responsable == -1 : true)
                             && (idAsigno > -1 ? detalle.id_asigno == idAsigno : true)
@@ -42,26 +40,9 @@ namespace ServicioDatos.Azure
                             && (fechaHasta != DateTime.MaxValue ? detalle.vencimiento <= fechaHasta : true)
                             && (_estado > -1 ? detalle.id_estado == _estado : true)
                             && (estado == -2 ? (detalle.id_estado == 1 || detalle.id_estado == 2) : true)
-                            && (tipo > -1 ? detalle.id_tipo == tipo : true)
-                            && (urgencia ? incidente.urgencia : true)
-                        orderby detalle.vencimiento, detalle.id_incidente, detalle.linea
-                        select new Incidente
-                        {
-                            Id = detalle.id_incidente,
-                            Linea = detalle.linea,
-                            EncabezadoDescripcion = incidente.descripcion,
-                            IdResponsable = detalle.id_responsable,
-                            IdAsigno = detalle.id_asigno,
-                            IdConsorcio = detalle.id_consorcio,
-                            IdUnidad = detalle.id_unidad,
-                            IdProveedor = detalle.id_proveedor,
-                            IdTipo = detalle.id_tipo,
-                            IdEstado = detalle.id_estado,
-                            Alta = detalle.fecha,
-                            Vencimiento = detalle.vencimiento,
-                            Descripcion = detalle.descripcion,
-                            Importe = detalle.importe
-                        }).ToList();
+                            && (tipo > -1 ? detalle.id_tipo == tipo : true));
+                return IncidentesDe(detalles, contexto.incidente.Where(incidente => urgencia ? incidente.urgencia : true))
+                    .OrderBy(i => i.Vencimiento).ThenBy(i => i.Id).ThenBy(i => i.Linea).ToList();
             }
         }
 
@@ -72,28 +53,33 @@ namespace ServicioDatos.Azure
         {
             using (ModeloDatosContext contexto = Modelo.ObtenerContexto(schema))
             {
-                return (from detalle in contexto.incidente_detalle
-                        join incidente in contexto.incidente on detalle.id_incidente equals incidente.id
-                        where detalle.id_incidente == id && (linea > -1 ? detalle.linea == linea : true)
-                        orderby detalle.linea
-                        select new Incidente
-                        {
-                            Id = detalle.id_incidente,
-                            Linea = detalle.linea,
-                            EncabezadoDescripcion = incidente.descripcion,
-                            IdResponsable = detalle.id_responsable,
-                            IdAsigno = detalle.id_asigno,
-                            IdConsorcio = detalle.id_consorcio,
-                            IdUnidad = detalle.id_unidad,
-                            IdProveedor = detalle.id_proveedor,
-                            IdTipo = detalle.id_tipo,
-                            IdEstado = detalle.id_estado,
-                            Alta = detalle.fecha,
-                            Vencimiento = detalle.vencimiento,
-                            Descripcion = detalle.descripcion,
-                            Importe = detalle.importe
-                        }).ToList();
+                return IncidentesDe(contexto.incidente_detalle.Where(detalle => detalle.id_incidente == id && (linea > -1 ? detalle.linea == linea : true)), contexto.incidente)
+                    .OrderBy(i => i.Linea).ToList();
             }
+        }
+
+        // Each incident line with its incident's description.
+        private static IQueryable<Incidente> IncidentesDe(IQueryable<incidente_detalle> detalles, IQueryable<incidente> incidentes)
+        {
+            return from detalle in detalles
+                   join incidente in incidentes on detalle.id_incidente equals incidente.id
+                   select new Incidente
+                   {
+                       Id = detalle.id_incidente,
+                       Linea = detalle.linea,
+                       EncabezadoDescripcion = incidente.descripcion,
+                       IdResponsable = detalle.id_responsable,
+                       IdAsigno = detalle.id_asigno,
+                       IdConsorcio = detalle.id_consorcio,
+                       IdUnidad = detalle.id_unidad,
+                       IdProveedor = detalle.id_proveedor,
+                       IdTipo = detalle.id_tipo,
+                       IdEstado = detalle.id_estado,
+                       Alta = detalle.fecha,
+                       Vencimiento = detalle.vencimiento,
+                       Descripcion = detalle.descripcion,
+                       Importe = detalle.importe
+                   };
         }
         #endregion
     }
