@@ -18,13 +18,13 @@
 DO $$
 BEGIN
     CREATE TYPE public.tadministracion AS (id integer, nombre text, nombre_db text);
-EXCEPTION WHEN duplicate_object THEN NULL;
+EXCEPTION WHEN duplicate_object OR unique_violation THEN NULL;
 END $$;
 
 DO $$
 BEGIN
     CREATE TYPE public.tcomboitem AS (id integer, nombre text, activo boolean);
-EXCEPTION WHEN duplicate_object THEN NULL;
+EXCEPTION WHEN duplicate_object OR unique_violation THEN NULL;
 END $$;
 
 -- ------------------------------------------------------------------ users and administrations

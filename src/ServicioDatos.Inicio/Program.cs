@@ -48,6 +48,11 @@ namespace ServicioDatos.Inicio
         /// </summary>
         public static HttpListener Iniciar(string puerto)
         {
+            // Under Mono the first HttpContext switches the configuration system to ASP.NET's, which
+            // outside a web host answers nothing: it is made here, and the application's own is put back.
+            var sistema = sistemaConfiguracion.GetValue(null);
+            new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
+            sistemaConfiguracion.SetValue(null, sistema);
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + puerto + "/");
             listener.Start();
@@ -102,7 +107,7 @@ namespace ServicioDatos.Inicio
 
                 // Como el estilo Wrapped: cada miembro va al parametro de su nombre; el que falta queda en default(T)
                 var argumentos = metodo.GetParameters().Select(p => cuerpo.TryGetValue(p.Name, out var valor)
-                    ? valor.ToObject(p.ParameterType, serializador)
+                    ? Pares(valor, p.ParameterType).ToObject(p.ParameterType, serializador)
                     : (p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null)).ToArray();
 
                 var resultado = metodo.Invoke(new Service(), argumentos);
@@ -147,6 +152,14 @@ namespace ServicioDatos.Inicio
         }
 
         /// <summary>
+        /// Como DataContractJsonSerializer, un diccionario llega como lista de pares {"Key": .., "Value": ..}.
+        /// </summary>
+        static JToken Pares(JToken valor, Type tipo) =>
+            valor is JArray pares && typeof(System.Collections.IDictionary).IsAssignableFrom(tipo)
+                ? new JObject(pares.Select(par => new JProperty((string)par["Key"], par["Value"])))
+                : valor;
+
+        /// <summary>
         /// Contexto de ASP.NET con la sesion del cliente (una por cookie), como en modo de compatibilidad.
         /// </summary>
         static HttpContext CrearContextoHttp(HttpListenerContext ctx)
@@ -159,12 +172,8 @@ namespace ServicioDatos.Inicio
                 ctx.Response.AppendCookie(new Cookie(CookieSesion, id, "/"));
             }
 
-            // Under Mono the first HttpContext switches the configuration system to ASP.NET's, which
-            // outside a web host answers nothing: the application's own configuration is put back.
-            var sistema = sistemaConfiguracion.GetValue(null);
             var contexto = new HttpContext(new HttpRequest("", ctx.Request.Url.GetLeftPart(UriPartial.Path), ctx.Request.Url.Query.TrimStart('?')),
                 new HttpResponse(TextWriter.Null));
-            sistemaConfiguracion.SetValue(null, sistema);
             SessionStateUtility.AddHttpSessionStateToContext(contexto, new HttpSessionStateContainer(id, sesiones[id],
                 new HttpStaticObjectsCollection(), 20, false, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             return contexto;
