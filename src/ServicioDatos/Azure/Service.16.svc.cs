@@ -177,10 +177,8 @@ namespace ServicioDatos.Azure
                     // percentage column, so all lines end up with the same set of columns.
                     foreach (var idConcepto in listCbtes.Where(w => w.ID_UNIDAD == linea.idUnidad).Select(s => s.idConcepto).Union(Distribucion.Conceptos.Select(s => s.ID)).Distinct().ToList())
                     {
-                        // Only the first group configuration found for the concept is used. A
-                        // concept configured under several groups takes the first row's
-                        // percentage.
-                        var detalleExpensa = listLGU.FirstOrDefault(f => f.ID_CONCEPTO == idConcepto);
+                        // The unit's own group configuration for the concept gives its percentage.
+                        var detalleExpensa = listLGU.FirstOrDefault(f => f.ID_CONCEPTO == idConcepto && f.ID_UNIDAD == linea.idUnidad);
                         var cbteDistribIdConcepto = listCbtes.FirstOrDefault(w => w.ID_UNIDAD == linea.idUnidad && w.idConcepto == idConcepto);
                         if (cbteDistribIdConcepto != null)
                         {

@@ -447,10 +447,10 @@ namespace ServicioDatos.Azure
 
         private bool PeriodoEsMenor(string periodoA, string periodoB)
         {
-            var mesA = Convert.ToInt32(periodoA.Split('-')[0]);
-            var mesB = Convert.ToInt32(periodoB.Split('-')[0]);
-            var anioA = Convert.ToInt32(periodoA.Split('-')[1]);
-            var anioB = Convert.ToInt32(periodoB.Split('-')[1]);
+            var mesA = Convert.ToInt32(periodoA.Split('-')[1]);
+            var mesB = Convert.ToInt32(periodoB.Split('-')[1]);
+            var anioA = Convert.ToInt32(periodoA.Split('-')[0]);
+            var anioB = Convert.ToInt32(periodoB.Split('-')[0]);
             return (anioA < anioB || (anioA == anioB && mesA < mesB));
         }
 

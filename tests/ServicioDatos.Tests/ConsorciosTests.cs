@@ -1,0 +1,29 @@
+using Xunit;
+
+namespace ServicioDatos.Tests
+{
+    public class ConsorciosTests : IClassFixture<Servicio>
+    {
+        readonly Servicio s;
+        public ConsorciosTests(Servicio s) { this.s = s; }
+
+        void Guardar(bool esNuevo, string nombre, decimal interes) =>
+            s.Llamar("GuardarConsorcio", new { schema = s.Esquema, idUsuario = 1, periodoInicial = "2024-05", esNuevo, cdConsorcio = 7, dsConsorcioNombre = nombre, pcInteres = interes, activo = true });
+
+        [Fact]
+        public void GuardarConsorcioYCargarlo()
+        {
+            Guardar(true, "Torre Norte", 3m);
+            Guardar(false, "Torre Sur", 4m);
+
+            var consorcio = s.Llamar("CargarConsorcio", new { schema = s.Esquema, cdConsorcio = 7 });
+            Assert.Equal("Torre Sur", (string)consorcio["DS_CONSORCIO_NOMBRE"]);
+            Assert.Equal(4m, (decimal)consorcio["PC_INTERES"]);
+            Assert.Equal(0m, (decimal)s.Llamar("SaldoYGastosConsorcio", new { schema = s.Esquema, idConsorcio = 7, idPeriodo = "" })["saldo"]);
+
+            var error = Assert.Throws<ErrorDelServicio>(() => Guardar(true, "Otra", 1m));
+            Assert.Equal(500, error.Estado);
+            Assert.Equal("Torre Sur", (string)s.Llamar("CargarConsorcio", new { schema = s.Esquema, cdConsorcio = 7 })["DS_CONSORCIO_NOMBRE"]);
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace ServicioDatos.Tests
+{
+    public class DistribucionTests : IClassFixture<Servicio>
+    {
+        readonly Servicio s;
+        public DistribucionTests(Servicio s) { this.s = s; DatosT2.Consorcio(s); }
+
+        [Fact]
+        public void ExpensaGeneradaSeRepartePorLosPorcentajesDeCadaUnidad()
+        {
+            DatosT2.Unidad(s, 1);
+            DatosT2.Unidad(s, 2);
+            DatosT2.Unidad(s, 3);
+            s.Sql(@"INSERT INTO conceptosfacturacion (id, idconsorcio, codigo, nombre) VALUES (10, 1, 'EX', 'Expensas');
+                    INSERT INTO liquida_grupo_unidades (""CD_CONSORCIO"", ""ID_CONCEPTO"", ""ID_UNIDAD"", ""PC_GRUPO"") VALUES (1, 10, '0001-0001', 60), (1, 10, '0001-0002', 40), (1, 10, '0001-0003', 0)");
+            var expensas = new[] { new { IdConsorcio = 1, IdGrupo = 1, IdConcepto = 10, IdPeriodo = "2024-05", Monto = 1500m, Vencimiento = new DateTime(2024, 6, 10) } };
+            Assert.Equal(10, (int)s.Llamar("GenerarComprobantesExpensas", new { schema = s.Esquema, expensas, idUsuario = 1 }).Single()["ID"]);
+
+            DatosT2.Cobrar(s, DatosT2.Pendientes(s, "0001-0001"), 400m, 400m, "0001-0001");
+
+            var lineas = s.Llamar("CargarDistribucion", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05" })["Lineas"].ToDictionary(l => (string)l["idUnidad"]);
+            Assert.Equal(900m, (decimal)lineas["0001-0001"]["idConcepto_10"]);
+            Assert.Equal(600m, (decimal)lineas["0001-0002"]["idConcepto_10"]);
+            Assert.Null(lineas["0001-0003"]["idConcepto_10"]);
+            Assert.Equal(40m, (decimal)lineas["0001-0002"]["pctConcepto_10"]);
+            // Lo cobrado en el período va a la columna del grupo y baja el saldo al cierre
+            Assert.Equal(400m, (decimal)lineas["0001-0001"]["colGrupo_1"]);
+            Assert.Equal(new[] { 500m, 600m, 0m }, lineas.Values.Select(l => (decimal)l["SaldoAlCierre"]));
+        }
+    }
+}

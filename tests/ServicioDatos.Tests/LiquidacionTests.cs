@@ -1,0 +1,31 @@
+using Xunit;
+
+namespace ServicioDatos.Tests
+{
+    public class LiquidacionTests : IClassFixture<Servicio>
+    {
+        readonly Servicio s;
+        public LiquidacionTests(Servicio s) { this.s = s; }
+
+        [Fact]
+        public void GuardarFormulaYCargarla()
+        {
+            var id = (int)s.Llamar("GuardarFormula", new { schema = s.Esquema, id = -1, formula = "{monto_base}", monto = 10m });
+            Assert.Equal(id, (int)s.Llamar("GuardarFormula", new { schema = s.Esquema, id, formula = "{monto_base}*1.5", monto = 15.25m }));
+            var f = s.Llamar("CargarFormula", new { schema = s.Esquema, id });
+            Assert.Equal("{monto_base}*1.5", (string)f["formula"]);
+            Assert.Equal(15.25m, (decimal)f["monto"]);
+        }
+
+        [Fact]
+        public void VerificarFormulaCalculaConElMontoBaseYOtrosConceptosYMarcaLaMalEscrita()
+        {
+            s.Sql("INSERT INTO formulas (id, formula, monto) VALUES (101, '{monto_base}', 0), (102, '300', 300);" +
+                  "INSERT INTO conceptos_salariales (id, nombre, monto_base, id_formula) VALUES (201, 'Basico', 1500, 101), (202, 'Presentismo', 0, 102)");
+            Assert.Equal(3300m, (decimal)s.Llamar("VerificarFormula", new { schema = s.Esquema, formula = "{monto_base} * 2 + {concepto_Presentismo}", idConcepto = 201 }));
+            Assert.Equal(2000m + 1103.16m, (decimal)s.Llamar("VerificarFormula", new { schema = s.Esquema, formula = "{monto_base}*2+{suma_conceptos_remunerativos}", idConcepto = -1 }));
+            Assert.Equal((double)decimal.MinValue, (double)s.Llamar("VerificarFormula", new { schema = s.Esquema, formula = "{monto_base} * / 2", idConcepto = 201 }));
+            Assert.Throws<ErrorDelServicio>(() => s.Llamar("VerificarFormula", new { schema = s.Esquema, formula = "{concepto_Nadie}", idConcepto = 201 }));
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace ServicioDatos.Tests
+{
+    public class MovimientosporcuentasTests : IClassFixture<Servicio>
+    {
+        readonly Servicio s;
+        public MovimientosporcuentasTests(Servicio s) { this.s = s; DatosT4.CajaConsorcioYProveedor(s); }
+
+        [Fact]
+        public void ListadoDeLaCajaSinAnuladosDejaFueraElAnuladoYSuContramovimiento()
+        {
+            DatosT4.MovimientoVario(s, 0, "Alquiler cochera", 12, 100m);
+            var multa = DatosT4.MovimientoVario(s, 0, "Multa por ruidos", 13, 40m);
+            Assert.Equal("", (string)s.Llamar("AnularMovimiento", new { schema = s.Esquema, idMov1 = multa, idMov2 = -1, idUsuario = 1 }));
+
+            var filtro = new { schema = s.Esquema, idPeriodo = "", idPeriodoHasta = "", fechaDesde = DateTime.Today.ToString("yyyy-MM-dd"), fechaHasta = DateTime.Today.ToString("yyyy-MM-dd"),
+                cdValor = "EF", tipoMov = 0, paramSort = "", origenMov = "", idUsuario = -1, idCuenta = -1, idCaja = 1 };
+            Assert.Equal(3, s.Llamar("ListadoMovimientosPorCuenta", filtro).Count());
+            var vivo = s.Llamar("ListadoMovimientosPorCuentaSinAnulados", filtro).Single();
+            Assert.Equal("Alquiler cochera", (string)vivo["descripcion"]);
+            Assert.Equal(100m, (decimal)vivo["ingreso"]);
+        }
+
+        [Fact]
+        public void NotaDelPeriodoGuardaLaUltimaYTituloEnElCombo()
+        {
+            Assert.True((bool)s.Llamar("GuardarNotaPeriodo", new { schema = s.Esquema, idConsorcio = 1, periodo = "2024-05", nota = new { Titulo = "Pintura", Texto = "Se pinta el hall" } }));
+            Assert.True((bool)s.Llamar("GuardarNotaPeriodo", new { schema = s.Esquema, idConsorcio = 1, periodo = "2024-05", nota = new { Titulo = "Pintura y ascensor", Texto = "Se pinta el hall" } }));
+            Assert.Equal("Pintura y ascensor", (string)s.Llamar("CargarNotaPeriodo", new { schema = s.Esquema, idConsorcio = 1, periodo = "2024-05" })["Titulo"]);
+            Assert.Equal("2024-05 - Pintura y ascensor", (string)s.Llamar("ObtenerPeriodosNotas", new { schema = s.Esquema, idConsorcio = 1 }).Single()["Nombre"]);
+        }
+    }
+}

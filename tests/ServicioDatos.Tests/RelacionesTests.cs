@@ -1,0 +1,25 @@
+using System.Linq;
+using Xunit;
+
+namespace ServicioDatos.Tests
+{
+    public class RelacionesTests : IClassFixture<Servicio>
+    {
+        readonly Servicio s;
+        public RelacionesTests(Servicio s) { this.s = s; }
+
+        [Fact]
+        public void GuardarRelacionConHorarioYNoRepetirla()
+        {
+            var nueva = new { id = -1, id_administracion = 7, id_consorcio = 1, id_empleado = 3, activa = true, cuenta = "100", nombre = "Juan", horarios = new[] { new { id = -1 } } };
+            Assert.Equal("Relación guardada con éxito", (string)s.Llamar("GuardarRelacion", new { schema = s.Esquema, relacionOriginal = new { id = -1 }, relacionNueva = nueva }));
+            Assert.Equal("Ya existe una relación entre el empleado y el consorcio seleccionados.",
+                (string)s.Llamar("GuardarRelacion", new { schema = s.Esquema, relacionOriginal = new { id = -1 }, relacionNueva = nueva }));
+
+            var r = s.Llamar("CargarRelacion", new { schema = s.Esquema, idAdministracion = 7, idConsorcio = 1, idProveedor = 3 });
+            var id = (int)r["id"];
+            Assert.Equal(id, (int)r["horarios"].Single()["id_relacion"]);
+            Assert.Equal("7-1-3-" + id + "-100", (string)s.Llamar("RelacionesCombo", new { schema = s.Esquema, idAdministracion = 7, idConsorcio = 1, idProveedor = (int?)null }).Single()["ID"]);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Linq;
+using Xunit;
+
+namespace ServicioDatos.Tests
+{
+    public class ReporteResumenConsorcioTests : IClassFixture<Servicio>
+    {
+        readonly Servicio s;
+        public ReporteResumenConsorcioTests(Servicio s) { this.s = s; DatosT2.Consorcio(s); }
+
+        [Fact]
+        public void GastosDelPeriodoConTotalPorCuenta()
+        {
+            s.Sql(@"INSERT INTO cuentas (""CD_LIQUIDA_SUBRUBRO"", ""idConsorcio"", ""DS_LIQUIDA_SUBRUBRO"", ""LG_LIQ_TOTAL_SUBRUBRO"") VALUES (7, 1, 'Limpieza', true), (8, -1, 'Luz', false);
+                    INSERT INTO movimientos (id, tipo, total, descripcion) VALUES (1, 1, 100, 'Pago'), (2, 1, 250, 'Pago'), (3, 1, 80, 'Pago'), (4, 0, 500, 'Cobranza');
+                    INSERT INTO movimientos_detalle (""idMovimiento"", ""nroLinea"", importe, ""idSubrubro"", ""idConsorcio"", ""idPeriodo"")
+                    VALUES (1, 0, 100, 7, 1, '2024-05'), (2, 0, 250, 7, 1, '2024-05'), (3, 0, 80, 8, 1, '2024-05'), (4, 0, 500, -1, 1, '2024-05')");
+
+            var gastos = s.Llamar("CargarGastosConsorcio", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05" });
+            Assert.Equal(new[] { 100m, 250m, 80m }, gastos.Where(g => (int)g["Categoria"] == 1).Select(g => (decimal)g["Importe"]));
+            var total = gastos.Single(g => (int)g["Categoria"] == 2);
+            Assert.Equal(350m, (decimal)total["Importe"]);
+            Assert.Equal("Limpieza", (string)total["Descripcion"]);
+        }
+    }
+}
