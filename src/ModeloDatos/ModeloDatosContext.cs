@@ -12,7 +12,6 @@ namespace ModeloDatos
         public virtual DbSet<bancos> bancos { get; set; }
         public virtual DbSet<bancos_cuentas> bancos_cuentas { get; set; }
         public virtual DbSet<boca_cobranza> boca_cobranza { get; set; }
-        public virtual DbSet<bocas_cobranza> bocas_cobranza { get; set; }
         public virtual DbSet<caja_movim_valores> caja_movim_valores { get; set; }
         public virtual DbSet<caja_movimientos> caja_movimientos { get; set; }
         public virtual DbSet<caja_valores> caja_valores { get; set; }
@@ -36,7 +35,6 @@ namespace ModeloDatos
         public virtual DbSet<estilos_impresion> estilos_impresion { get; set; }
         public virtual DbSet<factura_cheques> factura_cheques { get; set; }
         public virtual DbSet<formulas> formulas { get; set; }
-        public virtual DbSet<formulas_detalle> formulas_detalle { get; set; }
         public virtual DbSet<horarios> horarios { get; set; }
         public virtual DbSet<incidente> incidente { get; set; }
         public virtual DbSet<incidente_detalle> incidente_detalle { get; set; }
@@ -73,7 +71,6 @@ namespace ModeloDatos
         public virtual DbSet<saldos_grupos> saldos_grupos { get; set; }
         public virtual DbSet<seguros> seguros { get; set; }
         public virtual DbSet<sindicatos> sindicatos { get; set; }
-        public virtual DbSet<sitiva> sitiva { get; set; }
         public virtual DbSet<telefonos> telefonos { get; set; }
         public virtual DbSet<tgasto_proveedor_relations> tgasto_proveedor_relations { get; set; }
         public virtual DbSet<tipo> tipo { get; set; }
@@ -83,7 +80,6 @@ namespace ModeloDatos
         public virtual DbSet<unidades_recibo> unidades_recibo { get; set; }
         public virtual DbSet<unidades_recibos> unidades_recibos { get; set; }
         public virtual DbSet<unidades_tipos> unidades_tipos { get; set; }
-        public virtual DbSet<usuario_titular> usuario_titular { get; set; }
         public virtual DbSet<usuarios> usuarios { get; set; }
         public virtual DbSet<usuarios_caja> usuarios_caja { get; set; }
         public virtual DbSet<valores> valores { get; set; }

@@ -94,7 +94,7 @@ namespace ServicioDatos.Azure
                     if (!consorcios.ContainsKey(idConsorcio))
                     {
                         consorcios[idConsorcio] = contexto.consorcios.FirstOrDefault(c => c.CD_CONSORCIO == idConsorcio);
-                        unidadesPorConsorcio[idConsorcio] = contexto.unidades.Where(u => u.CD_CONSORCIO == idConsorcio).ToList();
+                        unidadesPorConsorcio[idConsorcio] = CargarUnidadesDeConsorcio(contexto, idConsorcio);
                     }
                     var consorcio = consorcios[idConsorcio];
                     // Como en ObtenerUnidadesConSaldoDeArchivo, el número de unidad se compara sin ceros a la izquierda.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using NLog;
 using ModeloDatos;
 using ModeloDatos.Tipos;
@@ -31,8 +30,7 @@ namespace ServicioDatos.Azure
         /// </summary>
         private List<liquida_grupos> GruposAIncluir()
         {
-            int idConsorcio = (int)this.ConsorcioActual;
-            return this.context.liquida_grupos.Where(g => g.CD_CONSORCIO == idConsorcio && !g.LG_ANULADO).OrderBy(g => g.NO_ORDEN).ToList();
+            return GruposLiquidacionFinanciera(this.context, (int)this.ConsorcioActual);
         }
 
         /// <summary>

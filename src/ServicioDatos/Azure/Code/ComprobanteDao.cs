@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Microsoft.Data.Extensions;
 using ServicioDatos.Azure.Code;
 
 namespace AdministracionGlobalAccesoADatos.Dao.Impl
@@ -30,12 +31,7 @@ namespace AdministracionGlobalAccesoADatos.Dao.Impl
                 using (var reader = await cmd.ExecuteReaderAsync())
                 {
                     while (await reader.ReadAsync())
-                    {
-                        var registro = new Dictionary<string, object>();
-                        for (int i = 0; i < reader.FieldCount; i++)
-                            registro[reader.GetName(i)] = reader.IsDBNull(i) ? null : reader.GetValue(i);
-                        registros.Add(registro);
-                    }
+                        registros.Add(new Dictionary<string, object>(reader.ToIDictionary()));
                 }
             }
             return registros;

@@ -20,13 +20,7 @@ namespace AdministracionGlobalAccesoADatos.QueryBuilders
         /// <param name="alias">Alias de la tabla principal del listado</param>
         public QueryBuilderListados(string alias)
         {
-            Alias = alias;
         }
-
-        /// <summary>
-        /// Alias de la tabla principal del listado
-        /// </summary>
-        public string Alias { get; }
 
         /// <summary>
         /// Esquema de las tablas del FROM; los joins se escriben como vienen
