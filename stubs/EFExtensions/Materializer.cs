@@ -143,8 +143,8 @@ namespace EFExtensions
         }
 
         /// <summary>
-        /// Each row as a FilaConsulta: enumerating it gives its column/value pairs, Tuple is the
-        /// row itself, and move and line its columns of those names.
+        /// Each row as a FilaConsulta: enumerating it gives its column/value pairs, move and line
+        /// are its columns of those names and Tuple the rest of its columns.
         /// </summary>
         public static IEnumerable<FilaConsulta> ToDynamic(this IEnumerable<dynamic> filas)
         {
@@ -154,18 +154,20 @@ namespace EFExtensions
 
     public class FilaConsulta : IEnumerable<KeyValuePair<string, object>>
     {
+        private readonly IDictionary<string, object> fila;
+
         public FilaConsulta(IDictionary<string, object> fila)
         {
-            Tuple = fila;
+            this.fila = fila;
         }
 
-        public IDictionary<string, object> Tuple { get; }
+        public IEnumerable<KeyValuePair<string, object>> Tuple => fila.Where(c => c.Key != "move" && c.Key != "line");
 
-        public ValorConsulta move => new ValorConsulta(Tuple["move"]);
+        public ValorConsulta move => new ValorConsulta(fila["move"]);
 
-        public ValorConsulta line => new ValorConsulta(Tuple["line"]);
+        public ValorConsulta line => new ValorConsulta(fila["line"]);
 
-        public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => Tuple.GetEnumerator();
+        public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => fila.GetEnumerator();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }

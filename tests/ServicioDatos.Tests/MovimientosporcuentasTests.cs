@@ -25,6 +25,17 @@ namespace ServicioDatos.Tests
         }
 
         [Fact]
+        public void ReporteDeMovimientosJuntaLineasYValoresPorMovimiento()
+        {
+            var cochera = DatosT4.MovimientoVario(s, 0, "Alquiler cochera", 12, 100m);
+            s.Sql(@"UPDATE movimientos SET ""idPeriodoCaja"" = '2024-05'");
+            var fila = s.Llamar("CargarReporteMovimientos", new { schema = s.Esquema, ids = new[] { cochera }, idValor = "" })[cochera.ToString()].Single();
+            Assert.Equal("Alquiler cochera", (string)fila["Movimiento"]);
+            Assert.Equal("EF", (string)fila["CD_VALOR"]);
+            Assert.Equal(100m, (decimal)fila["VL_IMPORTE"]);
+        }
+
+        [Fact]
         public void NotaDelPeriodoGuardaLaUltimaYTituloEnElCombo()
         {
             Assert.True((bool)s.Llamar("GuardarNotaPeriodo", new { schema = s.Esquema, idConsorcio = 1, periodo = "2024-05", nota = new { Titulo = "Pintura", Texto = "Se pinta el hall" } }));

@@ -27,11 +27,12 @@ ORDER BY md.""idMovimiento"", md.""nroLinea"";";
 
         /// <summary>
         /// Encabezado de cada línea de los movimientos pedidos del año @periodo_detalle ("yyyy"):
-        /// move (id del movimiento) y line (número de línea) más los datos del encabezado. Con
-        /// @identificador distinto de "" solo los movimientos que tienen ese valor de caja.
+        /// move (id del movimiento), line (número de línea) y movimiento, la columna que el reporte
+        /// agrega a las líneas que no tienen valores. Con @identificador distinto de "" solo los
+        /// movimientos que tienen ese valor de caja.
         /// </summary>
         public const string ObtenerMovimientosEncabezado = @"
-SELECT m.id AS move, md.""nroLinea"" AS line, m.fecha, m.descripcion, m.total
+SELECT m.id AS move, md.""nroLinea"" AS line, m.id::text AS movimiento
 FROM movimientos m
 JOIN movimientos_detalle md ON md.""idMovimiento"" = m.id
 WHERE m.id = ANY (string_to_array(@id_movimiento, ',')::int[])
