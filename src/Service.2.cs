@@ -85,7 +85,7 @@ public partial class Service : IService
 			// Each matching detail line yields one payroll statement: the text after the first '-'
 			// in the voucher number is read as the statement id, so "0001-42" loads statement 42.
 			// A number without '-' throws, and a non-numeric part fails in Convert.ToInt32.
-			return detalles
+			return detalles.AsEnumerable()
 				.Select(c => Convert.ToInt32(c.proveed_cbtes.NO_CBTE.Split(new char[] { '-' })[1]))
 				.Select(idLiq => CargarLiquidacion(schema, idLiq)).ToList();
 		}
