@@ -31,7 +31,8 @@ namespace ServicioDatos.Inicio
         {
             PreserveReferencesHandling = PreserveReferencesHandling.Objects,
             ReferenceLoopHandling = ReferenceLoopHandling.Serialize,
-            DateParseHandling = DateParseHandling.None
+            DateParseHandling = DateParseHandling.None,
+            Converters = { new EnteroConverter() }
         };
         static readonly FieldInfo sistemaConfiguracion = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
         static readonly Dictionary<string, SessionStateItemCollection> sesiones = new Dictionary<string, SessionStateItemCollection>();
@@ -177,6 +178,23 @@ namespace ServicioDatos.Inicio
             SessionStateUtility.AddHttpSessionStateToContext(contexto, new HttpSessionStateContainer(id, sesiones[id],
                 new HttpStaticObjectsCollection(), 20, false, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             return contexto;
+        }
+
+        /// <summary>
+        /// Como el lector JSON de WCF, un entero en un miembro de tipo object llega como Int32 si cabe.
+        /// </summary>
+        class EnteroConverter : JsonConverter
+        {
+            public override bool CanConvert(Type tipo) => tipo == typeof(object);
+            public override bool CanWrite => false;
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+            public override object ReadJson(JsonReader reader, Type tipo, object existente, JsonSerializer serializer)
+            {
+                var valor = JToken.ReadFrom(reader);
+                if (!(valor is JValue primitivo))
+                    return valor;
+                return primitivo.Value is long entero && entero >= int.MinValue && entero <= int.MaxValue ? (int)entero : primitivo.Value;
+            }
         }
 
         static void Responder(HttpListenerContext ctx, int estado, string tipo, string texto)
