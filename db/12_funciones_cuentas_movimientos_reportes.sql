@@ -169,14 +169,16 @@ LANGUAGE sql STABLE AS $$
 $$;
 
 -- Balance of a bank account before a cash period (periodo or periodo_desde) or before an instant
--- (_fecha): its incoming values minus its outgoing ones.
-CREATE OR REPLACE FUNCTION SaldoAnteriorCuenta(cuenta integer, periodo text DEFAULT NULL, periodo_desde text DEFAULT NULL, _fecha timestamp DEFAULT NULL)
+-- (_fecha): its incoming values minus its outgoing ones. periodo_desde is the period the
+-- reconciliations listing starts at: given empty or null, the listing starts at the first
+-- movement, so nothing comes before it ('*', its default, means not given).
+CREATE OR REPLACE FUNCTION SaldoAnteriorCuenta(cuenta integer, periodo text DEFAULT NULL, periodo_desde text DEFAULT '*', _fecha timestamp DEFAULT NULL)
 RETURNS numeric LANGUAGE sql STABLE AS $$
     SELECT COALESCE(sum(CASE m.tipo WHEN 0 THEN v."VL_IMPORTE" ELSE -v."VL_IMPORTE" END), 0)
     FROM caja_movim_valores v
     JOIN movimientos m ON m.id = v."ID_MOVIM"
     WHERE v."CD_BANCO_CUENTA" = $1 AND NOT movimiento_anulado(m)
-      AND (COALESCE(NULLIF($2, ''), NULLIF($3, '')) IS NULL OR m."idPeriodoCaja" < COALESCE(NULLIF($2, ''), NULLIF($3, '')))
+      AND (NULLIF($2, '') IS NULL AND $3 = '*' OR m."idPeriodoCaja" < COALESCE(NULLIF($2, ''), $3, ''))
       AND ($4 IS NULL OR m.fecha < $4);
 $$;
 
@@ -187,7 +189,7 @@ RETURNS numeric LANGUAGE sql STABLE AS $$
     FROM caja_movim_valores v
     JOIN movimientos m ON m.id = v."ID_MOVIM"
     WHERE v."CD_BANCO_CUENTA" = $1 AND NOT movimiento_anulado(m)
-      AND (COALESCE($2, '') = '' OR m."idPeriodoCaja" < $2)
+      AND m."idPeriodoCaja" < COALESCE($2, '')
       AND (v.conciliado OR EXISTS (SELECT 1 FROM conciliaciones k WHERE k."idMovimiento" = v."ID_MOVIM" AND k.conciliado));
 $$;
 

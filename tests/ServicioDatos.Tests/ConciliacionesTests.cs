@@ -30,6 +30,14 @@ namespace ServicioDatos.Tests
                 listado["Conciliaciones"].Select(c => c["Id"] + " " + (decimal)c["Saldo"] + " " + c["Conciliado"] + " " + c["Comentario"]));
             var pendientes = s.Llamar("ListadoConciliacionesSinSaldos", new { schema = s.Esquema, cuenta = 12, periodoDesde = "2024-03", periodoHasta = "2024-03", estado = false });
             Assert.Equal(new[] { "303 1150" }, pendientes.Select(c => c["Id"] + " " + (decimal)c["Saldo"]));
+
+            // Without periodoDesde the listing starts at the first movement: nothing comes before it.
+            var desdeElInicio = s.Llamar("ListadoConciliaciones", new { schema = s.Esquema, cuenta = 12, periodoDesde = "", periodoHasta = "2024-03", estado = (bool?)null });
+            Assert.Equal(0m, (decimal)desdeElInicio["SaldoAnterior"]);
+            Assert.Equal(0m, (decimal)desdeElInicio["SaldoConciliadoAnterior"]);
+            Assert.Equal(1200m, (decimal)desdeElInicio["SaldoConciliadoFinal"]);
+            var sinPeriodo = s.Llamar("ListadoConciliacionesSinSaldos", new { schema = s.Esquema, cuenta = 12, periodoDesde = (string)null, periodoHasta = (string)null, estado = (bool?)null });
+            Assert.Equal(new[] { "301 1000", "302 1200", "303 1150" }, sinPeriodo.Select(c => c["Id"] + " " + (decimal)c["Saldo"]));
         }
     }
 }
