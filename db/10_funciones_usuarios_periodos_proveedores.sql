@@ -510,15 +510,16 @@ $$;
 -- The administration's payroll settlements from periodo to periodoHasta ('' or '[Todos]' leave a
 -- bound open); idConsorcio, idProveedor -1 do not filter; solo_comprobantes_generados keeps those
 -- whose vouchers were generated.
+DROP FUNCTION IF EXISTS liquidacion_listado(integer, integer, text, text, integer, boolean);
 CREATE OR REPLACE FUNCTION liquidacion_listado(idConsorcio integer, idProveedor integer, periodo text, periodoHasta text, administracion integer,
                                                solo_comprobantes_generados boolean)
 RETURNS TABLE ("Id" integer, "IdAdministracion" integer, "IdRelacion" integer, "IdProveedor" integer, "IdUsuarioCarga" integer, "Periodo" text,
                "Fecha" timestamp, "Nombre" text, "PorcentajeDescuentos" numeric, "TotalBruto" numeric, "TotalDescuentos" numeric,
-               "TotalNeto" numeric, "ComprobantesGenerados" boolean, "NombreProveedor" text, "NombreUsuarioCarga" text)
+               "TotalNeto" numeric, "ComprobantesGenerados" boolean, "NombreProveedor" text, "NombreUsuarioCarga" text, "Data" text)
 LANGUAGE sql STABLE AS $$
     SELECT l.id, l.id_administracion, l.id_relacion, l.id_proveedor, l.id_usuario_carga, l.periodo, l.fecha, l.nombre,
            l.porcentaje_descuentos, l.total_bruto, l.total_descuentos, l.total_neto, l.comprobantes_generados,
-           p."DS_PROVEED_NOMBRE", u."DS_USUARIO"
+           p."DS_PROVEED_NOMBRE", u."DS_USUARIO", l."Data"
     FROM liquidacion l
     LEFT JOIN proveed p ON p."CD_PROVEEDOR" = l.id_proveedor
     LEFT JOIN usuarios u ON u."ID_USUARIO" = l.id_usuario_carga

@@ -8,6 +8,17 @@ namespace ServicioDatos.Tests
         public LiquidacionTests(Servicio s) { this.s = s; }
 
         [Fact]
+        public void ListadoLiquidacionesDevuelveLosDatosDeLaLiquidacion()
+        {
+            s.Sql("INSERT INTO relaciones (id, id_administracion, id_consorcio, activa) VALUES (301, 7, 4, true)");
+            Assert.True((bool)s.Llamar("GuardarLiquidacion", new { schema = s.Esquema, idUsuario = 1, detalles = new object[0],
+                liquidacion = new { Id = -1, IdAdministracion = 7, IdRelacion = 301, IdProveedor = 5, Periodo = "2024-03", Nombre = "", Data = "{\"IdEscala\":3}" } }));
+            var listado = s.Llamar("ListadoLiquidaciones", new { schema = s.Esquema, idConsorcio = 4, idProveedor = -1, periodo = "", periodoHasta = "", soloCbtesGenerados = false, idAdministracion = 7 });
+            var liquidacion = Assert.Single(listado);
+            Assert.Equal("2024-03 3", liquidacion["Nombre"] + " " + liquidacion.SelectToken("ExtraData.IdEscala"));
+        }
+
+        [Fact]
         public void GuardarFormulaYCargarla()
         {
             var id = (int)s.Llamar("GuardarFormula", new { schema = s.Esquema, id = -1, formula = "{monto_base}", monto = 10m });

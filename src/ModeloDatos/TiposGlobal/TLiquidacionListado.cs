@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 namespace Tipos
 {
@@ -19,6 +20,13 @@ namespace Tipos
         public bool ComprobantesGenerados { get; set; }
         public string NombreProveedor { get; set; }
         public string NombreUsuarioCarga { get; set; }
-        public ModeloDatos.ExtraDataLiquidacion ExtraData { get; set; }
+        public string Data { get; set; }
+
+        // The settlement's extra data, kept as JSON in Data (as in liquidacion).
+        public ModeloDatos.ExtraDataLiquidacion ExtraData
+        {
+            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<ModeloDatos.ExtraDataLiquidacion>(Data); }
+            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+        }
     }
 }
