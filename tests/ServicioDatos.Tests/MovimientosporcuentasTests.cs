@@ -28,11 +28,18 @@ namespace ServicioDatos.Tests
         public void ReporteDeMovimientosJuntaLineasYValoresPorMovimiento()
         {
             var cochera = DatosT4.MovimientoVario(s, 0, "Alquiler cochera", 12, 100m);
+            var atrasada = DatosT4.MovimientoVario(s, 0, "Expensa atrasada", 12, 60m);
             s.Sql(@"UPDATE movimientos SET ""idPeriodoCaja"" = '2024-05'");
-            var fila = s.Llamar("CargarReporteMovimientos", new { schema = s.Esquema, ids = new[] { cochera }, idValor = "" })[cochera.ToString()].Single();
+            // A movement of an earlier period than the one in course keeps its lines.
+            s.Sql(@"UPDATE movimientos SET ""idPeriodoCaja"" = '2024-04' WHERE id = @p1; UPDATE movimientos_detalle SET ""idPeriodo"" = '2024-04' WHERE ""idMovimiento"" = @p1", atrasada);
+            var reporte = s.Llamar("CargarReporteMovimientos", new { schema = s.Esquema, ids = new[] { cochera, atrasada }, idValor = "" });
+            var fila = reporte[cochera.ToString()].Single();
             Assert.Equal("Alquiler cochera", (string)fila["Movimiento"]);
             Assert.Equal("EF", (string)fila["CD_VALOR"]);
             Assert.Equal(100m, (decimal)fila["VL_IMPORTE"]);
+            var anterior = reporte[atrasada.ToString()].Single();
+            Assert.Equal("Expensa atrasada", (string)anterior["Movimiento"]);
+            Assert.Equal(60m, (decimal)anterior["VL_IMPORTE"]);
         }
 
         [Fact]

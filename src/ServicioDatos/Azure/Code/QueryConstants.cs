@@ -8,7 +8,7 @@ namespace ServicioDatos.Azure.Code
     public static class QueryConstants
     {
         /// <summary>
-        /// Líneas de los movimientos pedidos en el período @periodo_detalle ("yyyy-MM"), con su
+        /// Líneas de los movimientos pedidos hasta el período @periodo_detalle ("yyyy-MM"), con su
         /// encabezado y consorcio. Con @identificador distinto de "" solo las de los movimientos
         /// que tienen ese valor de caja (ID_VALOR).
         /// </summary>
@@ -21,7 +21,7 @@ FROM movimientos_detalle md
 JOIN movimientos m ON m.id = md.""idMovimiento""
 LEFT JOIN consorcios c ON c.""CD_CONSORCIO"" = md.""idConsorcio""
 WHERE md.""idMovimiento"" = ANY (string_to_array(@id_movimiento, ',')::int[])
-  AND md.""idPeriodo"" = @periodo_detalle
+  AND md.""idPeriodo"" <= @periodo_detalle
   AND (@identificador = '' OR EXISTS (SELECT 1 FROM caja_movim_valores v WHERE v.""ID_MOVIM"" = md.""idMovimiento"" AND v.""ID_VALOR"" = @identificador))
 ORDER BY md.""idMovimiento"", md.""nroLinea"";";
 
