@@ -143,7 +143,7 @@ $$;
 -- ------------------------------------------------------------------ periods
 
 -- Closes the building's period in course: stores each active settlement group's balance under it
--- (opening = the previous closing, entries and exits = its income and expense rows), marks it
+-- (opening, entries and exits as entradas_salidas_grupos_periodo gives them), marks it
 -- closed and opens the next month (reopening its row if there is one) with the given next cut.
 -- Returns the period opened.
 CREATE OR REPLACE FUNCTION cerrar_periodo(id_consorcio integer, id_periodo text, proximo_corte timestamp, id_usuario integer)
@@ -161,16 +161,9 @@ BEGIN
     END IF;
 
     INSERT INTO saldos_grupos AS s ("idConsorcio", "idGrupo", "idPeriodo", "saldoInicio", entradas, salidas)
-    SELECT id_consorcio, g.id, id_periodo,
-           COALESCE((SELECT a."saldoInicio" + COALESCE(a.entradas, 0) - COALESCE(a.salidas, 0) FROM saldos_grupos a
-                     WHERE a."idConsorcio" = id_consorcio AND a."idGrupo" = g.id AND a."idPeriodo" < id_periodo
-                     ORDER BY a."idPeriodo" DESC LIMIT 1), 0),
-           COALESCE((SELECT sum(m.importe) FROM movimientos_por_grupo m
-                     WHERE m."idConsorcio" = id_consorcio AND m."idPeriodo" = id_periodo AND m."idGrupo" = g.id AND m.tipo = 0), 0),
-           COALESCE((SELECT sum(m.importe) FROM movimientos_por_grupo m
-                     WHERE m."idConsorcio" = id_consorcio AND m."idPeriodo" = id_periodo AND m."idGrupo" = g.id AND m.tipo = 1), 0)
-    FROM liquida_grupos g
-    WHERE g."CD_CONSORCIO" = id_consorcio AND NOT g."LG_ANULADO"
+    SELECT id_consorcio, g.id, id_periodo, e.saldo_inicial, e.entradas, e.salidas
+    FROM entradas_salidas_grupos_periodo(id_consorcio, id_periodo) e JOIN liquida_grupos g ON g.id = e.id
+    WHERE NOT g."LG_ANULADO"
     ON CONFLICT ("idConsorcio", "idGrupo", "idPeriodo") DO UPDATE
         SET "saldoInicio" = EXCLUDED."saldoInicio", entradas = EXCLUDED.entradas, salidas = EXCLUDED.salidas;
 

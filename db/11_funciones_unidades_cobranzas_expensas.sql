@@ -409,32 +409,59 @@ RETURNS numeric[] LANGUAGE sql STABLE AS $$
                     AND NOT d.anulado AND NOT c."LG_ANULADO"), 0)]
 $$;
 
--- Per group of the consorcio in the period: the balance it opened with (the previous period's
--- closing in saldos_grupos), what came in (collections of its concepts, the principal group taking
--- those without one, and income assigned to it in movimientos_por_grupo) and what went out (expense
--- lines as assigned in movimientos_por_grupo, the principal group taking unassigned ones).
+-- Per group of the consorcio in the period: the balance it opened with (the closing of the last
+-- period before it in saldos_grupos), what came in and what went out. The rule is the one of
+-- CargarLiquidacionFinanciera: each income or expense line of the period (not voided, not a
+-- counter-movement) counts once, through its split saved in movimientos_por_grupo if it has one;
+-- else an expense line paying a supplier voucher line split among groups goes in the voucher's
+-- proportion (the rounding to its first group); else an income line goes to its concept's group;
+-- else the line goes to the principal group (the one flagged, or else the first active one).
 CREATE OR REPLACE FUNCTION entradas_salidas_grupos_periodo(id_consorcio integer, id_periodo text)
 RETURNS TABLE (id integer, saldo_inicial numeric, entradas numeric, salidas numeric) LANGUAGE sql STABLE AS $$
     WITH g AS (
-        SELECT g.id, g.principal IS TRUE AS principal FROM liquida_grupos g WHERE g."CD_CONSORCIO" = entradas_salidas_grupos_periodo.id_consorcio
+        SELECT g.id, g."LG_ANULADO" AS anulado FROM liquida_grupos g WHERE g."CD_CONSORCIO" = entradas_salidas_grupos_periodo.id_consorcio
+    ), principal AS (
+        SELECT g.id FROM liquida_grupos g WHERE g."CD_CONSORCIO" = entradas_salidas_grupos_periodo.id_consorcio AND NOT g."LG_ANULADO"
+        ORDER BY g.principal IS TRUE DESC, g."NO_ORDEN", g.id LIMIT 1
     ), det AS (
-        SELECT d.*, m.tipo FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"
+        SELECT d."idMovimiento", d."nroLinea", d.importe, d."idConcepto", d."idCbteDetalle", d."noLineaDetalle", m.tipo
+        FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"
         WHERE d."idConsorcio" = entradas_salidas_grupos_periodo.id_consorcio AND d."idPeriodo" = entradas_salidas_grupos_periodo.id_periodo
-          AND d.anulado IS NOT TRUE AND NOT m.anulado
-    ), mpg AS (
-        SELECT * FROM movimientos_por_grupo x
-        WHERE x."idConsorcio" = entradas_salidas_grupos_periodo.id_consorcio AND x."idPeriodo" = entradas_salidas_grupos_periodo.id_periodo
+          AND m.tipo IN (0, 1) AND m."tipoDoc" >= 0 AND d.importe <> 0 AND d.anulado IS NOT TRUE AND NOT m.anulado
+    ), propio AS (
+        SELECT det."idMovimiento", det."nroLinea", det.tipo, x."idGrupo", x.importe
+        FROM det JOIN movimientos_por_grupo x ON x."idConsorcio" = entradas_salidas_grupos_periodo.id_consorcio
+         AND x."idPeriodo" = entradas_salidas_grupos_periodo.id_periodo AND x.tipo = det.tipo
+         AND x."idMovimiento" = det."idMovimiento" AND x."nroLinea" = det."nroLinea"
+    ), cbte AS (
+        SELECT det."idMovimiento", det."nroLinea", det.importe, x."idGrupo", sum(x.importe) OVER l AS total,
+               round(det.importe * x.importe / NULLIF(sum(x.importe) OVER l, 0), 2) AS parte,
+               row_number() OVER (l ORDER BY x."idGrupo") AS n
+        FROM det JOIN movimientos_por_grupo x ON x."idConsorcio" = entradas_salidas_grupos_periodo.id_consorcio AND x.tipo = 3
+         AND x."idMovimiento" = det."idCbteDetalle" AND x."nroLinea" = det."noLineaDetalle" AND x.importe <> 0
+        WHERE det.tipo = 1 AND det."idCbteDetalle" > 0
+          AND NOT EXISTS (SELECT 1 FROM propio p WHERE p."idMovimiento" = det."idMovimiento" AND p."nroLinea" = det."nroLinea")
+        WINDOW l AS (PARTITION BY det."idMovimiento", det."nroLinea")
+    ), reparto AS (
+        SELECT p."idGrupo" AS grupo, p.tipo, p.importe FROM propio p
+        UNION ALL
+        SELECT c."idGrupo", 1, c.parte + CASE WHEN c.n = 1 THEN c.importe - sum(c.parte) OVER (PARTITION BY c."idMovimiento", c."nroLinea") ELSE 0 END
+        FROM cbte c WHERE c.total <> 0
+        UNION ALL
+        SELECT COALESCE((SELECT cf.idgrupo FROM conceptosfacturacion cf JOIN g ON g.id = cf.idgrupo AND NOT g.anulado
+                         WHERE det.tipo = 0 AND cf.id = det."idConcepto" AND cf.idconsorcio IN (entradas_salidas_grupos_periodo.id_consorcio, -1)),
+                        (SELECT principal.id FROM principal)), det.tipo, det.importe
+        FROM det
+        WHERE NOT EXISTS (SELECT 1 FROM propio p WHERE p."idMovimiento" = det."idMovimiento" AND p."nroLinea" = det."nroLinea")
+          AND NOT EXISTS (SELECT 1 FROM cbte c WHERE c."idMovimiento" = det."idMovimiento" AND c."nroLinea" = det."nroLinea" AND c.total <> 0)
     )
     SELECT g.id,
            COALESCE((SELECT s."saldoInicio" + COALESCE(s.entradas, 0) - COALESCE(s.salidas, 0) FROM saldos_grupos s
                      WHERE s."idConsorcio" = entradas_salidas_grupos_periodo.id_consorcio AND s."idGrupo" = g.id
-                       AND s."idPeriodo" = to_char(to_date(entradas_salidas_grupos_periodo.id_periodo || '-01', 'YYYY-MM-DD') - interval '1 month', 'YYYY-MM')), 0),
-           COALESCE((SELECT sum(det.importe) FROM det LEFT JOIN conceptosfacturacion cf ON cf.id = det."idConcepto"
-                     WHERE det."idRecibo" > 0 AND det.tipo = 0 AND (cf.idgrupo = g.id OR (g.principal AND NOT EXISTS (SELECT 1 FROM g x WHERE x.id = cf.idgrupo)))), 0)
-         + COALESCE((SELECT sum(mpg.importe) FROM mpg WHERE mpg."idGrupo" = g.id AND mpg.tipo = 0), 0),
-           COALESCE((SELECT sum(mpg.importe) FROM mpg WHERE mpg."idGrupo" = g.id AND mpg.tipo = 1), 0)
-         + CASE WHEN g.principal THEN COALESCE((SELECT sum(det.importe) FROM det WHERE det.tipo = 1 AND NOT EXISTS
-                (SELECT 1 FROM mpg WHERE mpg.tipo = 1 AND mpg."idMovimiento" = det."idMovimiento" AND mpg."nroLinea" = det."nroLinea")), 0) ELSE 0 END
+                       AND s."idPeriodo" < entradas_salidas_grupos_periodo.id_periodo
+                     ORDER BY s."idPeriodo" DESC LIMIT 1), 0),
+           COALESCE((SELECT sum(r.importe) FROM reparto r WHERE r.grupo = g.id AND r.tipo = 0), 0),
+           COALESCE((SELECT sum(r.importe) FROM reparto r WHERE r.grupo = g.id AND r.tipo = 1), 0)
     FROM g ORDER BY g.id
 $$;
 

@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -39,18 +40,29 @@ namespace ServicioDatos.Tests
         [Fact]
         public void CerrarPeriodoArrastraSaldosDeGruposYRevertirLoDeshaceSalvoConExpensasGeneradas()
         {
+            // Una cobranza por concepto (grupo 33) y otra sin concepto que se reparte 100/300, un gasto sin reparto, un pago de
+            // un comprobante repartido 1:2 y un contramovimiento; el cierre guarda lo que muestra la liquidación financiera.
             s.Sql("INSERT INTO consorcios (\"CD_CONSORCIO\", activo) VALUES (3, true);" +
-                  "INSERT INTO liquida_grupos (id, \"CD_CONSORCIO\", \"LG_ANULADO\") VALUES (31, 3, false), (32, 3, true);" +
+                  "INSERT INTO liquida_grupos (id, \"CD_CONSORCIO\", \"LG_ANULADO\", principal, \"NO_ORDEN\") VALUES (31, 3, false, true, 0), (32, 3, true, false, 1), (33, 3, false, false, 2);" +
+                  "INSERT INTO conceptosfacturacion (id, idconsorcio, idgrupo) VALUES (301, 3, 33);" +
                   "INSERT INTO saldos_grupos (\"idConsorcio\", \"idGrupo\", \"idPeriodo\", \"saldoInicio\", entradas, salidas) VALUES (3, 31, '2024-02', 100, 50, 30);" +
+                  "INSERT INTO movimientos (id, tipo, \"tipoDoc\") VALUES (301, 0, 0), (302, 1, 0), (303, 1, 0), (304, 1, -100);" +
+                  "INSERT INTO movimientos_detalle (\"idMovimiento\", \"nroLinea\", importe, \"idConsorcio\", \"idPeriodo\", \"idConcepto\", \"idRecibo\", \"idCbteDetalle\", \"noLineaDetalle\") " +
+                  "VALUES (301, 1, 200, 3, '2024-03', 301, 1, 0, 0), (301, 2, 400, 3, '2024-03', NULL, 1, 0, 0), (302, 1, 80, 3, '2024-03', NULL, 0, 0, 0), " +
+                  "(303, 1, 90, 3, '2024-03', NULL, 0, 77, 1), (304, 1, 500, 3, '2024-03', NULL, 0, 0, 0);" +
                   "INSERT INTO movimientos_por_grupo (\"idConsorcio\", \"idPeriodo\", \"idMovimiento\", \"nroLinea\", \"idGrupo\", tipo, importe) " +
-                  "VALUES (3, '2024-03', 1, 1, 31, 0, 200), (3, '2024-03', 2, 1, 31, 1, 80), (3, '2024-03', 3, 1, 31, 3, 999), (3, '2024-02', 4, 1, 31, 0, 7)");
+                  "VALUES (3, '2024-02', 77, 1, 31, 3, 1), (3, '2024-02', 77, 1, 33, 3, 2)");
             Periodo(3, "2024-02", false);
             Periodo(3, "2024-03", true);
+            var ingresos = new[] { new Dictionary<string, object> { { "idMovimiento", 301 }, { "nroLinea", 2 }, { "grupo_31", 100m }, { "grupo_33", 300m } } };
+            Assert.True((bool)s.Llamar("GuardarLiquidacionExpensas", new { schema = s.Esquema, idConsorcio = 3, idPeriodo = "2024-03", egresos = new object[0], ingresos, config = (object)null }));
+            var liquidacion = s.Llamar("CargarLiquidacionFinanciera", new { schema = s.Esquema, idConsorcio = 3, idPeriodo = "2024-03", impresion = false });
             Cerrar(3, "2024-03");
 
-            var saldo = s.Llamar("CargarSaldosGrupos", new { schema = s.Esquema, idConsorcio = 3, idPeriodo = "2024-03" }).Single();
-            Assert.Equal(31, (int)saldo["idGrupo"]);
-            Assert.Equal(new[] { 120m, 200m, 80m }, new[] { (decimal)saldo["saldoInicio"], (decimal)saldo["entradas"], (decimal)saldo["salidas"] });
+            Func<JToken, decimal[]> valores = g => new[] { (decimal)g["idGrupo"], (decimal)g["saldoInicio"], (decimal)g["entradas"], (decimal)g["salidas"] };
+            var saldos = s.Llamar("CargarSaldosGrupos", new { schema = s.Esquema, idConsorcio = 3, idPeriodo = "2024-03" }).OrderBy(g => (int)g["idGrupo"]).Select(valores).ToList();
+            Assert.Equal(new[] { new[] { 31m, 120m, 100m, 110m }, new[] { 33m, 0m, 500m, 60m } }, saldos);
+            Assert.Equal(liquidacion["Saldos"].Select(valores), saldos);
 
             var revertido = s.Llamar("RevertirCierrePeriodo", new { schema = s.Esquema, idConsorcio = 3 });
             Assert.Equal("2024-03", (string)revertido["periodo"]);
@@ -62,7 +74,7 @@ namespace ServicioDatos.Tests
             s.Sql("UPDATE periodos SET \"expensaGenerada\" = true WHERE \"idConsorcio\" = 3 AND periodo = '2024-04'");
             Assert.Equal("2024-04", (string)s.Llamar("RevertirCierrePeriodo", new { schema = s.Esquema, idConsorcio = 3 })["periodo"]);
             Assert.Equal("2024-04", (string)s.Llamar("ObtenerPeriodoActualConsorcio", new { schema = s.Esquema, idConsorcio = 3 })["periodo"]);
-            Assert.Single(s.Llamar("CargarSaldosGrupos", new { schema = s.Esquema, idConsorcio = 3, idPeriodo = "2024-03" }));
+            Assert.Equal(2, s.Llamar("CargarSaldosGrupos", new { schema = s.Esquema, idConsorcio = 3, idPeriodo = "2024-03" }).Count());
         }
     }
 }

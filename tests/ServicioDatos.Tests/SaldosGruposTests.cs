@@ -22,6 +22,15 @@ namespace ServicioDatos.Tests
             Assert.Equal(new[] { "Grupo A", "Grupo B" }, grupos.Select(g => (string)g["NombreUnidad"]));
             Assert.Equal(new[] { 850m, 150m }, grupos.Select(g => (decimal)g["SaldoPrevio"]));
             Assert.Equal(800m, (decimal)s.Llamar("CargarSaldosGrupos", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-04" }).Single()["saldoInicio"]);
+
+            // Una cobranza de 4000 repartida 1000/3000 en la liquidación financiera cuenta solo por su reparto.
+            var unidad = DatosT2.Unidad(s, 1, 4000m);
+            DatosT2.Cobrar(s, DatosT2.Pendientes(s, unidad), 4000m, 4000m, unidad);
+            var cobranza = s.Llamar("CargarLiquidacionFinanciera", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05", impresion = false })["Ingresos"].Single(i => (decimal)i["total"] == 4000m);
+            cobranza["grupo_1"] = 1000m;
+            cobranza["grupo_2"] = 3000m;
+            Assert.True((bool)s.Llamar("GuardarLiquidacionExpensas", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05", egresos = new object[0], ingresos = new[] { cobranza }, config = (object)null }));
+            Assert.Equal(new[] { 1850m, 3150m }, s.Llamar("CargarSaldosGruposParaAjuste", new { schema = s.Esquema, idConsorcio = 1 }).Select(g => (decimal)g["SaldoPrevio"]));
         }
     }
 }

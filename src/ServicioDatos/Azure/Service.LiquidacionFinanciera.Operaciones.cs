@@ -241,7 +241,7 @@ namespace ServicioDatos.Azure
             if (tipo == (short)tipoMovimientosPorGrupo.egreso)
             {
                 var idsCbte = lineas.Where(l => l.d.idCbteDetalle > 0).Select(l => l.d.idCbteDetalle).Distinct().ToList();
-                porComprobante = contexto.movimientos_por_grupo.Where(g => g.idConsorcio == idConsorcio && g.tipo == (short)TipoImputacion.Comprobantes && idsCbte.Contains(g.idMovimiento)).ToList();
+                porComprobante = contexto.movimientos_por_grupo.Where(g => g.idConsorcio == idConsorcio && g.tipo == (short)TipoImputacion.Comprobantes && idsCbte.Contains(g.idMovimiento)).OrderBy(g => g.idGrupo).ToList();
             }
             var conceptos = tipo == (short)tipoMovimientosPorGrupo.ingreso
                 ? contexto.conceptosfacturacion.Where(c => c.idconsorcio == idConsorcio || c.idconsorcio == -1).ToList()
@@ -262,9 +262,10 @@ namespace ServicioDatos.Azure
                 }
                 else if (totalComprobante != 0)
                 {
-                    // El pago se reparte en la proporción del comprobante; el redondeo queda en el primer grupo.
+                    // El pago se reparte en la proporción del comprobante; el redondeo queda en el primer grupo (el de menor id),
+                    // como en entradas_salidas_grupos_periodo.
                     foreach (var g in delComprobante)
-                        montos[g.idGrupo] = (montos.ContainsKey(g.idGrupo) ? montos[g.idGrupo] : 0) + Math.Round(l.d.importe * g.importe / totalComprobante, 2);
+                        montos[g.idGrupo] = (montos.ContainsKey(g.idGrupo) ? montos[g.idGrupo] : 0) + Math.Round(l.d.importe * g.importe / totalComprobante, 2, MidpointRounding.AwayFromZero);
                     montos[delComprobante[0].idGrupo] += l.d.importe - montos.Values.Sum();
                 }
                 else
