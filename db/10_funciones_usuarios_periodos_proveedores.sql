@@ -311,8 +311,17 @@ LANGUAGE sql STABLE AS $$
     ORDER BY p."DS_PROVEED_NOMBRE";
 $$;
 
+-- The option lists of the supplier's form other than COND_IVA (sitiva), each the rows of its
+-- OID_TABLA (ADUANA, CATEG_IVA, ...). No entity: only detalles_proveed reads it.
+CREATE TABLE IF NOT EXISTS "tablas_opciones" (
+    "OID_TABLA" text NOT NULL,
+    "ID" integer NOT NULL,
+    "Nombre" text,
+    PRIMARY KEY ("OID_TABLA", "ID")
+);
+
 -- One result set of the supplier's form: the supplier itself for oid_tabla '-1', else the option
--- list named oid_tabla (ID, Nombre); of those lists only COND_IVA (sitiva) has a table here.
+-- list named oid_tabla (ID, Nombre): COND_IVA from sitiva, the others from tablas_opciones.
 CREATE OR REPLACE FUNCTION detalles_proveed(id_proveedor integer, oid_tabla text, tipo text)
 RETURNS refcursor LANGUAGE plpgsql AS $$
 DECLARE
@@ -320,9 +329,10 @@ DECLARE
 BEGIN
     IF oid_tabla = '-1' THEN
         OPEN c FOR SELECT * FROM proveed p WHERE p."CD_PROVEEDOR" = id_proveedor;
+    ELSIF oid_tabla = 'COND_IVA' THEN
+        OPEN c FOR SELECT s."CD_SITIVA" AS "ID", s."DS_SITIVA" AS "Nombre" FROM sitiva s ORDER BY s."NO_ORDEN";
     ELSE
-        OPEN c FOR SELECT s."CD_SITIVA" AS "ID", s."DS_SITIVA" AS "Nombre" FROM sitiva s
-                   WHERE oid_tabla = 'COND_IVA' ORDER BY s."NO_ORDEN";
+        OPEN c FOR SELECT o."ID", o."Nombre" FROM tablas_opciones o WHERE o."OID_TABLA" = oid_tabla ORDER BY o."ID";
     END IF;
     RETURN c;
 END $$;
@@ -392,7 +402,7 @@ $$;
 
 -- The building's units (ComboItemStr), its accounts (ComboItem; its own row of an account
 -- replaces the shared one, idConsorcio -1) and the supplier's latest voucher lines there.
--- tipo_cuenta is taken but cannot filter: no table links an account to its type.
+-- tipo_cuenta lists the account types (cuentas_tipo ids, e.g. "4,1") of the accounts answered.
 CREATE OR REPLACE FUNCTION select_unidades_cuentas_cbtesanteriores(id_consorcio integer, id_proveedor integer, tipo_cuenta text)
 RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
 DECLARE
@@ -403,9 +413,12 @@ BEGIN
     OPEN u FOR SELECT x."ID_UNIDAD" AS "ID", x."ID_UNIDAD" || ' - ' || COALESCE(x."DS_LIQUIDACION_NOMBRE", '') AS "Nombre", true AS "Activo"
                FROM unidades x WHERE x."CD_CONSORCIO" = id_consorcio ORDER BY x."ID_UNIDAD";
     RETURN NEXT u;
-    OPEN c FOR SELECT * FROM (SELECT DISTINCT ON (x."CD_LIQUIDA_SUBRUBRO") x."CD_LIQUIDA_SUBRUBRO" AS "ID", x."DS_LIQUIDA_SUBRUBRO" AS "Nombre", true AS "Activo"
-                              FROM cuentas x WHERE x."idConsorcio" IN (id_consorcio, -1)
-                              ORDER BY x."CD_LIQUIDA_SUBRUBRO", x."idConsorcio" = -1) y
+    OPEN c FOR SELECT y."ID", y."Nombre", y."Activo"
+               FROM (SELECT DISTINCT ON (x."CD_LIQUIDA_SUBRUBRO") x."CD_LIQUIDA_SUBRUBRO" AS "ID", x."DS_LIQUIDA_SUBRUBRO" AS "Nombre", true AS "Activo",
+                            x."CD_TIPO_CUENTA"
+                     FROM cuentas x WHERE x."idConsorcio" IN (id_consorcio, -1)
+                     ORDER BY x."CD_LIQUIDA_SUBRUBRO", x."idConsorcio" = -1) y
+               WHERE y."CD_TIPO_CUENTA" = ANY (string_to_array(tipo_cuenta, ',')::integer[])
                ORDER BY y."Nombre";
     RETURN NEXT c;
     OPEN a FOR SELECT * FROM select_cbtesanteriores(id_proveedor, id_consorcio, '', -1);

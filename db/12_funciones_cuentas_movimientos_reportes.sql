@@ -32,6 +32,14 @@ RETURNS text LANGUAGE sql STABLE AS $$
     ORDER BY c."idConsorcio" = -1 LIMIT 1;
 $$;
 
+-- Rubro (liquida_rubros) of an account for a building: its own row's, else the shared one's.
+CREATE OR REPLACE FUNCTION rubro_cuenta(subrubro integer, consorcio integer)
+RETURNS integer LANGUAGE sql STABLE AS $$
+    SELECT c."CD_LIQUIDA_RUBRO" FROM cuentas c
+    WHERE c."CD_LIQUIDA_SUBRUBRO" = $1 AND c."idConsorcio" IN ($2, -1)
+    ORDER BY c."idConsorcio" = -1 LIMIT 1;
+$$;
+
 -- Where a value is held: the bank account of a bank value, the box of cash, else the value itself.
 CREATE OR REPLACE FUNCTION nombre_cuenta_valor(v caja_movim_valores)
 RETURNS text LANGUAGE sql STABLE AS $$
@@ -96,25 +104,27 @@ LANGUAGE sql STABLE AS $$
 $$;
 
 -- The accounts a building can use: its own and the shared ones it does not replace, by name.
--- cdTipoCuenta is taken but cuentas has no type column to filter by.
+-- cdTipoCuenta lists the account types (cuentas_tipo ids, e.g. "4,1"); '' or '-1' is every type.
 CREATE OR REPLACE FUNCTION ComboCuentas(idConsorcio integer, cdTipoCuenta text)
 RETURNS SETOF cuentas LANGUAGE sql STABLE AS $$
     SELECT * FROM (SELECT DISTINCT ON (c."CD_LIQUIDA_SUBRUBRO") c.* FROM cuentas c
                    WHERE c."idConsorcio" IN ($1, -1)
                    ORDER BY c."CD_LIQUIDA_SUBRUBRO", c."idConsorcio" = -1) t
+    WHERE COALESCE($2, '') IN ('', '-1') OR t."CD_TIPO_CUENTA" = ANY (string_to_array($2, ',')::integer[])
     ORDER BY t."DS_LIQUIDA_SUBRUBRO", t."CD_LIQUIDA_SUBRUBRO";
 $$;
 
 -- The building's accounts (editadas: only its own rows, else also the shared ones it does not
--- replace). cuentas has no rubro and no anulado column: the rubro columns are null and anuladas
--- does not filter.
+-- replace) with their rubro; cancelled ones (LG_ANULADO) only when anuladas.
 CREATE OR REPLACE FUNCTION cuentas_con_rubro(consorcio integer, anuladas boolean, editadas boolean)
 RETURNS TABLE ("CD_LIQUIDA_SUBRUBRO" integer, "DS_LIQUIDA_SUBRUBRO" text, "CD_LIQUIDA_RUBRO" integer, "DS_LIQUIDA_RUBRO" text)
 LANGUAGE sql STABLE AS $$
-    SELECT t."CD_LIQUIDA_SUBRUBRO", t."DS_LIQUIDA_SUBRUBRO", NULL::integer, NULL::text
+    SELECT t."CD_LIQUIDA_SUBRUBRO", t."DS_LIQUIDA_SUBRUBRO", t."CD_LIQUIDA_RUBRO", r."DS_LIQUIDA_RUBRO"
     FROM (SELECT DISTINCT ON (c."CD_LIQUIDA_SUBRUBRO") c.* FROM cuentas c
           WHERE c."idConsorcio" = $1 OR (NOT $3 AND c."idConsorcio" = -1)
           ORDER BY c."CD_LIQUIDA_SUBRUBRO", c."idConsorcio" = -1) t
+    LEFT JOIN liquida_rubros r ON r."CD_LIQUIDA_RUBRO" = t."CD_LIQUIDA_RUBRO"
+    WHERE $2 OR NOT t."LG_ANULADO"
     ORDER BY t."DS_LIQUIDA_SUBRUBRO", t."CD_LIQUIDA_SUBRUBRO";
 $$;
 
@@ -364,16 +374,17 @@ RETURNS TABLE ("idImporte" integer, "idMovimiento" integer, "nroLinea" integer, 
 LANGUAGE sql STABLE AS $$
     SELECT (row_number() OVER w)::integer, t."idMovimiento", t."nroLinea", t."idCbteDetalle", NULL::integer,
            t."idConsorcio", t."idPeriodo", t."DS_PERIODO", t."idProveedor", t."DS_PROVEED_NOMBRE",
-           t."NO_CBTE", t.unidad, t."idSubrubro", t."idSubrubro", NULL::integer, NULL::integer,
-           t."idSubrubro", t."idSubrubro", NULL::text, t.subrubro, t.concepto, COALESCE(t."NO_CBTE_DETALLE", t."NO_CBTE"),
+           t."NO_CBTE", t.unidad, t."idSubrubro", t."idSubrubro", t."idRubro", t."idRubro",
+           t."idSubrubro", t."idSubrubro", t.rubro, t.subrubro, t.concepto, COALESCE(t."NO_CBTE_DETALLE", t."NO_CBTE"),
            t.fecha, t."CD_CBTE", t.observaciones, t.descripcion, t.importe, NULL::numeric,
-           t.importe - trunc(t.importe), NULL::numeric, t.importe, CASE t.tipo WHEN 0 THEN 'Ingreso' ELSE 'Egreso' END, t.tipo, NULL::text,
+           t.importe - trunc(t.importe), NULL::numeric, t.importe, CASE t.tipo WHEN 0 THEN 'Ingreso' ELSE 'Egreso' END, t.tipo, t.seccion::text,
            (row_number() OVER w)::integer, NULL::integer, NULL::integer, NULL::integer, NULL::boolean, t.unidad IS NULL,
            t."tipoDoc"::text, t.anulado, NULL::integer
     FROM (
         SELECT md."idMovimiento", md."nroLinea", md."idCbteDetalle", md."idConsorcio", md."idPeriodo", d."DS_PERIODO", md."idProveedor",
                p."DS_PROVEED_NOMBRE", c."NO_CBTE", c."CD_CBTE", d."NO_CBTE_DETALLE", u."ID_UNIDAD" AS unidad, md."idSubrubro",
-               nombre_cuenta(md."idSubrubro", md."idConsorcio") AS subrubro, f.nombre AS concepto, m.fecha,
+               nombre_cuenta(md."idSubrubro", md."idConsorcio") AS subrubro, r."CD_LIQUIDA_RUBRO" AS "idRubro", r."DS_LIQUIDA_RUBRO" AS rubro,
+               r."CD_LIQUIDA_SECCION" AS seccion, f.nombre AS concepto, m.fecha,
                m.descripcion AS observaciones, md.descripcion, md.importe, m.tipo, m."tipoDoc",
                COALESCE(md.anulado, false) OR movimiento_anulado(m) AS anulado
         FROM movimientos_detalle md
@@ -383,6 +394,7 @@ LANGUAGE sql STABLE AS $$
         LEFT JOIN proveed_cbtes_detalle d ON d."ID_CBTE" = c."ID_CBTE" AND d."NO_LINEA" = md."noLineaDetalle"
         LEFT JOIN unidades u ON u."ID_UNIDAD" = md."idUnidad" AND u."CD_CONSORCIO" = md."idConsorcio"
         LEFT JOIN conceptosfacturacion f ON f.id = md."idConcepto"
+        LEFT JOIN liquida_rubros r ON r."CD_LIQUIDA_RUBRO" = rubro_cuenta(md."idSubrubro", md."idConsorcio")
         WHERE (COALESCE($1, '') = '' OR md."idPeriodo" = $1)
           AND m.fecha >= COALESCE(NULLIF($2, '')::date, '-infinity') AND m.fecha < COALESCE(NULLIF($3, '')::date + 1, 'infinity')
           AND (COALESCE($4, '') = '' OR EXISTS (SELECT 1 FROM caja_movim_valores v WHERE v."ID_MOVIM" = m.id AND v."CD_VALOR" = $4))
@@ -530,11 +542,12 @@ LANGUAGE sql STABLE AS $$
     ORDER BY md."idPeriodo";
 $$;
 
--- The building's expenses per period and account in the range (cuentas has no rubro: Rubro is null).
+-- The building's expenses per period and account in the range, with the account's rubro name.
 CREATE OR REPLACE FUNCTION select_resumen_egresos(periodoDesde text, periodoHasta text, idConsorcio integer)
 RETURNS TABLE ("Periodo" text, "Rubro" text, "Cuenta" text, "Importe" numeric)
 LANGUAGE sql STABLE AS $$
-    SELECT md."idPeriodo", NULL::text, nombre_cuenta(md."idSubrubro", $3), sum(md.importe)
+    SELECT md."idPeriodo", (SELECT r."DS_LIQUIDA_RUBRO" FROM liquida_rubros r WHERE r."CD_LIQUIDA_RUBRO" = rubro_cuenta(md."idSubrubro", $3)),
+           nombre_cuenta(md."idSubrubro", $3), sum(md.importe)
     FROM movimientos_detalle md
     JOIN movimientos m ON m.id = md."idMovimiento"
     WHERE md."idConsorcio" = $3 AND md."idPeriodo" BETWEEN $1 AND $2 AND m.tipo = 1

@@ -11,7 +11,8 @@ namespace ServicioDatos.Tests
         [Fact]
         public void GastosDelPeriodoConTotalPorCuenta()
         {
-            s.Sql(@"INSERT INTO cuentas (""CD_LIQUIDA_SUBRUBRO"", ""idConsorcio"", ""DS_LIQUIDA_SUBRUBRO"", ""LG_LIQ_TOTAL_SUBRUBRO"") VALUES (7, 1, 'Limpieza', true), (8, -1, 'Luz', false);
+            s.Sql(@"INSERT INTO liquida_rubros (""CD_LIQUIDA_RUBRO"", ""CD_LIQUIDA_SECCION"", ""DS_LIQUIDA_RUBRO"") VALUES (4, 2, 'Mantenimiento');
+                    INSERT INTO cuentas (""CD_LIQUIDA_SUBRUBRO"", ""idConsorcio"", ""DS_LIQUIDA_SUBRUBRO"", ""LG_LIQ_TOTAL_SUBRUBRO"", ""CD_LIQUIDA_RUBRO"") VALUES (7, 1, 'Limpieza', true, 4), (8, -1, 'Luz', false, NULL);
                     INSERT INTO movimientos (id, tipo, total, descripcion) VALUES (1, 1, 100, 'Pago'), (2, 1, 250, 'Pago'), (3, 1, 80, 'Pago'), (4, 0, 500, 'Cobranza');
                     INSERT INTO movimientos_detalle (""idMovimiento"", ""nroLinea"", importe, ""idSubrubro"", ""idConsorcio"", ""idPeriodo"")
                     VALUES (1, 0, 100, 7, 1, '2024-05'), (2, 0, 250, 7, 1, '2024-05'), (3, 0, 80, 8, 1, '2024-05'), (4, 0, 500, -1, 1, '2024-05')");
@@ -21,6 +22,12 @@ namespace ServicioDatos.Tests
             var total = gastos.Single(g => (int)g["Categoria"] == 2);
             Assert.Equal(350m, (decimal)total["Importe"]);
             Assert.Equal("Limpieza", (string)total["Descripcion"]);
+            // Each line and the total carry the account's rubro and its section
+            Assert.Equal(new[] { "Mantenimiento 4 2", "Mantenimiento 4 2", " 0 " }, gastos.Where(g => (int)g["Categoria"] == 1).Select(g => g["Rubro"] + " " + g["IdRubro"] + " " + g["Seccion"]));
+            Assert.Equal("Mantenimiento 4 2", total["Rubro"] + " " + total["IdRubro"] + " " + total["Seccion"]);
+
+            var resumen = s.Llamar("CargarResumenLiquidaciones", new { schema = s.Esquema, idConsorcio = 1, idPeriodoDesde = "2024-05", idPeriodoHasta = "2024-05" });
+            Assert.Equal(new[] { "Limpieza Mantenimiento", "Luz " }, resumen["Egresos"].Select(e => e["Cuenta"] + " " + e["Rubro"]));
         }
     }
 }

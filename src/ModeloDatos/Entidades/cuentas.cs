@@ -15,5 +15,8 @@ namespace ModeloDatos
         public bool LG_LIQ_MOSTRAR_CBTE { get; set; }
         public int ID_CUENTA { get; set; }
         public string NUMERO_CUENTA { get; set; }
+        public int? CD_TIPO_CUENTA { get; set; }
+        public int? CD_LIQUIDA_RUBRO { get; set; }
+        public bool LG_ANULADO { get; set; }
     }
 }

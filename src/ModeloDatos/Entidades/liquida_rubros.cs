@@ -8,5 +8,6 @@ namespace ModeloDatos
         [Key, DatabaseGenerated(DatabaseGeneratedOption.Identity)]
         public int CD_LIQUIDA_RUBRO { get; set; }
         public short? CD_LIQUIDA_SECCION { get; set; }
+        public string DS_LIQUIDA_RUBRO { get; set; }
     }
 }
