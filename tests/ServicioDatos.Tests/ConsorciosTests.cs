@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace ServicioDatos.Tests
@@ -24,6 +25,13 @@ namespace ServicioDatos.Tests
             var error = Assert.Throws<ErrorDelServicio>(() => Guardar(true, "Otra", 1m));
             Assert.Equal(500, error.Estado);
             Assert.Equal("Torre Sur", (string)s.Llamar("CargarConsorcio", new { schema = s.Esquema, cdConsorcio = 7 })["DS_CONSORCIO_NOMBRE"]);
+
+            var unidad = new { ID_UNIDAD = "0007-0002", CD_CONSORCIO = 7, NO_UNIDAD = "0002", DS_PISO = "1", DS_LETRA = "A", DS_LIQUIDACION_NOMBRE = "Gómez", CD_UNIDAD_ESTADO = "A" };
+            Assert.True((bool)s.Llamar("GuardarUnidad", new { schema = s.Esquema, unidad }));
+            var estado = s.Llamar("EstadoConsorcio", new { schema = s.Esquema, idConsorcio = 7 }).Single();
+            Assert.Equal("0007-0002", (string)estado["idUnidad"]);
+            Assert.Equal("0002-1A, Gómez", (string)estado["Nombre"]);
+            Assert.Equal("Gómez", (string)estado["DS_UNIDAD_NOMBRE"]);
         }
     }
 }

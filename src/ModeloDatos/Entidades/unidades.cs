@@ -23,9 +23,12 @@ namespace ModeloDatos
         public string DS_PROPIETARIO_MAIL { get; set; }
         public string DS_CORREO { get; set; }
         public decimal? PC_DOMINIO { get; set; }
-        public string id_unidad { get; set; }
-        public string DS_UNIDAD { get; set; }
-        public string DS_UNIDAD_NOMBRE { get; set; }
+        [NotMapped]
+        public string id_unidad { get { return ID_UNIDAD; } }
+        [NotMapped]
+        public string DS_UNIDAD { get { return NO_UNIDAD + "-" + DS_PISO + DS_LETRA + ", " + DS_LIQUIDACION_NOMBRE; } }
+        [NotMapped]
+        public string DS_UNIDAD_NOMBRE { get { return DS_LIQUIDACION_NOMBRE; } }
         public short QT_TITULARES { get; set; }
         public int? ID_USUARIO { get; set; }
         public string Data { get; set; }
