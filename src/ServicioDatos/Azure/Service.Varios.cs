@@ -135,12 +135,11 @@ namespace ServicioDatos.Azure
                 if (result?.categoria.relaciones != null)
                 { result.categoria.relaciones = null; }
 
-                // Schedules are attached by hand instead of through Include. Each back-reference
-                // is cleared for the same serialization reason.
+                // Schedules are loaded instead of through Include; EF's fix-up puts each one in
+                // result.horarios. Each back-reference is cleared for the same serialization reason.
                 result.horarios = new List<horarios>();
                 foreach (var horario in d.horarios.Where(h => h.id_relacion == id))
                 {
-                    result.horarios.Add(horario);
                     horario.relaciones = null;
                 }
 
