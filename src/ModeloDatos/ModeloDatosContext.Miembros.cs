@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
 using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
 using System.Data.Entity.ModelConfiguration.Conventions;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -39,6 +40,8 @@ namespace ModeloDatos
         {
             Configuration.ProxyCreationEnabled = false;
             Configuration.LazyLoadingEnabled = false;
+            // A salary concept keeps its schema, so its formula can be read after the context is gone (ValoresVariables).
+            ((IObjectContextAdapter)this).ObjectContext.ObjectMaterialized += (o, e) => { if (e.Entity is conceptos_salariales concepto) concepto.Esquema = schema; };
             foreach (var conjunto in conjuntos.Select(p => p.GetValue(this)).Distinct())
                 contextos.Add(conjunto, this);
         }

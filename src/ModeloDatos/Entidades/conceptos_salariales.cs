@@ -28,6 +28,9 @@ namespace ModeloDatos
         public bool descuento_por_licencia { get; set; }
         public string Data { get; set; }
 
+        // The schema it was read from (set on load); not a column and not serialized.
+        internal string Esquema { get; set; }
+
         [ForeignKey("id_convenio")]
         public virtual convenios convenios { get; set; }
         [ForeignKey("id_formula")]

@@ -151,7 +151,17 @@ namespace ServicioDatos.Azure
 
         public IList<formulas> ListadoFormulas(string schema)
         {
-            return null;
+            using (var biz = Modelo.ObtenerContexto(schema))
+            {
+                var formulas = biz.formulas.Include("conceptos_salariales").Include("formulas_detalle").OrderBy(f => f.id).ToList();
+                foreach (var formula in formulas)
+                {
+                    // Back-references to the parent formula are cleared, as in CargarFormula.
+                    foreach (var c in formula.conceptos_salariales) c.formulas = null;
+                    foreach (var fd in formula.formulas_detalle) fd.formulas = null;
+                }
+                return formulas;
+            }
         }
 
         public formulas CargarFormula(string schema, int id)

@@ -24,6 +24,11 @@ namespace ModeloDatos.Ayudantes.Variables
             if (concepto == null)
                 return 0;
 
+            // Un concepto leído sin su fórmula la toma de su esquema
+            if (concepto.formulas == null && concepto.Esquema != null)
+                using (var contexto = Modelo.ObtenerContexto(concepto.Esquema))
+                    concepto.formulas = contexto.formulas.FirstOrDefault(f => f.id == concepto.id_formula);
+
             var formula = concepto.formulas == null ? null : concepto.formulas.formula;
             if (string.IsNullOrWhiteSpace(formula))
                 return concepto.monto_base;
