@@ -393,9 +393,8 @@ LANGUAGE sql STABLE AS $$
     LIMIT 3;
 $$;
 
--- The building's units (ComboItemStr), its accounts (ComboItem; its own row of an account
--- replaces the shared one, idConsorcio -1) and the supplier's latest voucher lines there.
--- tipo_cuenta lists the account types (cuentas_tipo ids, e.g. "4,1") of the accounts answered.
+-- The building's units (ComboItemStr), its accounts of the types tipo_cuenta lists (ComboItem,
+-- as ComboCuentas gives them) and the supplier's latest voucher lines there.
 CREATE OR REPLACE FUNCTION select_unidades_cuentas_cbtesanteriores(id_consorcio integer, id_proveedor integer, tipo_cuenta text)
 RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
 DECLARE
@@ -406,13 +405,8 @@ BEGIN
     OPEN u FOR SELECT x."ID_UNIDAD" AS "ID", x."ID_UNIDAD" || ' - ' || COALESCE(x."DS_LIQUIDACION_NOMBRE", '') AS "Nombre", true AS "Activo"
                FROM unidades x WHERE x."CD_CONSORCIO" = id_consorcio ORDER BY x."ID_UNIDAD";
     RETURN NEXT u;
-    OPEN c FOR SELECT y."ID", y."Nombre", y."Activo"
-               FROM (SELECT DISTINCT ON (x."CD_LIQUIDA_SUBRUBRO") x."CD_LIQUIDA_SUBRUBRO" AS "ID", x."DS_LIQUIDA_SUBRUBRO" AS "Nombre", true AS "Activo",
-                            x."CD_TIPO_CUENTA"
-                     FROM cuentas x WHERE x."idConsorcio" IN (id_consorcio, -1)
-                     ORDER BY x."CD_LIQUIDA_SUBRUBRO", x."idConsorcio" = -1) y
-               WHERE y."CD_TIPO_CUENTA" = ANY (string_to_array(tipo_cuenta, ',')::integer[])
-               ORDER BY y."Nombre";
+    OPEN c FOR SELECT x."CD_LIQUIDA_SUBRUBRO" AS "ID", x."DS_LIQUIDA_SUBRUBRO" AS "Nombre", true AS "Activo"
+               FROM ComboCuentas(id_consorcio, tipo_cuenta) x;
     RETURN NEXT c;
     OPEN a FOR SELECT * FROM select_cbtesanteriores(id_proveedor, id_consorcio, '', -1);
     RETURN NEXT a;

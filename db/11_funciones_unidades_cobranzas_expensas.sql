@@ -419,10 +419,10 @@ $$;
 CREATE OR REPLACE FUNCTION entradas_salidas_grupos_periodo(id_consorcio integer, id_periodo text)
 RETURNS TABLE (id integer, saldo_inicial numeric, entradas numeric, salidas numeric) LANGUAGE sql STABLE AS $$
     WITH g AS (
-        SELECT g.id, g."LG_ANULADO" AS anulado FROM liquida_grupos g WHERE g."CD_CONSORCIO" = entradas_salidas_grupos_periodo.id_consorcio
+        SELECT g.id, g."LG_ANULADO" AS anulado, g.principal IS TRUE AS principal, g."NO_ORDEN" AS orden
+        FROM liquida_grupos g WHERE g."CD_CONSORCIO" = entradas_salidas_grupos_periodo.id_consorcio
     ), principal AS (
-        SELECT g.id FROM liquida_grupos g WHERE g."CD_CONSORCIO" = entradas_salidas_grupos_periodo.id_consorcio AND NOT g."LG_ANULADO"
-        ORDER BY g.principal IS TRUE DESC, g."NO_ORDEN", g.id LIMIT 1
+        SELECT g.id FROM g WHERE NOT g.anulado ORDER BY g.principal DESC, g.orden, g.id LIMIT 1
     ), det AS (
         SELECT d."idMovimiento", d."nroLinea", d.importe, d."idConcepto", d."idCbteDetalle", d."noLineaDetalle", m.tipo
         FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"

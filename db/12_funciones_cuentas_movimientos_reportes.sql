@@ -24,20 +24,18 @@ RETURNS integer LANGUAGE sql STABLE AS $$
                     CASE WHEN m."tipoDoc" < 0 THEN -1 END);
 $$;
 
--- Name of an account for a building: its own row, else the shared one.
-CREATE OR REPLACE FUNCTION nombre_cuenta(subrubro integer, consorcio integer)
-RETURNS text LANGUAGE sql STABLE AS $$
-    SELECT c."DS_LIQUIDA_SUBRUBRO" FROM cuentas c
+-- An account for a building: its own row, else the shared one.
+CREATE OR REPLACE FUNCTION cuenta_consorcio(subrubro integer, consorcio integer)
+RETURNS cuentas LANGUAGE sql STABLE AS $$
+    SELECT c.* FROM cuentas c
     WHERE c."CD_LIQUIDA_SUBRUBRO" = $1 AND c."idConsorcio" IN ($2, -1)
     ORDER BY c."idConsorcio" = -1 LIMIT 1;
 $$;
 
--- Rubro (liquida_rubros) of an account for a building: its own row's, else the shared one's.
-CREATE OR REPLACE FUNCTION rubro_cuenta(subrubro integer, consorcio integer)
-RETURNS integer LANGUAGE sql STABLE AS $$
-    SELECT c."CD_LIQUIDA_RUBRO" FROM cuentas c
-    WHERE c."CD_LIQUIDA_SUBRUBRO" = $1 AND c."idConsorcio" IN ($2, -1)
-    ORDER BY c."idConsorcio" = -1 LIMIT 1;
+-- Name of an account for a building (cuenta_consorcio).
+CREATE OR REPLACE FUNCTION nombre_cuenta(subrubro integer, consorcio integer)
+RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT (cuenta_consorcio($1, $2))."DS_LIQUIDA_SUBRUBRO";
 $$;
 
 -- Where a value is held: the bank account of a bank value, the box of cash, else the value itself.
@@ -396,7 +394,7 @@ LANGUAGE sql STABLE AS $$
         LEFT JOIN proveed_cbtes_detalle d ON d."ID_CBTE" = c."ID_CBTE" AND d."NO_LINEA" = md."noLineaDetalle"
         LEFT JOIN unidades u ON u."ID_UNIDAD" = md."idUnidad" AND u."CD_CONSORCIO" = md."idConsorcio"
         LEFT JOIN conceptosfacturacion f ON f.id = md."idConcepto"
-        LEFT JOIN liquida_rubros r ON r."CD_LIQUIDA_RUBRO" = rubro_cuenta(md."idSubrubro", md."idConsorcio")
+        LEFT JOIN liquida_rubros r ON r."CD_LIQUIDA_RUBRO" = (cuenta_consorcio(md."idSubrubro", md."idConsorcio"))."CD_LIQUIDA_RUBRO"
         WHERE (COALESCE($1, '') = '' OR md."idPeriodo" = $1)
           AND m.fecha >= COALESCE(NULLIF($2, '')::date, '-infinity') AND m.fecha < COALESCE(NULLIF($3, '')::date + 1, 'infinity')
           AND (COALESCE($4, '') = '' OR EXISTS (SELECT 1 FROM caja_movim_valores v WHERE v."ID_MOVIM" = m.id AND v."CD_VALOR" = $4))
@@ -548,7 +546,7 @@ $$;
 CREATE OR REPLACE FUNCTION select_resumen_egresos(periodoDesde text, periodoHasta text, idConsorcio integer)
 RETURNS TABLE ("Periodo" text, "Rubro" text, "Cuenta" text, "Importe" numeric)
 LANGUAGE sql STABLE AS $$
-    SELECT md."idPeriodo", (SELECT r."DS_LIQUIDA_RUBRO" FROM liquida_rubros r WHERE r."CD_LIQUIDA_RUBRO" = rubro_cuenta(md."idSubrubro", $3)),
+    SELECT md."idPeriodo", (SELECT r."DS_LIQUIDA_RUBRO" FROM liquida_rubros r WHERE r."CD_LIQUIDA_RUBRO" = (cuenta_consorcio(md."idSubrubro", $3))."CD_LIQUIDA_RUBRO"),
            nombre_cuenta(md."idSubrubro", $3), sum(md.importe)
     FROM movimientos_detalle md
     JOIN movimientos m ON m.id = md."idMovimiento"
