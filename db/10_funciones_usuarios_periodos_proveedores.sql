@@ -183,6 +183,13 @@ BEGIN
     RETURN QUERY SELECT * FROM periodos p WHERE p.id = id_nuevo;
 END $$;
 
+-- True for a voided movement and for the counter movement of a void (see db/12):
+-- balances, totals and collections count neither.
+CREATE OR REPLACE FUNCTION movimiento_anulado(m movimientos)
+RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT m.anulado OR m."tipoDoc" < 0 OR EXISTS (SELECT 1 FROM anulaciones a WHERE a."idContra" = m.id);
+$$;
+
 -- Whether the building's period in course can go back to the previous one: its expenses are not
 -- generated and nothing that is not voided was recorded in it (unit vouchers, movement lines).
 CREATE OR REPLACE FUNCTION puede_revertir_periodo(idconsorio integer, periodo text)
@@ -405,7 +412,7 @@ BEGIN
     OPEN u FOR SELECT x."ID_UNIDAD" AS "ID", x."ID_UNIDAD" || ' - ' || COALESCE(x."DS_LIQUIDACION_NOMBRE", '') AS "Nombre", true AS "Activo"
                FROM unidades x WHERE x."CD_CONSORCIO" = id_consorcio ORDER BY x."ID_UNIDAD";
     RETURN NEXT u;
-    OPEN c FOR SELECT x."CD_LIQUIDA_SUBRUBRO" AS "ID", x."DS_LIQUIDA_SUBRUBRO" AS "Nombre", true AS "Activo"
+    OPEN c FOR SELECT x."CD_LIQUIDA_SUBRUBRO" AS "ID", x."DS_LIQUIDA_SUBRUBRO" AS "Nombre", NOT x."LG_ANULADO" AS "Activo"
                FROM ComboCuentas(id_consorcio, tipo_cuenta) x;
     RETURN NEXT c;
     OPEN a FOR SELECT * FROM select_cbtesanteriores(id_proveedor, id_consorcio, '', -1);

@@ -288,7 +288,7 @@ BEGIN
                COALESCE((SELECT sum(c."VL_TOTAL") FROM unidades_cbtes c WHERE c."ID_UNIDAD" = u."ID_UNIDAD" AND NOT c."LG_ANULADO" AND c."ID_PERIODO" < reporte_distribucion_refcursor.id_periodo), 0)
              + COALESCE((SELECT sum(i.interes) FROM intereses i WHERE i."idUnidad" = u."ID_UNIDAD" AND i."alPeriodo" < reporte_distribucion_refcursor.id_periodo), 0)
              - COALESCE((SELECT sum(d.importe) FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"
-                         WHERE d."idUnidad" = u."ID_UNIDAD" AND d."idConsorcio" = u."CD_CONSORCIO" AND d."idRecibo" > 0 AND d.anulado IS NOT TRUE AND NOT m.anulado
+                         WHERE d."idUnidad" = u."ID_UNIDAD" AND d."idConsorcio" = u."CD_CONSORCIO" AND d."idRecibo" > 0 AND d.anulado IS NOT TRUE AND NOT movimiento_anulado(m)
                            AND d."idPeriodo" < reporte_distribucion_refcursor.id_periodo), 0) AS "saldoApertura",
                COALESCE((SELECT sum(c."VL_TOTAL") FROM unidades_cbtes c WHERE c."ID_UNIDAD" = u."ID_UNIDAD" AND NOT c."LG_ANULADO" AND c."ID_PERIODO" = reporte_distribucion_refcursor.id_periodo
                            AND c."TP_INGRESO" IS DISTINCT FROM 'A' AND c."VL_TOTAL" > 0), 0) AS debitos,
@@ -304,7 +304,7 @@ BEGIN
         FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"
         LEFT JOIN conceptosfacturacion cf ON cf.id = d."idConcepto"
         WHERE d."idConsorcio" = reporte_distribucion_refcursor.id_consorcio AND d."idPeriodo" = reporte_distribucion_refcursor.id_periodo
-          AND d."idRecibo" > 0 AND d.anulado IS NOT TRUE AND NOT m.anulado
+          AND d."idRecibo" > 0 AND d.anulado IS NOT TRUE AND NOT movimiento_anulado(m)
         GROUP BY 1, 2, 3, 4, 5, 6
         ORDER BY 1, 2;
     RETURN NEXT movs;
@@ -400,10 +400,10 @@ RETURNS numeric[] LANGUAGE sql STABLE AS $$
     SELECT ARRAY[
         COALESCE((SELECT sum(CASE WHEN m.tipo = 1 THEN -d.importe ELSE d.importe END) FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"
                   WHERE d."idConsorcio" = saldo_gastos_devengados_consorcio.id_consorcio AND d."idPeriodo" <= saldo_gastos_devengados_consorcio.id_periodo
-                    AND d.anulado IS NOT TRUE AND NOT m.anulado), 0),
+                    AND d.anulado IS NOT TRUE AND NOT movimiento_anulado(m)), 0),
         COALESCE((SELECT sum(d.importe) FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"
                   WHERE d."idConsorcio" = saldo_gastos_devengados_consorcio.id_consorcio AND d."idPeriodo" = saldo_gastos_devengados_consorcio.id_periodo
-                    AND m.tipo = 1 AND d.anulado IS NOT TRUE AND NOT m.anulado), 0),
+                    AND m.tipo = 1 AND d.anulado IS NOT TRUE AND NOT movimiento_anulado(m)), 0),
         COALESCE((SELECT sum(d."VL_IMPORTE") FROM proveed_cbtes_detalle d JOIN proveed_cbtes c ON c."ID_CBTE" = d."ID_CBTE"
                   WHERE d."CD_CONSORCIO" = saldo_gastos_devengados_consorcio.id_consorcio AND d."DS_PERIODO" = saldo_gastos_devengados_consorcio.id_periodo
                     AND NOT d.anulado AND NOT c."LG_ANULADO"), 0)]
@@ -427,7 +427,7 @@ RETURNS TABLE (id integer, saldo_inicial numeric, entradas numeric, salidas nume
         SELECT d."idMovimiento", d."nroLinea", d.importe, d."idConcepto", d."idCbteDetalle", d."noLineaDetalle", m.tipo
         FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"
         WHERE d."idConsorcio" = entradas_salidas_grupos_periodo.id_consorcio AND d."idPeriodo" = entradas_salidas_grupos_periodo.id_periodo
-          AND m.tipo IN (0, 1) AND m."tipoDoc" >= 0 AND d.importe <> 0 AND d.anulado IS NOT TRUE AND NOT m.anulado
+          AND m.tipo IN (0, 1) AND d.importe <> 0 AND d.anulado IS NOT TRUE AND NOT movimiento_anulado(m)
     ), propio AS (
         SELECT det."idMovimiento", det."nroLinea", det.tipo, x."idGrupo", x.importe
         FROM det JOIN movimientos_por_grupo x ON x."idConsorcio" = entradas_salidas_grupos_periodo.id_consorcio
@@ -471,6 +471,6 @@ CREATE OR REPLACE FUNCTION movimientos_bancarios_sin_identificar_cobranzas()
 RETURNS TABLE ("Id" integer, "Fecha" timestamp, "Descripcion" text, "Importe" numeric) LANGUAGE sql STABLE AS $$
     SELECT d."idMovimiento", m.fecha, COALESCE(NULLIF(d.descripcion, ''), m.descripcion), d.importe
     FROM movimientos_detalle d JOIN movimientos m ON m.id = d."idMovimiento"
-    WHERE d."idConsorcio" = -2 AND m.tipo = 0 AND d.anulado IS NOT TRUE AND NOT m.anulado
+    WHERE d."idConsorcio" = -2 AND m.tipo = 0 AND d.anulado IS NOT TRUE AND NOT movimiento_anulado(m)
     ORDER BY m.fecha, d."idMovimiento", d."nroLinea"
 $$;

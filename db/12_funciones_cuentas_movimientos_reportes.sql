@@ -7,15 +7,9 @@
 --   EF cash, CH/CP cheques, BD bank) and the bank account (CD_BANCO_CUENTA).
 --   Voiding a movement flags it (and its lines) anulado and writes a counter movement of the
 --   opposite tipo (tipoDoc negated, or recorded in anulaciones.idContra). Balances and totals
---   count neither, so they are the same before and after a void.
+--   count neither (movimiento_anulado, db/10), so they are the same before and after a void.
 --   A cuentas row of idConsorcio -1 is an account shared by every building; a building's own row
 --   of the same CD_LIQUIDA_SUBRUBRO replaces it.
-
--- True for a voided movement and for the counter movement of a void.
-CREATE OR REPLACE FUNCTION movimiento_anulado(m movimientos)
-RETURNS boolean LANGUAGE sql STABLE AS $$
-    SELECT m.anulado OR m."tipoDoc" < 0 OR EXISTS (SELECT 1 FROM anulaciones a WHERE a."idContra" = m.id);
-$$;
 
 -- For a counter movement, the movement it voids (-1 when not recorded); null otherwise.
 CREATE OR REPLACE FUNCTION movimiento_que_anula(m movimientos)

@@ -33,5 +33,19 @@ namespace ServicioDatos.Tests
             Assert.Equal("0002-1A, Gómez", (string)estado["Nombre"]);
             Assert.Equal("Gómez", (string)estado["DS_UNIDAD_NOMBRE"]);
         }
+
+        [Fact]
+        public void SaldoYGastosDejanFueraUnMovimientoAnuladoYSuContramovimiento()
+        {
+            DatosT4.CajaConsorcioYProveedor(s);
+            DatosT4.MovimientoVario(s, 0, "Alquiler cochera", 12, 1000m);
+            var gasto = DatosT4.MovimientoVario(s, 1, "Pintura", 12, 300m);
+            Assert.Equal(700m, (decimal)s.Llamar("SaldoYGastosConsorcio", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05" })["saldo"]);
+
+            Assert.Equal("", (string)s.Llamar("AnularMovimiento", new { schema = s.Esquema, idMov1 = gasto, idMov2 = -1, idUsuario = 1 }));
+            var saldo = s.Llamar("SaldoYGastosConsorcio", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05" });
+            Assert.Equal(1000m, (decimal)saldo["saldo"]);
+            Assert.Equal(0m, (decimal)saldo["gastos_pagados"]);
+        }
     }
 }

@@ -1,4 +1,6 @@
+using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -20,9 +22,10 @@ namespace ServicioDatos.Tests
             var expensas = new[] { new { IdConsorcio = 1, IdGrupo = 1, IdConcepto = 10, IdPeriodo = "2024-05", Monto = 1500m, Vencimiento = new DateTime(2024, 6, 10) } };
             Assert.Equal(10, (int)s.Llamar("GenerarComprobantesExpensas", new { schema = s.Esquema, expensas, idUsuario = 1 }).Single()["ID"]);
 
-            DatosT2.Cobrar(s, DatosT2.Pendientes(s, "0001-0001"), 400m, 400m, "0001-0001");
+            var recibo = int.Parse(DatosT2.Cobrar(s, DatosT2.Pendientes(s, "0001-0001"), 400m, 400m, "0001-0001"));
 
-            var lineas = s.Llamar("CargarDistribucion", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05" })["Lineas"].ToDictionary(l => (string)l["idUnidad"]);
+            Func<Dictionary<string, JToken>> distribucion = () => s.Llamar("CargarDistribucion", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05" })["Lineas"].ToDictionary(l => (string)l["idUnidad"]);
+            var lineas = distribucion();
             Assert.Equal(900m, (decimal)lineas["0001-0001"]["idConcepto_10"]);
             Assert.Equal(600m, (decimal)lineas["0001-0002"]["idConcepto_10"]);
             Assert.Null(lineas["0001-0003"]["idConcepto_10"]);
@@ -30,6 +33,14 @@ namespace ServicioDatos.Tests
             // Lo cobrado en el período va a la columna del grupo y baja el saldo al cierre
             Assert.Equal(400m, (decimal)lineas["0001-0001"]["colGrupo_1"]);
             Assert.Equal(new[] { 500m, 600m, 0m }, lineas.Values.Select(l => (decimal)l["SaldoAlCierre"]));
+
+            // Anulada la cobranza, ni ella ni su contramovimiento cuentan como cobrado
+            var movimiento = (int)s.Llamar("ReporteCobranza", new { schema = s.Esquema, consorcio = 1, periodo = "2024-05", usuario = 0, mostrar_anulados = true })
+                .Single(c => (int)c["IdRecibo"] == recibo)["IdMovimiento"];
+            Assert.Equal(0, (int)s.Llamar("AnularCobranza", new { schema = s.Esquema, idMovimiento = movimiento, idUsuario = 1, idCaja = 1 }));
+            lineas = distribucion();
+            Assert.Null(lineas["0001-0001"]["colGrupo_1"]);
+            Assert.Equal(900m, (decimal)lineas["0001-0001"]["SaldoAlCierre"]);
         }
     }
 }

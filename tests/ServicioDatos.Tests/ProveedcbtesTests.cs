@@ -26,7 +26,7 @@ namespace ServicioDatos.Tests
             // The supplier's form: the supplier and each option list the tenant holds
             s.Sql(@"INSERT INTO sitiva (""CD_SITIVA"", ""DS_SITIVA"", ""NO_ORDEN"") VALUES ('RI', 'Responsable inscripto', 1);
                     INSERT INTO tablas_opciones (""OID_TABLA"", ""ID"", ""Nombre"") VALUES ('TALONARIO_AFIP', 2, 'Factura B'), ('TALONARIO_AFIP', 1, 'Factura A'), ('ADUANA', 1, 'Ezeiza');
-                    INSERT INTO cuentas (""CD_LIQUIDA_SUBRUBRO"", ""idConsorcio"", ""DS_LIQUIDA_SUBRUBRO"", ""CD_TIPO_CUENTA"") VALUES (12, -1, 'Limpieza', 4), (13, -1, 'Cobranzas', 2), (14, 1, 'Gas', 1)");
+                    INSERT INTO cuentas (""CD_LIQUIDA_SUBRUBRO"", ""idConsorcio"", ""DS_LIQUIDA_SUBRUBRO"", ""CD_TIPO_CUENTA"", ""LG_ANULADO"") VALUES (12, -1, 'Limpieza', 4, false), (13, -1, 'Cobranzas', 2, false), (14, 1, 'Gas', 1, true)");
             var abm = s.Llamar("CargarProveedorYCombosAbm", new { schema = s.Esquema, idProveedor = 1 });
             Assert.Equal("Limpieza Total", (string)abm["proveedor"].Single()["DS_PROVEED_NOMBRE"]);
             Assert.Equal(new[] { "1 Factura A", "2 Factura B" }, abm["tiposDeTalonarios"].Select(o => o["ID"] + " " + o["Nombre"]));
@@ -34,9 +34,9 @@ namespace ServicioDatos.Tests
             Assert.Equal(new[] { "RI" }, abm["condicionesIva"].Select(o => (string)o["ID"]));
             Assert.Empty(abm["metodosPago"]);
 
-            // The voucher form offers the building's accounts of types 4 and 1 only
+            // The voucher form offers the building's accounts of types 4 and 1 only, each active unless cancelled
             var form = s.Llamar("CargarUnidadesCuentas", new { schema = s.Esquema, idConsorcio = 1, idProveedor = 1, idUnidad = "", idCuenta = -1 });
-            Assert.Equal(new[] { "14 Gas", "12 Limpieza" }, form["Cuentas"].Select(c => c["ID"] + " " + c["Nombre"]));
+            Assert.Equal(new[] { "14 Gas False", "12 Limpieza True" }, form["Cuentas"].Select(c => c["ID"] + " " + c["Nombre"] + " " + c["Activo"]));
         }
 
         [Fact]
