@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 
 namespace ModeloDatos
 {
@@ -24,8 +24,8 @@ namespace ModeloDatos
         [NotMapped]
         public ExtraDataConceptosFacturacion ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<ExtraDataConceptosFacturacion>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<ExtraDataConceptosFacturacion>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
     }
 }

@@ -1,7 +1,7 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using ModeloDatos.Tipos;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 
 namespace ModeloDatos
 {
@@ -17,8 +17,8 @@ namespace ModeloDatos
         [NotMapped]
         public NotaTemporal ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<NotaTemporal>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<NotaTemporal>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 
 namespace ModeloDatos
 {
@@ -17,8 +17,8 @@ namespace ModeloDatos
         [NotMapped]
         public ExtraDataEscalasSalariales ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<ExtraDataEscalasSalariales>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<ExtraDataEscalasSalariales>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
     }
 }

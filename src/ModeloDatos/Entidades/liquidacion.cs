@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 
 namespace ModeloDatos
 {
@@ -37,8 +37,8 @@ namespace ModeloDatos
         [NotMapped]
         public ExtraDataLiquidacion ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<ExtraDataLiquidacion>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<ExtraDataLiquidacion>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
 
         public virtual ICollection<liquidacion_detalle> liquidacion_detalle { get; set; } = new HashSet<liquidacion_detalle>();

@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 
 namespace ModeloDatos
 {
@@ -15,8 +15,8 @@ namespace ModeloDatos
         [NotMapped]
         public DataNotasPeriodo ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<DataNotasPeriodo>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<DataNotasPeriodo>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 
 namespace ModeloDatos
 {
@@ -36,8 +36,8 @@ namespace ModeloDatos
         [NotMapped]
         public ExtraDataUnidades ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<ExtraDataUnidades>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<ExtraDataUnidades>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 
 namespace ModeloDatos
 {
@@ -46,8 +46,8 @@ namespace ModeloDatos
         [NotMapped]
         public ExtraDataUsuarios ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<ExtraDataUsuarios>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<ExtraDataUsuarios>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
 
         [ForeignKey("ID_USUARIO")]

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 using Tipos.Reclamos;
 using Tipos.Tipos;
 
@@ -21,8 +21,8 @@ namespace ModeloDatos.Tipos
         [NotMapped]
         public DataReclamo ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<DataReclamo>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<DataReclamo>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
     }
 }

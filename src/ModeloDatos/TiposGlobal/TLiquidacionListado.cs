@@ -1,5 +1,5 @@
 using System;
-using Newtonsoft.Json;
+using ModeloDatos.Util;
 
 namespace Tipos
 {
@@ -25,8 +25,8 @@ namespace Tipos
         // The settlement's extra data, kept as JSON in Data (as in liquidacion).
         public ModeloDatos.ExtraDataLiquidacion ExtraData
         {
-            get { return string.IsNullOrWhiteSpace(Data) ? null : JsonConvert.DeserializeObject<ModeloDatos.ExtraDataLiquidacion>(Data); }
-            set { Data = value == null ? null : JsonConvert.SerializeObject(value); }
+            get { return DatosJson.Leer<ModeloDatos.ExtraDataLiquidacion>(Data); }
+            set { Data = DatosJson.Escribir(value); }
         }
     }
 }
