@@ -1157,6 +1157,7 @@ CREATE TABLE IF NOT EXISTS "variables" (
     "id" integer NOT NULL,
     "nombre" text,
     "descripcion" text,
+    "definicion" text,
     PRIMARY KEY ("id")
 );
 

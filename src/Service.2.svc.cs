@@ -334,7 +334,9 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                     }
                     else if (chbACuenta || (dets.Count == 0 && totalValores > 0))
                     {
-                        idCaja = contexto.usuarios_caja.FirstOrDefault(c => c.ID_USUARIO == idUsuario).ID_CAJA;
+                        if (idCaja == 0)
+                            idCaja = contexto.usuarios_caja.FirstOrDefault(c => c.ID_USUARIO == idUsuario)?.ID_CAJA
+                                ?? throw new FaultException("No se especificó caja y el usuario no tiene una caja asignada");
                         var mov = new movimientos();
                         var movd = new movimientos_detalle();
                         var poAC = new proveed_opago_detalles();

@@ -289,12 +289,13 @@ public partial class Service : IService
                         _context.SaveChanges();
                     }
                 }
-                // The expense side depends only on losses. Outflow values sent without any loss
-                // line are never booked.
-                if (ptRedondeo.Count > 0)
+                // The expense side is booked when there is either a loss or an outflow value (such
+                // as the cash outflow that covers the gap above), as on the income side. Its total
+                // is the larger of the two sums.
+                if (ptRedondeo.Count > 0 || egresos.Count > 0)
                 {
                     // EGRESOS
-                    var _mov = ModeloDatos.movimientos.Createmovimientos(cbte: -3, ordenPago: 1, fechaEmision: DateTime.Now, concepto: "Ajuste de saldos de grupo - Egreso", periodoResumen: DateTime.Now.ToString("yyyy-MM"), total: -ptRedondeo.Sum(i => i.Redondeo), fecha: DateTime.Now, anulado: false, idCaja: idCaja, _userId: idUsuario, idReferencia: 101, tipoRecibo: -1);
+                    var _mov = ModeloDatos.movimientos.Createmovimientos(cbte: -3, ordenPago: 1, fechaEmision: DateTime.Now, concepto: "Ajuste de saldos de grupo - Egreso", periodoResumen: DateTime.Now.ToString("yyyy-MM"), total: Math.Max(-ptRedondeo.Sum(i => i.Redondeo), -egresos.Sum(c => c.Monto)), fecha: DateTime.Now, anulado: false, idCaja: idCaja, _userId: idUsuario, idReferencia: 101, tipoRecibo: -1);
                     _context.movimientos.Add(_mov);
                     _context.SaveChanges();
 

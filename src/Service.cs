@@ -193,7 +193,7 @@ public partial class Service : IService
                             idRecibo = -1,
                             idSubrubro = -1,
                             idUnidad = "",
-                            idValor = idCheque,
+                            idValor = cms.id_cheque,
                             importe = salida.Monto,
                             noLineaDetalle = -1,
                             nroLinea = nroLinea++
@@ -320,7 +320,7 @@ public partial class Service : IService
                             idRecibo = -1,
                             idSubrubro = -1,
                             idUnidad = "",
-                            idValor = idCheque,
+                            idValor = cme.id_cheque,
                             importe = entrada.Monto,
                             noLineaDetalle = -1,
                             nroLinea = nroLinea++

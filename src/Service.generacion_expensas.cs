@@ -57,7 +57,7 @@ public partial class Service
                             // The existing period lines are loaded once per consortium. Lines
                             // added during this loop are not in this list, so two input lines with
                             // the same concept both insert.
-                            lineasActuales = db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == idConsorcio && l.ID_PERIODO == periodo.periodo).ToList();
+                            lineasActuales = db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == idConsorcio && l.ID_PERIODO == linea.IdPeriodo).ToList();
                         }
 
                         // Lines are processed only for a period that exists, is not closed and

@@ -50,7 +50,8 @@ public partial class Service
         {
             // A provincia of -1 means all provinces. The province name is then looked up
             // separately for each locality and stays empty when a given province is known.
-            string nProv = provincia != -1 ? db.provincias.FirstOrDefault(p => p.CD_PAIS == pais && p.CD_PROVINCIA == provincia).DS_PROVINCIA : "";
+            // A province that does not exist gives no name.
+            string nProv = provincia != -1 ? db.provincias.FirstOrDefault(p => p.CD_PAIS == pais && p.CD_PROVINCIA == provincia)?.DS_PROVINCIA : "";
 
             // Filtering on -1 inside the expression keeps it a single query translated to SQL,
             // with no branch outside the expression.

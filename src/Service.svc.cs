@@ -62,10 +62,8 @@ public partial class Service : IService {
                     // date; a period opening on that exact date is not chosen.
                     _cbte.periodo = contexto.periodos.Where(p => p.idConsorcio == _cbte.CD_CONSORCIO && p.apertura < _cbte.DT_EMISION).OrderByDescending(p => p.periodo).Select(p => p.periodo).FirstOrDefault();
                     if (_cbte.periodo == null) {
-                        // Fallback takes the first seven characters of the date's text form, which
-                        // gives year and month only when the current culture formats dates
-                        // year-first.
-                        _cbte.periodo = _cbte.DT_EMISION.ToString().Substring(0, 7);
+                        // Fallback takes the year and month of the issue date.
+                        _cbte.periodo = _cbte.DT_EMISION?.ToString("yyyy-MM");
                     }
                 }
 

@@ -20,7 +20,10 @@ namespace ServicioDatos.Tests
             Assert.Equal(foto, Guardar(new { id = foto, tipo_relacion = 1, id_relacion = 5, linea_relacion = 1, nombre = "foto", extension = "jpg", descripcion = "frente norte", fecha, id_usuario = 3 }));
             Assert.Equal("frente norte", (string)s.Llamar("CargarArchivo", new { schema = s.Esquema, idArchivo = foto })["descripcion"]);
 
+            var deLiquidacion = Guardar(new { id = -1, tipo_relacion = 2, id_relacion = 5, linea_relacion = 1, nombre = "recibo", extension = "pdf", descripcion = "sueldo", fecha, id_usuario = 3 });
             Assert.True((bool)s.Llamar("MoverArchivosConIncidente", new { schema = s.Esquema, idViejo = 5, lineaVieja = 1, idNuevo = 6, lineaNueva = 3 }));
+            // A file of another kind of relation with the same id and line stays where it was
+            Assert.Equal(new[] { deLiquidacion }, s.Llamar("CargarArchivosLineaRelacion", new { schema = s.Esquema, tipoRelacion = 2, idRelacion = 5, lineaRelacion = 1 }).Select(a => (int)a["id"]));
             Assert.Equal(new[] { plano }, s.Llamar("CargarArchivosRelacion", new { schema = s.Esquema, tipoRelacion = 1, idRelacion = 5 }).Select(a => (int)a["id"]));
             Assert.Equal(new[] { foto }, s.Llamar("CargarArchivosLineaRelacion", new { schema = s.Esquema, tipoRelacion = 1, idRelacion = 6, lineaRelacion = 3 }).Select(a => (int)a["id"]));
 

@@ -13,7 +13,7 @@ namespace ServicioDatos.Tests
         {
             DatosT2.Unidad(s, 1);
             DatosT2.Unidad(s, 2);
-            var concepto = new { id = -1, idconsorcio = 1, codigo = "EX", nombre = "Expensas A", modalidad = 0 };
+            var concepto = new { id = -1, idconsorcio = 1, codigo = "EX", nombre = "Expensas A", modalidad = 0, idgrupo = 1, ordencalculo = 2, redondeo = 3 };
             var id = (int)s.Llamar("GuardarConceptoFacturacion", new { schema = s.Esquema, concepto })["id"];
             Assert.Equal("Expensas A", (string)s.Llamar("CargarConceptoFacturacion", new { schema = s.Esquema, idConcepto = id })["nombre"]);
 
@@ -30,6 +30,9 @@ namespace ServicioDatos.Tests
             // Un código repetido en el consorcio no se guarda: vuelve sin id
             Assert.True((int)s.Llamar("GuardarConceptoFacturacion", new { schema = s.Esquema, concepto = new { id = -1, idconsorcio = 1, codigo = "EX", nombre = "Otro" } })["id"] <= 0);
             Assert.Single(s.Llamar("CargarConceptosFacturacionConsorcio", new { schema = s.Esquema, idConsorcio = 1 }));
+            // The listing gives each field under its own key
+            var listado = s.Llamar("CargarConceptosFacturacionListadoConsorcio", new { schema = s.Esquema, idConsorcio = 1 }).Single();
+            Assert.Equal("1 1 2 3 Grupo A", listado["idconsorcio"] + " " + listado["idgrupo"] + " " + listado["ordencalculo"] + " " + listado["redondeo"] + " " + listado["nombre_grupo"]);
         }
     }
 }

@@ -41,6 +41,11 @@ namespace ServicioDatos.Tests
             lineas = distribucion();
             Assert.Null(lineas["0001-0001"]["colGrupo_1"]);
             Assert.Equal(900m, (decimal)lineas["0001-0001"]["SaldoAlCierre"]);
+
+            // Dos conceptos sin configuración de grupo van a débitos una sola vez cada uno
+            DatosT2.Unidad(s, 4, 100m, 200m);
+            s.Sql(@"UPDATE unidades_cbtes SET ""idConcepto"" = CASE WHEN ""VL_TOTAL"" = 100 THEN 11 ELSE 12 END WHERE ""ID_UNIDAD"" = '0001-0004'");
+            Assert.Equal(300m, (decimal)distribucion()["0001-0004"]["SaldoAlCierre"]);
         }
     }
 }

@@ -49,6 +49,26 @@ namespace ServicioDatos.Tests
             Assert.True((bool)s.Llamar("GuardarNotaPeriodo", new { schema = s.Esquema, idConsorcio = 1, periodo = "2024-05", nota = new { Titulo = "Pintura y ascensor", Texto = "Se pinta el hall" } }));
             Assert.Equal("Pintura y ascensor", (string)s.Llamar("CargarNotaPeriodo", new { schema = s.Esquema, idConsorcio = 1, periodo = "2024-05" })["Titulo"]);
             Assert.Equal("2024-05 - Pintura y ascensor", (string)s.Llamar("ObtenerPeriodosNotas", new { schema = s.Esquema, idConsorcio = 1 }).Single()["Nombre"]);
+
+            // A stored record without extra data takes the note too
+            s.Sql("INSERT INTO notas_periodo (consorcio, periodo) VALUES (1, '2024-06')");
+            Assert.True((bool)s.Llamar("GuardarNotaPeriodo", new { schema = s.Esquema, idConsorcio = 1, periodo = "2024-06", nota = new { Titulo = "Ascensor", Texto = "Se cambia el motor" } }));
+            Assert.Equal("Ascensor", (string)s.Llamar("CargarNotaPeriodo", new { schema = s.Esquema, idConsorcio = 1, periodo = "2024-06" })["Titulo"]);
+        }
+
+        [Fact]
+        public void NoIdentificadosDelPeriodoYCajaSinCuentas()
+        {
+            s.Llamar("GuardarMovimientosVarios", new { schema = s.Esquema, tipo = 0, idUsuario = 1, idCaja = 1,
+                detalles = new[] { new { Linea = 0, Descripcion = "Depósito sin identificar", Importe = 90m, IdConsorcio = -2, IdSubrubro = 12, IdUnidad = "" } },
+                lineasPago = new[] { new { CodigoValor = "EF", CodigoBanco = "000", MontoValor = 90m, VencimientoValor = DateTime.Today } } });
+            var fila = s.Llamar("MovimientosNoIdentificadosPeriodoConsorcio", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = DateTime.Today.ToString("yyyy-MM") }).Single();
+            Assert.Equal("Depósito sin identificar 90", fila["descripcion"] + " " + fila["importe"]);
+
+            // A box with no bank account behind it lists nothing
+            var filtro = new { schema = s.Esquema, idPeriodo = "", idPeriodoHasta = "", fechaDesde = DateTime.Today.ToString("yyyy-MM-dd"), fechaHasta = DateTime.Today.ToString("yyyy-MM-dd"),
+                cdValor = "EF", tipoMov = 0, paramSort = "", origenMov = "", idUsuario = -1, idCuenta = -2, idCaja = 77 };
+            Assert.Empty(s.Llamar("ListadoMovimientosPorCuentaSinAnulados", filtro));
         }
     }
 }

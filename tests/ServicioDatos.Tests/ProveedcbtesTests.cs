@@ -65,5 +65,48 @@ namespace ServicioDatos.Tests
             Assert.Equal(-1, (int)s.Llamar("PagarComprobante", Pago(250m))["Item1"]);
             Assert.Equal(-250m, (decimal)s.Llamar("SaldoValor", new { schema = s.Esquema, valor = "EF", fecha = DateTime.Today, idCaja = 1 }));
         }
+
+        [Fact]
+        public void PuedePagarseMiraCadaComprobanteYCadaOrden()
+        {
+            var anulado = Comprobante(100m);
+            var vigente = Comprobante(200m);
+            s.Sql(@"UPDATE proveed_cbtes_detalle SET anulado = true WHERE ""ID_CBTE"" = @p1;
+                    INSERT INTO proveed_opago (id, ""idProveedor"", anulado, ""aCuenta"") VALUES (801, 1, true, -50), (802, 1, false, -30)", anulado);
+            var cbtes = new[] { new { Id = anulado, Linea = 0, Saldo = 100m }, new { Id = vigente, Linea = 0, Saldo = 200m } };
+            Assert.False((bool)s.Llamar("PuedePagarse", new { schema = s.Esquema, cbtes }));
+            var pagos = new[] { new { Id = 801, Linea = 0, Saldo = -50m }, new { Id = 802, Linea = 0, Saldo = -30m } };
+            Assert.False((bool)s.Llamar("PuedePagarse", new { schema = s.Esquema, cbtes = (object)null, pagos }));
+        }
+
+        [Fact]
+        public void PagoACuentaEnLaCajaElegida()
+        {
+            Assert.Equal(0, (int)s.Llamar("ObtenerIdMovimientoUltimoPagoProveedor", new { schema = s.Esquema, idProveedor = 1, idUsuario = 7 }));
+            var pago = s.Llamar("PagarComprobante", new { schema = s.Esquema, dets = new object[0], totalValores = 100m, chbACuenta = true, idCaja = 2, idUsuario = 7, _totalAPagar = 0m,
+                idProveedor = 1, idOrden = -1, lineasPago = new[] { new { CodigoValor = "EF", MontoValor = 100m, VencimientoValor = DateTime.Today } } });
+            Assert.Equal(2, (int)s.Valor(@"SELECT ""idCaja"" FROM proveed_opago WHERE ""idUsuario"" = 7"));
+            Assert.Equal((int)pago["Item1"], (int)s.Llamar("ObtenerIdMovimientoUltimoPagoProveedor", new { schema = s.Esquema, idProveedor = 1, idUsuario = 7 }));
+        }
+
+        [Fact]
+        public void NotaDeCreditoSinPeriodoNoQuedaAMedias()
+        {
+            Assert.True((bool)s.Llamar("GuardarNotaCreditoProveedor", new { schema = s.Esquema, idProveedor = 1, idConsorcio = 1, idCuenta = 12, detalle = "Devolución", importe = 40m, idUsuario = 1 }));
+            Assert.Equal(-40m, (decimal)s.Valor(@"SELECT d.""VL_IMPORTE"" FROM proveed_cbtes c JOIN proveed_cbtes_detalle d ON d.""ID_CBTE"" = c.""ID_CBTE"" WHERE c.""VL_TOTAL"" = -40"));
+            // Building 2 has no period in course: neither the voucher nor its line is kept
+            Assert.False((bool)s.Llamar("GuardarNotaCreditoProveedor", new { schema = s.Esquema, idProveedor = 1, idConsorcio = 2, idCuenta = 12, detalle = "Devolución", importe = 50m, idUsuario = 1 }));
+            Assert.Equal(0L, (long)s.Valor(@"SELECT count(*) FROM proveed_cbtes WHERE ""VL_TOTAL"" = -50"));
+        }
+
+        [Fact]
+        public void EditarImputacionSinGrupoPrincipal()
+        {
+            var id = Comprobante(100m);
+            var cbtes = new[] { new { ID_CBTE = id, NO_LINEA = 0, CD_LIQUIDA_SUBRUBRO = 12, ID_UNIDAD = "00-000", VL_IMPORTE = 100m, DS_PERIODO = "2024-05", NO_CBTE_DETALLE = "A-0001" } };
+            var grupos = new[] { new { idMovimiento = id, nroLinea = 0, idGrupo = 5, importe = 100m, idConsorcio = 1, tipo = 3, idPeriodo = "2024-05" } };
+            Assert.True((bool)s.Llamar("GuardarEdicionComprobantesProveedores", new { schema = s.Esquema, cbtes, grupos }));
+            Assert.Equal(100m, (decimal)s.Valor(@"SELECT importe FROM movimientos_por_grupo WHERE ""idMovimiento"" = @p1 AND ""idGrupo"" = 5", id));
+        }
     }
 }

@@ -18,6 +18,10 @@ namespace ServicioDatos.Tests
             Assert.True((bool)s.Llamar("GuardarRubros", new { schema = s.Esquema, rubros = new[] { new { CD_LIQUIDA_RUBRO = id1, CD_LIQUIDA_SECCION = 5, DS_LIQUIDA_RUBRO = "Servicios públicos" } } }));
             var lista = s.Llamar("ListadoRubros", new { schema = s.Esquema, idConsorcio = 1 });
             Assert.Equal(new[] { id2 + " Sueldos", id1 + " Servicios públicos" }, lista.Select(r => r["CD_LIQUIDA_RUBRO"] + " " + r["DS_LIQUIDA_RUBRO"]));
+
+            // A rubro without id in the list is added
+            Assert.True((bool)s.Llamar("GuardarRubros", new { schema = s.Esquema, rubros = new[] { new { CD_LIQUIDA_RUBRO = 0, CD_LIQUIDA_SECCION = 6, DS_LIQUIDA_RUBRO = "Seguros" } } }));
+            Assert.Equal("Seguros", (string)s.Llamar("ListadoRubros", new { schema = s.Esquema, idConsorcio = 1 }).Last()["DS_LIQUIDA_RUBRO"]);
         }
     }
 }

@@ -31,6 +31,14 @@ namespace ServicioDatos.Tests
             cobranza["grupo_2"] = 3000m;
             Assert.True((bool)s.Llamar("GuardarLiquidacionExpensas", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05", egresos = new object[0], ingresos = new[] { cobranza }, config = (object)null }));
             Assert.Equal(new[] { 1850m, 3150m }, s.Llamar("CargarSaldosGruposParaAjuste", new { schema = s.Esquema, idConsorcio = 1 }).Select(g => (decimal)g["SaldoPrevio"]));
+
+            // A gain larger than the income sent
+            saldos = new[] { new { IdUnidad = "1", Redondeo = 175m } };
+            var cuentas = new[] { new { Id = "EF-000-0", Tipo = "EF", Caja = 1, Monto = 100m, Vencimiento = System.DateTime.Today, Titular = "Caja" } };
+            Assert.True((bool)s.Llamar("GuardarAjusteSaldosGrupos", new { schema = s.Esquema, idConsorcio = 1, saldos, cuentas, idCaja = 1, idUsuario = 1 }));
+            // The 75 of cash that covers the gap enters and leaves the box
+            Assert.Equal(175m, (decimal)s.Valor(@"SELECT sum(v.""VL_IMPORTE"") FROM caja_movim_valores v JOIN movimientos m ON m.id = v.""ID_MOVIM"" WHERE m.descripcion LIKE '%Ingreso' AND m.total = 175"));
+            Assert.Equal(75m, (decimal)s.Valor(@"SELECT sum(v.""VL_IMPORTE"") FROM caja_movim_valores v JOIN movimientos m ON m.id = v.""ID_MOVIM"" WHERE m.descripcion LIKE '%Egreso' AND m.total = 75"));
         }
     }
 }

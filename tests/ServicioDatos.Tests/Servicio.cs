@@ -44,7 +44,16 @@ namespace ServicioDatos.Tests
         }
 
         /// <summary>Runs SQL in the test's schema.</summary>
-        public void Sql(string sql, params object[] valores)
+        public void Sql(string sql, params object[] valores) => Ejecutar(sql, valores, c => c.ExecuteNonQuery());
+
+        /// <summary>Runs a query in the test's schema and returns its first column of the first row (null for none).</summary>
+        public object Valor(string sql, params object[] valores)
+        {
+            var valor = Ejecutar(sql, valores, c => c.ExecuteScalar());
+            return valor == DBNull.Value ? null : valor;
+        }
+
+        T Ejecutar<T>(string sql, object[] valores, Func<NpgsqlCommand, T> accion)
         {
             var cadena = new NpgsqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["ModeloDatos"].ConnectionString) { SearchPath = Esquema };
             using (var conexion = new NpgsqlConnection(cadena.ToString()))
@@ -53,7 +62,7 @@ namespace ServicioDatos.Tests
                 for (int i = 0; i < valores.Length; i++)
                     comando.Parameters.AddWithValue("p" + (i + 1), valores[i] ?? DBNull.Value);
                 conexion.Open();
-                comando.ExecuteNonQuery();
+                return accion(comando);
             }
         }
 

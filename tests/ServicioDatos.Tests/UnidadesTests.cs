@@ -36,5 +36,26 @@ namespace ServicioDatos.Tests
             var expensa = (int)DatosT2.Pendientes(s, "0001-0006").Single()["ID_CBTE"];
             Assert.Equal(-1, (int)s.Llamar("AnularComprobanteUnidad", new { schema = s.Esquema, idComprobante = expensa, idUsuario = 1 }));
         }
+
+        [Fact]
+        public void AvisosUnaVezPorUnidadYEncabezadoDeRecibo()
+        {
+            DatosT2.Unidad(s, 7, 100m);
+            s.Sql(@"UPDATE unidades SET ""CD_UNIDAD_TIPO"" = 'PT' WHERE ""ID_UNIDAD"" = '0001-0007'");
+            var avisos = s.Llamar("CargarAvisosRecibosUnidad", new { schema = s.Esquema, idConsorcio = 1, idPeriodo = "2024-05", incluirSaldoCero = true });
+            Assert.Single(avisos, a => (string)a["Unidad"] == "0001-0007");
+
+            // The receipt header keeps the building's tax id and gives the employee's apart
+            s.Sql(@"UPDATE consorcios SET ""DS_CONSORCIO_CUIT"" = '30-11111111-1';
+                    INSERT INTO proveed (""CD_PROVEEDOR"", ""DS_PROVEED_NOMBRE"", ""DS_PROVEED_CUIT"") VALUES (40, 'Encargado', '20-22222222-2');
+                    INSERT INTO convenios (id, numero) VALUES (41, '589/10');
+                    INSERT INTO obras_sociales (id, nombre) VALUES (42, 'OSPERYH');
+                    INSERT INTO relaciones (id_administracion, id_consorcio, id_empleado, id_convenio, id_obra_social, activa, fecha_ingreso) VALUES (0, 1, 40, 41, 42, true, '2020-01-01')");
+            var encabezado = s.Llamar("EncabezadoReciboSueldo", new { schema = s.Esquema, idAdministracion = 0, idProveedor = 40, idConsorcio = 1, idPeriodo = "2024-05" });
+            Assert.Equal("30-11111111-1 20-22222222-2", encabezado["CuitConsorcio"] + " " + encabezado["CuitProveedor"]);
+
+            // A manual generation that fails says so
+            Assert.Equal(Newtonsoft.Json.Linq.JTokenType.Null, s.Llamar("GenerarUnidadesManual", new { schema = s.Esquema, unis = new object[0] }).Type);
+        }
     }
 }

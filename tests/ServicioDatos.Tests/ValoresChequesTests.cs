@@ -22,6 +22,11 @@ namespace ServicioDatos.Tests
 
             var filtrados = s.Llamar("ListadoValores", new { schema = s.Esquema, soloEnCartera = false, titular = "pérez", entreDesde = 150m });
             Assert.Equal("CH-007-3", (string)filtrados.Single()["Id"]);
+
+            // Issued to the bank within the dates given
+            s.Sql(@"UPDATE caja_valores SET ""DT_EMISION"" = CASE ""NO_VALOR"" WHEN 1 THEN timestamp '2024-03-01' ELSE timestamp '2024-04-15 10:00' END");
+            var emitidos = s.Llamar("ListadoValores", new { schema = s.Esquema, soloEnCartera = false, emisionDesde = new System.DateTime(2024, 4, 1), emisionHasta = new System.DateTime(2024, 4, 15) });
+            Assert.Equal(new[] { "CH-007-2", "CH-007-3" }, emitidos.Select(v => (string)v["Id"]).OrderBy(v => v));
         }
     }
 }

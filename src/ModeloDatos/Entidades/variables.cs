@@ -9,5 +9,6 @@ namespace ModeloDatos
         public int id { get; set; }
         public string nombre { get; set; }
         public string descripcion { get; set; }
+        public string definicion { get; set; }
     }
 }

@@ -13,6 +13,7 @@ namespace ModeloDatos.Tipos
         public string Periodo { get; set; }
         public int IdProveedor { get; set; }
         public string NombreProveedor { get; set; }
+        public string CuitProveedor { get; set; }
         public string CalificacionProfesionalProveedor { get; set; }
         public string ObraSocialProveedor { get; set; }
         public string AfjpProveedor { get; set; }

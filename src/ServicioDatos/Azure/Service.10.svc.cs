@@ -247,9 +247,9 @@ namespace ServicioDatos.Azure
                     {
                         for (int c = 1; c < cbtes.Count; c++)
                         {
-                            _id = cbtes[c].Id;
-                            _linea = cbtes[c].Linea;
-                            var afip = contexto.proveed_cbtes_detalle.Where<proveed_cbtes_detalle>(l => l.ID_CBTE == _id && l.NO_LINEA == _linea);
+                            var _idCbte = cbtes[c].Id;
+                            var _lineaCbte = cbtes[c].Linea;
+                            var afip = contexto.proveed_cbtes_detalle.Where<proveed_cbtes_detalle>(l => l.ID_CBTE == _idCbte && l.NO_LINEA == _lineaCbte);
                             cbtesBD = cbtesBD.Union<proveed_cbtes_detalle>(afip);
                         }
                     }
@@ -276,8 +276,8 @@ namespace ServicioDatos.Azure
                     {
                         for (int p = 1; p < pagos.Count; p++)
                         {
-                            _id = pagos[p].Id;
-                            var afip = contexto.proveed_opago.Where<proveed_opago>(l => l.id == _id);
+                            var _idPago = pagos[p].Id;
+                            var afip = contexto.proveed_opago.Where<proveed_opago>(l => l.id == _idPago);
                             pagosBD = pagosBD.Union<proveed_opago>(afip);
                         }
                     }

@@ -86,9 +86,9 @@ namespace ServicioDatos.Azure
                     	
 					var movimientoGrupo = new movimientos_por_grupo();
 					movimientoGrupo.idConsorcio = idConsorcio;
-					// This requires an active (not annulled) group marked principal. Without one,
-					// FirstOrDefault returns null and reading .id throws.
-					movimientoGrupo.idGrupo = grupos.FirstOrDefault(g => g.principal == true).id;
+					// This takes the active (not annulled) group marked principal. Without one, the
+					// line gets no group (-1).
+					movimientoGrupo.idGrupo = grupos.FirstOrDefault(g => g.principal == true)?.id ?? -1;
 					movimientoGrupo.idMovimiento =  codmovimiento;
 					movimientoGrupo.nroLinea = nrolinea;
 					movimientoGrupo.idPeriodo = idPeriodo;
@@ -153,12 +153,14 @@ namespace ServicioDatos.Azure
                                     where gasto.TipoMovimiento == 1 // Gasto. 
                                     select gasto;
 
+                // Open lines are those of accounts that are not totalled; the others are shown
+                // only through their totals below.
                 var gastosAbiertos = from gasto in asientosGasto
                                      where
                                          movsPorGrupo.Any(
                                              mp =>
                                                  mp.idMovimiento == gasto.IdMovimiento && mp.nroLinea == gasto.IdReferenciaFila
-                                                )
+                                                ) && !ctasAgruparPorCuenta.Contains(gasto.IdCuenta) && !ctasAgruparPorProveedor.Contains(gasto.IdCuenta) && !ctasAgruparAmbas.Contains(gasto.IdCuenta)
                                      select gasto;
 
                 var gastosGrupos = from gasto in asientosGasto
@@ -254,7 +256,7 @@ namespace ServicioDatos.Azure
                                       group gasto by new { gasto.IdCuenta, gasto.IdProveedor} into g
                                       select new LineaGastos {
                                           IdMovimiento = 0,
-                                          IdGasto = g.First().IdGasto,
+                                          IdGasto = g.First().IdImporte,
                                           IdProveedor = g.Key.IdProveedor,
                                           NombreProveedor = g.First().NombreProveedor,
                                           IdCuenta = g.Key.IdCuenta,
@@ -489,10 +491,10 @@ namespace ServicioDatos.Azure
                     contexto.liquida_rubros.WhereIn(r => r.CD_LIQUIDA_RUBRO, rubros.Select(ru => ru.CD_LIQUIDA_RUBRO));
 
                 #region Update/Insert de los enviados
-                // Each rubro sent is attached and saved as an update of an existing row with the
-                // same key.
+                // Each rubro sent with an id is attached and saved as an update of the existing
+                // row with that key; one without (0) is inserted.
                 foreach (var rubro in rubros)
-                    contexto.Entry(rubro).State = System.Data.Entity.EntityState.Modified;
+                    contexto.Entry(rubro).State = rubro.CD_LIQUIDA_RUBRO > 0 ? System.Data.Entity.EntityState.Modified : System.Data.Entity.EntityState.Added;
                 #endregion
 
                 contexto.SaveChanges();

@@ -65,12 +65,11 @@ namespace ServicioDatos.Azure
         public int ObtenerIdMovimientoUltimoPagoProveedor(string schema, int idProveedor, int idUsuario)
         {
             using (var contexto = Modelo.ObtenerContexto (schema)) {
-                // Max over an int sequence with no matching rows does not return zero, so a caller
-                // with no payments gets an exception instead of a value.
+                // With no payments, 0 is returned.
                 return (from o in contexto.proveed_opago
                         where o.idProveedor == idProveedor
                         && o.idUsuario == idUsuario
-                        select o.idMovimiento).Max ();
+                        select (int?)o.idMovimiento).Max () ?? 0;
             }
         }
         /// <summary>

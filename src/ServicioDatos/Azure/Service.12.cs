@@ -205,9 +205,7 @@ namespace ServicioDatos.Azure
                 _enc.CalificacionProfesionalProveedor = _convenio.numero;
                 _enc.ObraSocialProveedor = _obraSocial.nombre;
                 _enc.AfjpProveedor = "";
-                // This overwrites the consorcio CUIT set above with the provider's CUIT, so the
-                // header carries the provider's value.
-                _enc.CuitConsorcio = _proveed.DS_PROVEED_CUIT;
+                _enc.CuitProveedor = _proveed.DS_PROVEED_CUIT;
                 // fecha_ingreso must be set on the relation, or Value throws.
                 _enc.FechaIngreso = _relacion.fecha_ingreso.Value.DateTime;
 

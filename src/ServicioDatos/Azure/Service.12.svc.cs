@@ -473,9 +473,9 @@ namespace ServicioDatos.Azure
                     return true;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // ignored
+                LogException(e);
             }
             return false;
         }

@@ -304,10 +304,11 @@ namespace ServicioDatos.Azure
                                 var nuevoId = 0L;
 
                                 // The next id is the table maximum plus one. The Max query reads
-                                // only saved rows, so rows added earlier in this loop are not
-                                // counted and several concepts can receive the same id.
+                                // only saved rows, so rows added earlier in this loop are counted
+                                // from the context's local rows.
                                 if (contexto.liquida_grupo_unidades.Any())
                                     nuevoId = contexto.liquida_grupo_unidades.Max(l => l.id);
+                                nuevoId = contexto.liquida_grupo_unidades.Local.Select(l => l.id).Concat(new[] { nuevoId }).Max();
 
                                 contexto.liquida_grupo_unidades.Add(
                                     new liquida_grupo_unidades()
@@ -532,7 +533,8 @@ namespace ServicioDatos.Azure
         /// <summary>
         /// Inserts units flagged "A" that do not exist yet, and updates selected fields on existing
         /// units that are not flagged "A". Existing units flagged "A" and new units without the
-        /// flag are ignored. Every error is swallowed, and the returned list is always empty.
+        /// flag are ignored. The returned list is empty, or null when anything fails (nothing is
+        /// saved then).
         /// </summary>
         public System.Collections.Generic.IList<ModeloDatos.Tipos.ComboItem> GenerarUnidadesManual(string schema, System.Collections.Generic.IList<unidades> unis)
         {
@@ -545,7 +547,7 @@ namespace ServicioDatos.Azure
                     try
                     {
                         // All incoming units are assumed to share the first unit's consortium. An
-                        // empty list throws, and that exception is swallowed below.
+                        // empty list throws, and the call returns null.
                         var idConsorcio = unis.FirstOrDefault().CD_CONSORCIO;
                         var unisActuales = contexto.unidades.Where(u => u.CD_CONSORCIO == idConsorcio).ToList();
                         var liquidaGrupo =
@@ -568,10 +570,10 @@ namespace ServicioDatos.Azure
                                         var nuevoId = 0L;
 
                                         // Same id scheme as in GuardarUnidad: the maximum saved id
-                                        // plus one, without counting rows added earlier in this
-                                        // loop.
+                                        // or id added earlier, plus one.
                                         if (contexto.liquida_grupo_unidades.Any())
                                             nuevoId = contexto.liquida_grupo_unidades.Max(l => l.id);
+                                        nuevoId = contexto.liquida_grupo_unidades.Local.Select(l => l.id).Concat(new[] { nuevoId }).Max();
 
                                         contexto.liquida_grupo_unidades.Add(
                                             new liquida_grupo_unidades()
@@ -602,7 +604,7 @@ namespace ServicioDatos.Azure
                         contexto.SaveChanges();
                         transaccion.Commit();
                     }
-                    catch { }
+                    catch { return null; }
                     return pos;
                 }
             }
@@ -680,10 +682,8 @@ namespace ServicioDatos.Azure
                     var unidadesConSaldoCero = CargarUnidadesDeConsorcio(contexto, idConsorcio);
                     foreach (var uni in unidadesConSaldoCero)
                     {
-                        // A unit is skipped only if it is already in the list and is not of type
-                        // "PT". Units of type "PT" are therefore added again with a zero balance
-                        // even when they already appear.
-                        if (unidadesConIntereses.Any(u => u.ID_UNIDAD == uni.ID_UNIDAD && uni.CD_UNIDAD_TIPO != "PT")) continue;
+                        // A unit already in the list is skipped.
+                        if (unidadesConIntereses.Any(u => u.ID_UNIDAD == uni.ID_UNIDAD)) continue;
 
                         unidadesConIntereses.Add(new ModeloDatos.Tipos.TUnidadesCbtesRecibosIntereses
                         {
@@ -709,13 +709,13 @@ namespace ServicioDatos.Azure
                     item.Add("Pago_Electronico", consorcio.LG_INDICA_MEDIO_PAGO_ELECTRONICO);
                     item.Add("Partes", new List<Dictionary<string, object>>());
 
-                    // When the unit has a water balance, one part is added carrying VL_SALDO under
+                    // When the unit has a water balance, one part is added carrying SALDO_AGUA under
                     // the "Agua" key, while the top level keeps "Agua" at 0.
                     if (unidad.SALDO_AGUA > 0)
                     {
                         var itemAgua = new Dictionary<string, object>();
                         itemAgua.Add("Expensa", 0);
-                        itemAgua.Add("Agua", unidad.VL_SALDO);
+                        itemAgua.Add("Agua", unidad.SALDO_AGUA);
                         (item["Partes"] as List<Dictionary<string, object>>).Add(itemAgua);
                     }
 

@@ -152,8 +152,9 @@ namespace ServicioDatos.Azure
                     .FirstOrDefault(u => u.ID_USUARIO == idUsuario);
 
                 // LockoutEnd is cleared only on the returned object; nothing is saved back. When
-                // no user has the id, usuario is null and this line throws.
-                usuario.LockoutEnd = null;
+                // no user has the id, null is returned.
+                if (usuario != null)
+                    usuario.LockoutEnd = null;
                 return usuario;
             }
         }

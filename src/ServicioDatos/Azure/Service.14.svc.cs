@@ -125,7 +125,8 @@ namespace ServicioDatos.Azure {
 
 		public usuarios IniciarSesion(string nombre, string clave) {
 			using (var contexto = Modelo.ObtenerContexto("adminglobal")) {
-				var user = contexto.usuarios.SingleOrDefault(u => u.CD_USUARIO == nombre && u.DS_PASS == clave && !u.LG_ANULADO);
+				var _clave = Password.HexString(clave);
+				var user = contexto.usuarios.SingleOrDefault(u => u.CD_USUARIO == nombre && u.DS_PASS == _clave && !u.LG_ANULADO);
 				if (user != null) {
 					var confs = from c in contexto.configuracion_escritorio where c.id_usuario == user.ID_USUARIO select c;
 					user.configuracion_escritorio = new List<configuracion_escritorio>();
@@ -185,8 +186,7 @@ namespace ServicioDatos.Azure {
 				var users = from unidad in query
 							select new UsuarioConPass
 							{
-								Nombre = unidad.nombre,
-								Pass = contexto.usuarios.Any(u => u.CD_USUARIO == unidad.nombre) ? "true" : "false"
+								Nombre = unidad.nombre
 							};
 				var lista = users.ToList();
 				foreach (var usuario in lista)
@@ -195,6 +195,8 @@ namespace ServicioDatos.Azure {
 					var elige = palabras[0];
 					if (elige.EndsWith("_")) elige = elige.Remove(elige.Length - 1);
 					usuario.Nombre = elige.Replace(" ", "");
+					var nombreUsuario = usuario.Nombre;
+					usuario.Pass = contexto.usuarios.Any(u => u.CD_USUARIO == nombreUsuario) ? "true" : "false";
 				}
 				return lista.OrderBy(u=>u.Nombre).ToList();
 			}

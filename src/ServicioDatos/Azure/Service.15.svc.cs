@@ -184,6 +184,9 @@ namespace ServicioDatos.Azure
         {
             using (var contexto = Modelo.ObtenerContexto(schema))
             {
+                // Only the definition of a stored variable is run.
+                if (!contexto.variables.Any(v => v.definicion == def))
+                    throw new FaultException("La definición no es la de una variable.");
                 var valor = Modelo.EjecutarSqlEscalar<object>(contexto, def, new Dictionary<string, object>
                 {
                     {"@idRelacion", idRelacion},
@@ -216,6 +219,8 @@ namespace ServicioDatos.Azure
             {
                 using (var contexto = Modelo.ObtenerContexto(schema))
                 {
+                    if (!contexto.variables.Any(v => v.definicion == def))
+                        throw new FaultException("La definición no es la de una variable.");
                     var valor = Modelo.EjecutarSqlEscalar<object>(contexto, def, new Dictionary<string, object>
                     {
                         {"@idRelacion", idRelacion},

@@ -93,10 +93,9 @@ namespace ServicioDatos.Azure
             }));
 
             
-            // gastosDetalle.FirstOrDefault() is null when the period has no expenses, so this line
-            // throws NullReferenceException on an empty period before any grouped line is
-            // returned.
-            IList<TSelectEgresosPeriodo> selectReporteConsorcios = this.context.TEGRESOSPERIODOSELECT(periodoDesde, periodoHasta, gastosDetalle.FirstOrDefault().IdConsorcio, null);
+            // gastosDetalle.FirstOrDefault() is null when the period has no expenses; the current
+            // consorcio, which the detail list was read for, is used then.
+            IList<TSelectEgresosPeriodo> selectReporteConsorcios = this.context.TEGRESOSPERIODOSELECT(periodoDesde, periodoHasta, gastosDetalle.FirstOrDefault()?.IdConsorcio ?? this.ConsorcioActual, null);
             // Only account-and-supplier rows whose account is also in ctasAgruparAmbas reach this
             // grouping. They are grouped again by account alone, so one account can appear both
             // per supplier (line 64) and once in total here.
@@ -246,15 +245,15 @@ namespace ServicioDatos.Azure
                 int ultimoRecibo = (from r in this.context.caja_movimientos
                                     where
                                         r.ID_CONSORCIO == idConsorcio &&
-                                        r.eliminado == false &&
+                                        r.eliminado == true &&
                                         r.fecha_pago >= periodoDesde && r.fecha_pago <= periodoHasta &&
                                         (r.ID_RECIBO == soloUnRecibo || !soloUnRegistro)
                                     orderby r.ID_RECIBO descending
-                                    select r.ID_RECIBO).First();
+                                    select r.ID_RECIBO).FirstOrDefault();
                 idsRecibos = (from r in this.context.caja_movimientos
                               where
                                   r.ID_CONSORCIO == idConsorcio &&
-                                  r.eliminado == false &&
+                                  r.eliminado == true &&
                                   r.ID_RECIBO == ultimoRecibo
                               select r.ID_RECIBO);
             }
@@ -459,13 +458,13 @@ namespace ServicioDatos.Azure
 
             #endregion Técnica de mierda
 
-            // titulares is an in-memory list crossed with the cheque table. When no titular was
-            // given the list is empty and this cross join returns no cheques. Any null filter is
-            // ignored, and estado 0 means all states.
+            // Only the ids of the titulares found are used, and only when a titular was given.
+            // Any null filter is ignored, and estado 0 means all states.
+            var idsTitulares = titulares.Select(p => p.ID_PERSONA).ToList();
+            var sinTitular = string.IsNullOrEmpty(titular);
             return (from f in this.context.factura_cheques
-                    from p in titulares
                     where (f.alta >= altaDesde || altaDesde == null) && (f.venc <= venceDesde || venceDesde == null) && (f.cuenta.Equals(cdUsuario) || cdUsuario == null) &&
-                          (f.persona_id == p.ID_PERSONA || titular == null) && (f.condic_iva.Equals(cdBanco) || cdBanco == null) && (f.cuit >= entreDesde || entreDesde == null) &&
+                          (idsTitulares.Contains(f.persona_id) || sinTitular) && (f.condic_iva.Equals(cdBanco) || cdBanco == null) && (f.cuit >= entreDesde || entreDesde == null) &&
                           (f.cuit <= entreHasta || entreHasta == null) && (f.numero >= numeroDesde || numeroDesde == null) && (f.numero <= numeroHasta || numeroHasta == null) &&
                           (f.id_chequera == nroChequera || nroChequera == null) && (f.estado == estado || estado == 0) && f.id_consorcio == consorcio
                     select f).ToList();

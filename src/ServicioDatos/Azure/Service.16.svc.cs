@@ -143,8 +143,8 @@ namespace ServicioDatos.Azure
                         cmd.Connection.Close();
                 }
 
-                // Holds, per unit, the amount of an unconfigured concept moved into debitos. The
-                // second pass subtracts it when it builds the closing balance.
+                // Holds, per unit, the sum of the amounts of unconfigured concepts moved into
+                // debitos. The second pass subtracts it when it builds the closing balance.
                 var sumasPorLinea = new Dictionary<string, decimal>(Distribucion.Lineas.Count);
                 foreach (var linea in Distribucion.Lineas)
                 {
@@ -201,7 +201,7 @@ namespace ServicioDatos.Azure
                                 linea["idConcepto_" + cbteDistribIdConcepto.idConcepto] = decimal.Zero;
                                 SumaImporteLineaMalConfigurada += cbteDistribIdConcepto.VL_TOTAL;
                                 linea.debitos = SumaImporteLineaMalConfigurada;
-                                sumasPorLinea[cbteDistribIdConcepto.ID_UNIDAD] = cbteDistribIdConcepto.VL_TOTAL;
+                                sumasPorLinea[cbteDistribIdConcepto.ID_UNIDAD] = (sumasPorLinea.ContainsKey(cbteDistribIdConcepto.ID_UNIDAD) ? sumasPorLinea[cbteDistribIdConcepto.ID_UNIDAD] : decimal.Zero) + cbteDistribIdConcepto.VL_TOTAL;
                             }
                         }
                         else if (detalleExpensa != null)
@@ -235,9 +235,8 @@ namespace ServicioDatos.Azure
                     // unconfigured amount) + creditos + period interest.
                     SALDO_APERTURA_2 += ListCbtesUnidad.Sum(x => x.VL_EFECTIVO_RECIBO);
                     // The amounts of unconfigured concepts were already added into debitos in the
-                    // first pass, so the value recorded for the unit in sumasPorLinea is taken
-                    // back out here. Only one value per unit is kept there, so a unit with several
-                    // such concepts has only the last one subtracted.
+                    // first pass, so their sum recorded for the unit in sumasPorLinea is taken
+                    // back out here.
                     SALDO_APERTURA_2 += d - (sumasPorLinea.ContainsKey(linea.idUnidad) ? sumasPorLinea[linea.idUnidad] : decimal.Zero);
                     SALDO_APERTURA_2 += c;
                     SALDO_APERTURA_2 += m;

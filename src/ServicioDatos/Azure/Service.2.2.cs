@@ -62,6 +62,20 @@ namespace ServicioDatos.Azure
                     cheques = cheques.Where(valor => valor.DT_ALTA <= hasta);
                 }
 
+                // Emision desde
+                if (emisionDesde.HasValue)
+                {
+                    cheques = cheques.Where(valor => valor.DT_EMISION >= emisionDesde);
+                }
+
+                // Emision hasta
+                if (emisionHasta.HasValue)
+                {
+                    // Same one-day extension as the registration bound.
+                    var eHasta = emisionHasta.Value.AddDays(1);
+                    cheques = cheques.Where(valor => valor.DT_EMISION <= eHasta);
+                }
+
                 // Vence desde
                 if (venceDesde.HasValue)
                 {

@@ -624,6 +624,8 @@ namespace ServicioDatos.Azure
                                                 cheque.DS_TITULAR = cmv.DS_TITULAR;
                                                 cheque.DT_VENCE = cmv.DT_VENCE;
                                                 cmv.id_cheque = cheque.id;
+                                                cmv.movimientos = movimiento;
+                                                contex.caja_movim_valores.Add(cmv);
                                             }
                                             break;
                                         case "BD":
@@ -690,6 +692,7 @@ namespace ServicioDatos.Azure
                                 };
                                 detalles.Add(mdetalle);
                                 unidadRecibo.total += totalEfectivo + totalValores - totalPago;
+                                unidadRecibo.aCuenta += totalPago - (totalEfectivo + totalValores);
 
                                 cbteDeRecibo = new unidades_recibos
                                 {
@@ -706,7 +709,7 @@ namespace ServicioDatos.Azure
                                     LG_ANULADO = false,
                                     LG_IMPRESO = false,
                                     VL_TOTAL = totalEfectivo + totalValores - totalPago,
-                                    VL_ACUENTA = totalEfectivo + totalValores - totalPago,
+                                    VL_ACUENTA = totalPago - (totalEfectivo + totalValores),
                                     VL_SALDO = totalPago - (totalEfectivo + totalValores),
                                     interes = 0,
                                     unidades_recibo = unidadRecibo
@@ -896,6 +899,8 @@ namespace ServicioDatos.Azure
                                                 cheque.DS_TITULAR = cmv.DS_TITULAR;
                                                 cheque.DT_VENCE = cmv.DT_VENCE;
                                                 cmv.id_cheque = cheque.id;
+                                                cmv.movimientos = movimiento;
+                                                contex.caja_movim_valores.Add(cmv);
                                             }
                                             break;
                                         case "BD":

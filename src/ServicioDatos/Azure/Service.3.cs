@@ -360,15 +360,11 @@ namespace ServicioDatos.Azure
                     conceptoCompleto["descripcion"] = concepto.descripcion;
                     conceptoCompleto["id"] = concepto.id;
                     conceptoCompleto["modalidad"] = concepto.modalidad;
-                    // The key "idconsorcio" is assigned five times here; only the last assignment
-                    // (redondeo) remains in the dictionary, so idgrupo, modalidad, nombre and
-                    // ordencalculo do not travel under that key.
-                    conceptoCompleto["idconsorcio"] = concepto.idgrupo;
-                    conceptoCompleto["idconsorcio"] = concepto.modalidad;
-                    conceptoCompleto["idconsorcio"] = concepto.nombre;
+                    conceptoCompleto["idconsorcio"] = concepto.idconsorcio;
+                    conceptoCompleto["idgrupo"] = concepto.idgrupo;
                     conceptoCompleto["orden"] = concepto.orden;
-                    conceptoCompleto["idconsorcio"] = concepto.ordencalculo;
-                    conceptoCompleto["idconsorcio"] = concepto.redondeo;
+                    conceptoCompleto["ordencalculo"] = concepto.ordencalculo;
+                    conceptoCompleto["redondeo"] = concepto.redondeo;
                     var grupo = grupos.FirstOrDefault(g => g.id == concepto.idgrupo);
                     conceptoCompleto["nombre_grupo"] = grupo != null ? grupo.DS_LIQUIDA_GRUPO : "";
                     conceptosCompletos.Add(conceptoCompleto);

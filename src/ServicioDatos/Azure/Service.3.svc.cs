@@ -77,7 +77,7 @@ namespace ServicioDatos.Azure
                     IdRecibo = a.a.grupo.Key.idRecibo,
                     IdConsorcio = idConsorcio,
                     IdUnidad = a.a.grupo.Key.idUnidad,
-                    Importe = a.a.grupo.First().importe,
+                    Importe = a.a.grupo.Sum(d => d.importe),
                     Anulado = a.a.grupo.First().anulado ?? false,
                     Tipo = a.a.grupo.First().tipo,
                     FechaRecibo = a.recibo.fecha,
@@ -87,7 +87,8 @@ namespace ServicioDatos.Azure
                     IdCaja = a.a.grupo.First().idCaja,
                     IdUsuario = a.a.grupo.First().idUsuario,
                     TipoDoc = a.a.grupo.First().tipoDoc,
-                    IdDoc = a.a.grupo.First().idDoc
+                    IdDoc = a.a.grupo.First().idDoc,
+                    NombreUnidad = a.a.unidadInfo.NO_UNIDAD + "-" + (a.a.unidadInfo.DS_PISO ?? "") + " " + (a.a.unidadInfo.DS_LETRA ?? "") + " " + (a.a.unidadInfo.DS_LIQUIDACION_NOMBRE ?? "")
                 }
                 ).ToList();
 

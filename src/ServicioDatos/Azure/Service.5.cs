@@ -345,7 +345,7 @@ namespace ServicioDatos.Azure
                 // Each detail's gross amount is computed against the full list of loaded concepts,
                 // so formulas can refer to the other concepts of the same settlement. The detail
                 // objects are modified in place and returned.
-                detalle.MontoBruto = ValoresVariables.ObtenerValor(conceptosFormula.FirstOrDefault(c => c.id == detalle.IdConcepto), conceptosFormula, null, liquidacion, false);
+                detalle.MontoBruto = ValoresVariables.ObtenerValor(conceptosFormula.FirstOrDefault(c => c != null && c.id == detalle.IdConcepto), conceptosFormula, null, liquidacion, false);
             }
             return detalles;
         }

@@ -16,14 +16,16 @@ namespace ServicioDatos.Azure
 
         /// <summary>
         /// Deletes the interest charges of the period in progress whose balance still equals the
-        /// charged interest, so only charges with nothing paid are removed. Always returns true
-        /// once the save succeeds.
+        /// charged interest, so only charges with nothing paid are removed. Returns false when the
+        /// consortium has no period in progress, and true once the save succeeds.
         /// </summary>
         public bool RevertirIntereses(string schema, int idConsorcio)
         {
             using (ModeloDatosContext modelo = Modelo.ObtenerContexto(schema))
             {
                 var peri = modelo.periodos.FirstOrDefault(p => p.idConsorcio == idConsorcio && p.enCurso == true);
+                if (peri == null)
+                    return false;
                 var intereses = modelo.intereses.Where(i => i.idConsorcio == idConsorcio && i.alPeriodo == peri.periodo && i.interes == i.saldo).ToList();
                 if (intereses.Any())
                     modelo.intereses.RemoveRange(intereses);
@@ -263,7 +265,7 @@ namespace ServicioDatos.Azure
                         }
                         else
                         {
-                            var maxDeBD = liqui.liquidacion_detalle.Max(l => l.linea);
+                            var maxDeBD = liqui.liquidacion_detalle.Select(l => l.linea).DefaultIfEmpty().Max();
                         }
 
                         var detallesNuevos = new List<liquidacion_detalle>();
@@ -307,7 +309,7 @@ namespace ServicioDatos.Azure
                     // date and a new settlement gets today's date.
                     if (liqui.fecha.Year <= 1)
                         if (liqui.id > 0)
-                            liqui.fecha = contexto.liquidacion.FirstOrDefault(l => l.id == liqui.id).fecha;
+                            liqui.fecha = contexto.liquidacion.AsNoTracking().FirstOrDefault(l => l.id == liqui.id).fecha;
                         else
                             liqui.fecha = DateTime.Today;
 
@@ -379,7 +381,7 @@ namespace ServicioDatos.Azure
                     // month 4 is added above and the loop adds months 5 and 6.
                     int meses = DateTime.Today.Month - mes;
                     int anios = (DateTime.Today.Year - anio);
-                    if (anios > 0)
+                    if (anios != 0)
                     {
                         meses += anios * 12;
                     }

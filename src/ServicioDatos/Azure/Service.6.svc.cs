@@ -28,7 +28,8 @@ namespace ServicioDatos.Azure
             using (var db = Modelo.ObtenerContexto(schema))
             {
 
-                return db.liquidacion_detalle.Include("liquidacion").Where(detalle => detalle.liquidacion.id == idLiquidacion)
+                return db.liquidacion_detalle.Include("liquidacion").Where(detalle => detalle.liquidacion.id == idLiquidacion
+                        && (!soloConceptosActivos || db.conceptos_salariales.Any(c => c.id == detalle.id_concepto && c.activo)))
                     .OrderBy(detalle => detalle.linea)
                     .Select(detalle => new TLiquidacionDetalle()
                 {
@@ -157,8 +158,8 @@ namespace ServicioDatos.Azure
                     TotalNeto = liq.total_neto,
                     Nombre = liq.nombre,
                     ComprobantesGenerados = liq.comprobantes_generados,
-                    NombreProveedor = contexto.proveed.FirstOrDefault(p=> p.CD_PROVEEDOR == liq.id_proveedor).DS_PROVEED_NOMBRE,
-                    NombreUsuarioCarga = contexto.usuarios.FirstOrDefault(u=> u.ID_USUARIO == liq.id_usuario_carga).DS_USUARIO,
+                    NombreProveedor = contexto.proveed.FirstOrDefault(p=> p.CD_PROVEEDOR == liq.id_proveedor)?.DS_PROVEED_NOMBRE,
+                    NombreUsuarioCarga = contexto.usuarios.FirstOrDefault(u=> u.ID_USUARIO == liq.id_usuario_carga)?.DS_USUARIO,
                     ExtraData = (!string.IsNullOrWhiteSpace(liq.Data) ? JsonConvert.DeserializeObject<ModeloDatos.ExtraDataLiquidacion>(liq.Data) : null)
                 }).ToList();
             }

@@ -146,9 +146,10 @@ namespace ServicioDatos.Azure
                 contexto.SaveChanges();
                 return _Grupos;
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // Any failure, including a database error, returns null. Validation errors return
+                LogException(e);
+                // Any failure, including a database error, is logged and returns null. Validation errors return
                 // instead a single group with id -1 and the message in DS_LIQUIDA_GRUPO.
                 return null;
             }

@@ -102,9 +102,9 @@ namespace ServicioDatos.Azure
                                     idMovimiento = mov.id,
                                     idPeriodo = DateTime.Now.ToString("yyyy-MM"),
                                     nroLinea = d.Linea,
-                                    id_valor = lineasPago[0].CodigoValor + "-" + lineasPago[0].CodigoBanco + "-" + lineasPago[0].CodigoValor == "EF" ?
+                                    id_valor = lineasPago[0].CodigoValor + "-" + lineasPago[0].CodigoBanco + "-" + (lineasPago[0].CodigoValor == "EF" ?
                                         mov.id.ToString("00000000") :
-                                        lineasPago[0].NumeroValor
+                                        lineasPago[0].NumeroValor)
                                 };
 
                                 cv.conciliaciones.Add(concil);
@@ -149,8 +149,7 @@ namespace ServicioDatos.Azure
                                     CD_BANCO_CUENTA = 0
                                 };
                                 // Incoming cheques are not attached here; the CH branch adds the
-                                // row only after the new cheque record has an id, or leaves it out
-                                // when the cheque already exists.
+                                // row once the cheque record, new or existing, is known.
                                 if (!(idValorTipo == "CH" && tipo == 0))
                                 {
                                     valores.movimientos = mov;
@@ -232,6 +231,8 @@ namespace ServicioDatos.Azure
                                                 existe.DT_VENCE = lp.VencimientoValor;
                                                 existe.CD_VALOR_ESTADO = "P";
                                                 valores.id_cheque = existe.id;
+                                                valores.movimientos = mov;
+                                                cv.caja_movim_valores.Add(valores);
                                             }
                                         }
                                         else
@@ -369,7 +370,7 @@ namespace ServicioDatos.Azure
                                         continue;
                                     default:
                                         // Payment types not listed here get no value row beyond
-                                        // the one created above.
+                                        // the one created above, which is saved before the commit.
                                         continue; //Otros medios de pago
                                 }
                                 if (idValorTipo == "EC")
@@ -417,6 +418,7 @@ namespace ServicioDatos.Azure
                             }
                         }
                         
+                        cv.SaveChanges();
                         transac.Commit();
                         return 0;
                     }
@@ -758,16 +760,16 @@ namespace ServicioDatos.Azure
                                 var items1 = resultvc.Where(r => r.Field<int>(NombresPropiedades.Propiedades.ID_MOVIMIENTO_DETALLE) == d && r.Field<string>(NombresPropiedades.Propiedades.ID_VALOR) == c).ToList();
                                 if (items1.Any())
                                 {
-                                    rtn.Add(ids[i].ToString(), result.Where(r => r.Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) == items1[0].Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) && r.Field<string>(NombresPropiedades.Propiedades.PERIODO) == items1[0].Field<string>(NombresPropiedades.Propiedades.PERIODO) && r.Field<byte>(NombresPropiedades.Propiedades.NO_LINEA) == items1[0].Field<byte>(NombresPropiedades.Propiedades.NO_LINEA)).Concat(data.Where(r => r[NombresPropiedades.Propiedades.MOVIMIENTO].ToString() == items1[0].Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) && r[NombresPropiedades.Propiedades.PERIODO].ToString() == items1[0].Field<string>(NombresPropiedades.Propiedades.PERIODO) && r[NombresPropiedades.Propiedades.NO_LINEA] == items1[0].Field<byte>(NombresPropiedades.Propiedades.NO_LINEA).ToString(""))).ToList<IDictionary<string, object>>());
+                                    rtn.Add(ids[i].ToString(), result.Where(r => r.Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) == items1[0].Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) && r.Field<string>(NombresPropiedades.Propiedades.PERIODO) == items1[0].Field<string>(NombresPropiedades.Propiedades.PERIODO) && r.Field<byte>(NombresPropiedades.Propiedades.NO_LINEA) == items1[0].Field<byte>(NombresPropiedades.Propiedades.NO_LINEA)).Concat(data.Where(r => r[NombresPropiedades.Propiedades.MOVIMIENTO].ToString() == items1[0].Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) && r[NombresPropiedades.Propiedades.PERIODO].ToString() == items1[0].Field<string>(NombresPropiedades.Propiedades.PERIODO) && r[NombresPropiedades.Propiedades.NO_LINEA] as string == items1[0].Field<byte>(NombresPropiedades.Propiedades.NO_LINEA).ToString(""))).ToList<IDictionary<string, object>>());
                                 }
                                 else
                                 {
-                                    rtn.Add(ids[i].ToString(), result.Where(r => r.Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) == ids[i].ToString() && r.Field<string>(NombresPropiedades.Propiedades.PERIODO) == init && r.Field<byte>(NombresPropiedades.Propiedades.NO_LINEA) == 1).Concat(data.Where(r => r[NombresPropiedades.Propiedades.MOVIMIENTO].ToString() == ids[i].ToString() && r[NombresPropiedades.Propiedades.PERIODO].ToString() == init && r[NombresPropiedades.Propiedades.NO_LINEA] == "1")).ToList<IDictionary<string, object>>());
+                                    rtn.Add(ids[i].ToString(), result.Where(r => r.Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) == ids[i].ToString() && r.Field<string>(NombresPropiedades.Propiedades.PERIODO) == init && r.Field<byte>(NombresPropiedades.Propiedades.NO_LINEA) == 1).Concat(data.Where(r => r[NombresPropiedades.Propiedades.MOVIMIENTO].ToString() == ids[i].ToString() && r[NombresPropiedades.Propiedades.PERIODO].ToString() == init && r[NombresPropiedades.Propiedades.NO_LINEA] as string == "1")).ToList<IDictionary<string, object>>());
                                 }
                             }
                             else
                             {
-                                rtn.Add(ids[i].ToString(), result.Where(r => r.Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) == ids[i].ToString() && r.Field<string>(NombresPropiedades.Propiedades.PERIODO) == init && r.Field<byte>(NombresPropiedades.Propiedades.NO_LINEA) == 1).Concat(data.Where(r => r[NombresPropiedades.Propiedades.MOVIMIENTO].ToString() == ids[i].ToString() && r[NombresPropiedades.Propiedades.PERIODO].ToString() == init && r[NombresPropiedades.Propiedades.NO_LINEA] == "1")).ToList<IDictionary<string, object>>());
+                                rtn.Add(ids[i].ToString(), result.Where(r => r.Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) == ids[i].ToString() && r.Field<string>(NombresPropiedades.Propiedades.PERIODO) == init && r.Field<byte>(NombresPropiedades.Propiedades.NO_LINEA) == 1).Concat(data.Where(r => r[NombresPropiedades.Propiedades.MOVIMIENTO].ToString() == ids[i].ToString() && r[NombresPropiedades.Propiedades.PERIODO].ToString() == init && r[NombresPropiedades.Propiedades.NO_LINEA] as string == "1")).ToList<IDictionary<string, object>>());
                             }
                         }
                         else
@@ -824,13 +826,13 @@ namespace ServicioDatos.Azure
                     var data = new List<IDictionary<string, object>>();
                     foreach (var row2 in resDecCab2)
                     {
+                        // Each row becomes one object holding all of its column values.
+                        var dd = new ExpandoObject();
                         foreach (var r in row2)
                         {
-                            // Each row becomes a separate single-key object, one per column value.
-                            var dd = new ExpandoObject();
                             ((IDictionary<string, object>)dd).TryAdd(r.Key, r.Value);
-                            data.Add(dd);
                         }
+                        data.Add(dd);
                     }
                     
                     var rtn = new List<IDictionary<string, object>>();

@@ -102,13 +102,13 @@ namespace ServicioDatos.Azure
                                                                                         .ToString
                                                                        ("yyyy-MM"), 
                                                                    nroLinea = tMovVario.Linea, 
-                                                                   id_valor = linea.CodigoValor + "-" + linea.CodigoBanco + "-" + linea.CodigoValor == "EF"
+                                                                   id_valor = linea.CodigoValor + "-" + linea.CodigoBanco + "-" + (linea.CodigoValor == "EF"
                                                                                   ? movimiento
                                                                                         .id
                                                                                         .ToString
                                                                                         ("00000000")
                                                                                   : linea
-                                                                                        .NumeroValor
+                                                                                        .NumeroValor)
                                                                };
                                 context.conciliaciones.Add(nuevaConciliacion);
                             }
@@ -253,6 +253,8 @@ namespace ServicioDatos.Azure
                                                 cheque.DT_VENCE = linea.VencimientoValor;
                                                 cheque.CD_VALOR_ESTADO = "P";
                                                 movimientosDetalleValor.id_cheque = cheque.id;
+                                                movimientosDetalleValor.movimientos = movimiento;
+                                                context.caja_movim_valores.Add(movimientosDetalleValor);
                                             }
                                         }
  
@@ -266,7 +268,7 @@ namespace ServicioDatos.Azure
                                         movimientosDetalleValor.ID_MOVIM = movimiento.id;
                                         movimientosDetalleValor.ID_VALOR = (movimiento.tipo == 0 ? "CH" : "CP") + "-"
                                                                            + movimientosDetalleValor.CD_BANCO + "-"
-                                                                           + linea.NumeroValor;
+                                                                           + (nroVal == movimiento.id ? nroVal.ToString() : linea.NumeroValor);
                                         movimientosDetalleValor.NO_VALOR = nroVal;
                                         movimientosDetalleValor.VL_IMPORTE = linea.MontoValor;
                                         context.SaveChanges();
@@ -424,6 +426,7 @@ namespace ServicioDatos.Azure
                             }
                         }
 
+                        context.SaveChanges();
                         dbContextTransaction.Commit();
 
                     return 0;

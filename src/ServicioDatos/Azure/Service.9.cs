@@ -139,7 +139,7 @@ namespace ServicioDatos.Azure
         public async Task<IList<IDictionary<string, object>>> ListadoMovimientosPorCuentaSinAnulados(string schema, string idPeriodo, string idPeriodoHasta, string fechaDesde, string fechaHasta, string cdValor, int tipoMov, string paramSort, string origenMov, int idUsuario, int idCuenta, int idCaja)
         {
             // The synchronous query runs on a thread-pool thread; a null result from the box
-            // lookup reaches the Where call and throws inside the task.
+            // lookup gives an empty list.
             var lst = await Task.Run(() =>
             {
                 var lstResult = ListadoMovimientosPorCuenta(schema, idPeriodo, idPeriodoHasta, fechaDesde, fechaHasta, 
@@ -149,7 +149,7 @@ namespace ServicioDatos.Azure
                 // whose "movimiento_anulado" is null. A row without the key or with a null flag is
                 // dropped, a flag that is not "True"/"False" text makes bool.Parse throw, and a
                 // row without the "movimiento_anulado" key throws KeyNotFoundException.
-                lstResult = lstResult.Where(e => e.ContainsKey("anulado") && e["anulado"] != null && bool.Parse(e["anulado"].ToString()) == false && e["movimiento_anulado"] == null).ToList();
+                lstResult = (lstResult ?? new List<IDictionary<string, object>>()).Where(e => e.ContainsKey("anulado") && e["anulado"] != null && bool.Parse(e["anulado"].ToString()) == false && e["movimiento_anulado"] == null).ToList();
 
                 return lstResult;
             });
@@ -354,6 +354,13 @@ namespace ServicioDatos.Azure
                     {
                         dnp = np.ExtraData;
                         dnp.Historial.Add(dnp.Nota); //lo saca de la variable Nota y lo guarda en el historial
+                    }
+                    else
+                    {
+                        // A stored record without extra data or without a current note keeps its
+                        // history, if any, and takes the incoming note.
+                        dnp = np.ExtraData ?? new DataNotasPeriodo();
+                        dnp.Historial = dnp.Historial ?? new List<NotaTemporal>();
                     }
 
                     dnp.Nota = nota; //guarda la nueva nota

@@ -102,7 +102,7 @@ namespace ServicioDatos.Azure
             {
                 var result = d.relaciones.Include("horarios").FirstOrDefault(r => r.id_administracion == idAdministracion && r.id_consorcio == idConsorcio && r.id_empleado == idProveedor);
 
-                if (result.horarios != null)
+                if (result != null && result.horarios != null)
                 {
                     foreach (var horario in result.horarios)
                     {
@@ -132,7 +132,7 @@ namespace ServicioDatos.Azure
                 // The category is loaded separately, and its reverse collection is cleared to keep
                 // the returned object free of cycles.
                 result.categoria = d.categoria.FirstOrDefault(c => c.id == result.id_categoria);
-                if (result?.categoria.relaciones != null)
+                if (result?.categoria?.relaciones != null)
                 { result.categoria.relaciones = null; }
 
                 // Schedules are loaded instead of through Include; EF's fix-up puts each one in
@@ -193,9 +193,9 @@ namespace ServicioDatos.Azure
                             }
                         }
 
-                        // The stored relation takes its values from relacionOriginal.
-                        // relacionNueva supplies only the schedules in this branch.
-                        d.Entry(relacion).CurrentValues.SetValues(relacionOriginal);
+                        // The stored relation takes its values from relacionNueva, the edited
+                        // relation, which also supplies the schedules in this branch.
+                        d.Entry(relacion).CurrentValues.SetValues(relacionNueva);
                     }
                     else
                     {

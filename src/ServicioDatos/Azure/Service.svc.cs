@@ -339,7 +339,7 @@ namespace ServicioDatos.Azure
             {
                 using (var dbContext = Modelo.ObtenerContexto(schema))
                 {
-                    IQueryable<archivos> archivos = dbContext.archivos.Where(a => a.id_relacion == idViejo && a.linea_relacion == lineaVieja);
+                    IQueryable<archivos> archivos = dbContext.archivos.Where(a => a.tipo_relacion == (short)ModeloDatos.Tipos.Enum.AdjuntosRelacionTipo.Incidente && a.id_relacion == idViejo && a.linea_relacion == lineaVieja);
                     foreach (archivos archivo in archivos)
                     {
                         archivo.id_relacion = idNuevo;

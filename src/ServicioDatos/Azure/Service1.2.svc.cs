@@ -56,7 +56,7 @@ namespace ServicioDatos.Azure
             if (!anulados)
             {
                 if (joins.IndexOf("movimientos_anulados") < 0)
-                    joins += " left join (SELECT an.idAnulado FROM administracion2100.anulaciones an where an.tipo=3 group by idAnulado) movimientos_anulados on movimientos_anulados.Idanulado = pcbtes.ID_CBTE";
+                    joins += " left join (SELECT an.idAnulado FROM anulaciones an where an.tipo=3 group by idAnulado) movimientos_anulados on movimientos_anulados.Idanulado = pcbtes.ID_CBTE";
                 condiciones += sjoin + " (pcbtes.LG_ANULADO = 0 or pcbtes.LG_ANULADO is null) and movimientos_anulados.Idanulado is null";
                 sjoin = " and ";
             }
@@ -94,12 +94,12 @@ namespace ServicioDatos.Azure
             
             if (desde != null)
             {
-                condiciones += sjoin + " pcbtes.DT_ALTA > '" + desde + "'";
+                condiciones += sjoin + " pcbtes.DT_ALTA > '" + desde.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
                 sjoin = " and ";
             }
             if (hasta != null)
             {
-                condiciones += sjoin + " pcbtes.DT_ALTA < '" + hasta + "'";
+                condiciones += sjoin + " pcbtes.DT_ALTA < '" + hasta.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
                 sjoin = " and ";
             }
 
@@ -168,6 +168,7 @@ namespace ServicioDatos.Azure
             {
                 try
                 {
+                    using var transaccion = context.Database.BeginTransaction();
                     proveed_cbtes cbte = new proveed_cbtes();
                     proveed_cbtes_detalle deta = new proveed_cbtes_detalle();
                     cbte.CD_CBTE = AdministracionGlobalUI2.TipoCbteProveedor.nc_prove.ToString();
@@ -204,6 +205,7 @@ namespace ServicioDatos.Azure
 
                     context.proveed_cbtes_detalle.Add(deta);
                     context.SaveChanges();
+                    transaccion.Commit();
 
                     return true;
                 }
@@ -306,7 +308,7 @@ namespace ServicioDatos.Azure
                                 {
                                     var principal = context.liquida_grupos.FirstOrDefault(g => g.CD_CONSORCIO == CD_CONSORCIO && (g.principal ?? false));
                                     //si la uncia imputacion (caso manual nuevo) es diferente a si se impute todo, entonces es manual
-                                    bool manual = (lineas.FirstOrDefault(l => l.idGrupo == principal.id).importe != lineas.Sum(l => l.importe));
+                                    bool manual = (lineas.FirstOrDefault(l => l.idGrupo == principal?.id)?.importe != lineas.Sum(l => l.importe));
 
                                     //imputaciones guardadas de la l�nea
                                     var guardadas = context.movimientos_por_grupo.Where(m => m.idMovimiento == mpg.Key && m.nroLinea == lineas.Key && m.tipo == (int)TipoImputacion.Comprobantes).ToList();
@@ -394,7 +396,8 @@ namespace ServicioDatos.Azure
             }
             catch (Exception)
             {
-                return aRetornar;
+                // Nothing was saved, so no line is reported as voided.
+                return aRetornar.Select(a => new proveed_cbtes_detalle { ID_CBTE = a.ID_CBTE, NO_LINEA = a.NO_LINEA, anulado = false, DS_CBTE_DETALLE = "Hubo un error al intentar anular el comprobante" }).ToList();
             }
         }
 
@@ -475,8 +478,9 @@ namespace ServicioDatos.Azure
                         + " LEFT JOIN (select fb.idComprobante, gp.tipo from filtros_busqueda fb INNER JOIN grupo_propietario gp ON fb.idGrupo = gp.id where gp.tipo = 2 group by fb.idComprobante) consorcio on consorcio.idComprobante = p.ID_CBTE ";
             qbListado.SetSchema(schema);
 
-            if (!anulados)
-                cond = cond + " left join (SELECT an.idAnulado FROM administracion2100.anulaciones an where an.tipo=2 group by idAnulado) movimientos_anulados on movimientos_anulados.Idanulado = p.ID_CBTE ";
+            cond = cond + " left join (SELECT an.idAnulado FROM anulaciones an where an.tipo=2 group by idAnulado) movimientos_anulados on movimientos_anulados.Idanulado = p.ID_CBTE ";
+            if (consorcio > 0)
+                cond = cond + " inner join proveed_cbtes_detalle pcbtes_detalle on pcbtes_detalle.ID_CBTE = p.ID_CBTE and pcbtes_detalle.no_linea = 0 ";
             if (soloAcuenta)
                 qbListado.AgregarJoin("INNER JOIN (SELECT pp.ID_CBTE, COUNT(pp.ID_PAGO_PROVEE) AS cantidadPagos FROM pagos_proveedor pp GROUP BY pp.ID_CBTE) CantPagos ON CantPagos.ID_CBTE = p.ID_CBTE");
 
@@ -485,13 +489,29 @@ namespace ServicioDatos.Azure
             string condiciones = "";
             if (proveedor > 0)
                 condiciones = "p.CD_PROVEEDOR = " + proveedor;
+            if (consorcio > 0)
+            {
+                if (condiciones.Length > 0)
+                {
+                    condiciones = condiciones + " AND ";
+                }
+                condiciones = condiciones + "pcbtes_detalle.CD_CONSORCIO = " + consorcio;
+            }
+            if (!anulados)
+            {
+                if (condiciones.Length > 0)
+                {
+                    condiciones = condiciones + " AND ";
+                }
+                condiciones = condiciones + "(p.LG_ANULADO = 0 or p.LG_ANULADO is null) and movimientos_anulados.Idanulado is null";
+            }
             if (desde != null)
             {
                 if (condiciones.Length > 0)
                 {
                     condiciones = condiciones + " AND ";
                 }
-                condiciones = condiciones + "p.DT_ALTA > '" + desde + "'";
+                condiciones = condiciones + "p.DT_ALTA > '" + desde.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
             }
             if (hasta != null)
             {
@@ -499,7 +519,7 @@ namespace ServicioDatos.Azure
                 {
                     condiciones = condiciones + " AND ";
                 }
-                condiciones = condiciones + "p.DT_ALTA < '" + hasta + "'";
+                condiciones = condiciones + "p.DT_ALTA < '" + hasta.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
             }
 
             qbListado.AgregarCondicion(condiciones);

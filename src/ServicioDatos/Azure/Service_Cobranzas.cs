@@ -61,10 +61,10 @@ namespace ServicioDatos.Azure
                         {
                             // Fresh copies of id and line are taken each iteration; the lambdas
                             // below capture these variables.
-                            _id = recibos[i].Id;
-                            _linea = recibos[i].Linea;
+                            var _idRecibo = recibos[i].Id;
+                            var _lineaRecibo = recibos[i].Linea;
+                            var _rec = entities.unidades_recibos.Where(r => r.ID_RECIBO == _idRecibo && r.noLinea == _lineaRecibo);
 
-                            var _rec = entities.unidades_recibos.Where(r => r.ID_RECIBO == _id && r.noLinea == _linea);
                             _recibos = _recibos.Union(_rec);
                         }
                     }

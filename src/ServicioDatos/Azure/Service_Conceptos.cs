@@ -129,7 +129,7 @@ namespace ServicioDatos.Azure
             // Each line is pipe separated: field 0 is the concept id, field 2 the tax id, and
             // fields 6 to 20 are flags where only "1" counts as true. A line with fewer than 21
             // fields throws and aborts the whole import.
-            var data = listaConceptos.Split('\n');
+            var data = listaConceptos.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             // The concepts are loaded through another call and context, so they are attached here
             // as modified rather than tracked.
             var conceptos = ListadoConceptosCompletos(schema, idAdministracion, -1, -1, -1, -1);
