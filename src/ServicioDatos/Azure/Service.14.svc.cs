@@ -195,9 +195,12 @@ namespace ServicioDatos.Azure {
 					var elige = palabras[0];
 					if (elige.EndsWith("_")) elige = elige.Remove(elige.Length - 1);
 					usuario.Nombre = elige.Replace(" ", "");
-					var nombreUsuario = usuario.Nombre;
-					usuario.Pass = contexto.usuarios.Any(u => u.CD_USUARIO == nombreUsuario) ? "true" : "false";
 				}
+				// Existing users are looked up once, by the names as they end up
+				var nombres = lista.Select(u => u.Nombre).ToList();
+				var existentes = contexto.usuarios.Where(u => nombres.Contains(u.CD_USUARIO)).Select(u => u.CD_USUARIO).ToList();
+				foreach (var usuario in lista)
+					usuario.Pass = existentes.Contains(usuario.Nombre) ? "true" : "false";
 				return lista.OrderBy(u=>u.Nombre).ToList();
 			}
 		}

@@ -614,8 +614,6 @@ namespace ServicioDatos.Azure
                                                 cmv.ID_VALOR = cv.ID_VALOR;
                                                 contex.SaveChanges();
                                                 cmv.id_cheque = cv.id;
-                                                cmv.movimientos = movimiento;
-                                                contex.caja_movim_valores.Add(cmv);
                                             }
                                             else
                                             {
@@ -624,9 +622,9 @@ namespace ServicioDatos.Azure
                                                 cheque.DS_TITULAR = cmv.DS_TITULAR;
                                                 cheque.DT_VENCE = cmv.DT_VENCE;
                                                 cmv.id_cheque = cheque.id;
-                                                cmv.movimientos = movimiento;
-                                                contex.caja_movim_valores.Add(cmv);
                                             }
+                                            cmv.movimientos = movimiento;
+                                            contex.caja_movim_valores.Add(cmv);
                                             break;
                                         case "BD":
                                             var datosBd = dgr.DatosValor;
@@ -889,8 +887,6 @@ namespace ServicioDatos.Azure
                                                 cmv.ID_VALOR = cv.ID_VALOR;
                                                 contex.SaveChanges();
                                                 cmv.id_cheque = cv.id;
-                                                cmv.movimientos = movimiento;
-                                                contex.caja_movim_valores.Add(cmv);
                                             }
                                             else
                                             {
@@ -899,9 +895,9 @@ namespace ServicioDatos.Azure
                                                 cheque.DS_TITULAR = cmv.DS_TITULAR;
                                                 cheque.DT_VENCE = cmv.DT_VENCE;
                                                 cmv.id_cheque = cheque.id;
-                                                cmv.movimientos = movimiento;
-                                                contex.caja_movim_valores.Add(cmv);
                                             }
+                                            cmv.movimientos = movimiento;
+                                            contex.caja_movim_valores.Add(cmv);
                                             break;
                                         case "BD":
                                             var datosBd = dgr.DatosValor;

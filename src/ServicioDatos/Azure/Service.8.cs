@@ -219,8 +219,6 @@ namespace ServicioDatos.Azure
                                                 cv.SaveChanges();
 
                                                 valores.id_cheque = valor.id;
-                                                valores.movimientos = mov;
-                                                cv.caja_movim_valores.Add(valores);
                                             }
                                             else
                                             {
@@ -231,9 +229,9 @@ namespace ServicioDatos.Azure
                                                 existe.DT_VENCE = lp.VencimientoValor;
                                                 existe.CD_VALOR_ESTADO = "P";
                                                 valores.id_cheque = existe.id;
-                                                valores.movimientos = mov;
-                                                cv.caja_movim_valores.Add(valores);
                                             }
+                                            valores.movimientos = mov;
+                                            cv.caja_movim_valores.Add(valores);
                                         }
                                         else
                                         {

@@ -244,8 +244,6 @@ namespace ServicioDatos.Azure
                                                 context.caja_valores.Add(cajaValores);
                                                 context.SaveChanges();
                                                 movimientosDetalleValor.id_cheque = cajaValores.id;
-                                                movimientosDetalleValor.movimientos = movimiento;
-                                                context.caja_movim_valores.Add(movimientosDetalleValor);
                                             }
                                             else
                                             {
@@ -253,9 +251,9 @@ namespace ServicioDatos.Azure
                                                 cheque.DT_VENCE = linea.VencimientoValor;
                                                 cheque.CD_VALOR_ESTADO = "P";
                                                 movimientosDetalleValor.id_cheque = cheque.id;
-                                                movimientosDetalleValor.movimientos = movimiento;
-                                                context.caja_movim_valores.Add(movimientosDetalleValor);
                                             }
+                                            movimientosDetalleValor.movimientos = movimiento;
+                                            context.caja_movim_valores.Add(movimientosDetalleValor);
                                         }
  
                                         movimientosDetalleValor.CD_BANCO = datosValor.CodigoBanco;

@@ -479,32 +479,21 @@ namespace ServicioDatos.Azure
             qbListado.SetSchema(schema);
 
             cond = cond + " left join (SELECT an.idAnulado FROM anulaciones an where an.tipo=2 group by idAnulado) movimientos_anulados on movimientos_anulados.Idanulado = p.ID_CBTE ";
-            if (consorcio > 0)
-                cond = cond + " inner join proveed_cbtes_detalle pcbtes_detalle on pcbtes_detalle.ID_CBTE = p.ID_CBTE and pcbtes_detalle.no_linea = 0 ";
             if (soloAcuenta)
                 qbListado.AgregarJoin("INNER JOIN (SELECT pp.ID_CBTE, COUNT(pp.ID_PAGO_PROVEE) AS cantidadPagos FROM pagos_proveedor pp GROUP BY pp.ID_CBTE) CantPagos ON CantPagos.ID_CBTE = p.ID_CBTE");
 
             qbListado.AgregarJoin(cond);
+            if (consorcio > 0)
+            {
+                qbListado.AgregarJoin("inner join proveed_cbtes_detalle pcbtes_detalle on pcbtes_detalle.ID_CBTE = p.ID_CBTE and pcbtes_detalle.no_linea = 0");
+                qbListado.AgregarCondicion("pcbtes_detalle.CD_CONSORCIO = " + consorcio);
+            }
+            if (!anulados)
+                qbListado.AgregarCondicion("(p.LG_ANULADO = 0 or p.LG_ANULADO is null) and movimientos_anulados.Idanulado is null");
 
             string condiciones = "";
             if (proveedor > 0)
                 condiciones = "p.CD_PROVEEDOR = " + proveedor;
-            if (consorcio > 0)
-            {
-                if (condiciones.Length > 0)
-                {
-                    condiciones = condiciones + " AND ";
-                }
-                condiciones = condiciones + "pcbtes_detalle.CD_CONSORCIO = " + consorcio;
-            }
-            if (!anulados)
-            {
-                if (condiciones.Length > 0)
-                {
-                    condiciones = condiciones + " AND ";
-                }
-                condiciones = condiciones + "(p.LG_ANULADO = 0 or p.LG_ANULADO is null) and movimientos_anulados.Idanulado is null";
-            }
             if (desde != null)
             {
                 if (condiciones.Length > 0)
