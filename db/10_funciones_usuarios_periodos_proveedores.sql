@@ -1,4 +1,4 @@
--- Stored functions of users, periods, suppliers and the desktop (issue 7).
+-- Stored functions of users, periods, suppliers and the desktop.
 -- Conventions of the data (see the service code):
 --   usuarios.nivel: 1 supplier, 2 unit owner (web user), 5 developer, 6 administrator; users of
 --   idAdministracion -1 and developers are the special users every administration sees.

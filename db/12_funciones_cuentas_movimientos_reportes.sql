@@ -1,4 +1,4 @@
--- Stored functions of accounts, movements and their reports (issue 7).
+-- Stored functions of accounts, movements and their reports.
 -- Conventions of the data (see the service code):
 --   movimientos.tipo 0 is an income (ingreso, +) and 1 an expense (egreso, -); the lines of a
 --   movement (movimientos_detalle) carry the building (idConsorcio), its period (idPeriodo,
