@@ -174,7 +174,8 @@ namespace ServicioDatos.Azure
 
 
         /// <summary>
-        /// This differs from ObtenerListadoArchivosCobranza only by the desde and hasta range. Both
+        /// This differs from ObtenerListadoArchivosCobranza by the desde and hasta range and by leaving
+        /// out each file's archivo content. Both
         /// operations stay on the contract under separate names because WCF operation names must be
         /// unique.
         /// </summary>
