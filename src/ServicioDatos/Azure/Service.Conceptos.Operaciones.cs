@@ -53,7 +53,7 @@ namespace ServicioDatos.Azure
                         tablaPorcentajes.Add(fila);
                     }
 
-                    return (IDictionary<string, IList<IDictionary<string, object>>>)new Dictionary<string, IList<IDictionary<string, object>>>
+                    return new Dictionary<string, IList<IDictionary<string, object>>>
                     {
                         { "conceptos_rc", tablaConceptos },
                         { "liquida_grupos_rc", tablaPorcentajes }

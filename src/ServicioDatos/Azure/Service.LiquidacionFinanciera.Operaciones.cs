@@ -178,7 +178,7 @@ namespace ServicioDatos.Azure
                     var grupos = GruposLiquidacionFinanciera(contexto, idConsorcio);
                     var filas = new List<IDictionary<string, object>>();
                     if (!grupos.Any(g => g.id == idGrupo))
-                        return (ICollection<IDictionary<string, object>>)filas;
+                        return filas;
 
                     var saldo = SaldoInicioGrupo(contexto.saldos_grupos.Where(s => s.idConsorcio == idConsorcio && s.idGrupo == idGrupo).ToList(), idGrupo, idPeriodo);
                     filas.Add(new Dictionary<string, object>
@@ -208,7 +208,7 @@ namespace ServicioDatos.Azure
                             { "saldo", saldo }
                         });
                     }
-                    return (ICollection<IDictionary<string, object>>)filas;
+                    return filas;
                 }
             }).ConfigureAwait(false);
         }
