@@ -9,7 +9,7 @@ namespace ServicioDatos.Azure
     public partial class Service
     {
         /// <summary>
-        /// Contexto sobre el que trabajan los reportes en detalle o consolidados (Service.16).
+        /// Contexto sobre el que trabajan los reportes en detalle o consolidados (TraerRegistrosGastos, TraerGastosEnPesos, TraerReporteCobranzas, TraerReporteCheques).
         /// </summary>
         public ModeloDatosContext context;
 
