@@ -9,7 +9,7 @@ namespace ServicioDatos.Azure
         /// <summary>
         /// Cada fila de un resultado como columna -> valor (NULL da null), para IDictionaryMaterializer
         /// </summary>
-        private static IDictionary<string, object> MaterializeIDictionaryAsync(IDataRecord registro)
+        private static IDictionary<string, object> MaterializeIDictionary(IDataRecord registro)
         {
             return registro.ToIDictionary();
         }

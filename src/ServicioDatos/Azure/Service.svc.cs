@@ -30,7 +30,7 @@ namespace ServicioDatos.Azure
         private static readonly Func<IDataRecord, TLineaDistribucion> funcLineasDist = ParserConfigTransLiquidaciones.GetDataRecordParserDict<TLineaDistribucion>();
 
 
-        private static readonly Materializer<IDictionary<string, object>> IDictionaryMaterializer = Materializer.CreateSpecification(MaterializeIDictionaryAsync);
+        private static readonly Materializer<IDictionary<string, object>> IDictionaryMaterializer = Materializer.CreateSpecification(MaterializeIDictionary);
 
 
         #region "administraciones"
