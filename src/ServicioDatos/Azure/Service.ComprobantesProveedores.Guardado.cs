@@ -159,7 +159,7 @@ namespace ServicioDatos.Azure
                                             idGrupo = g.id,
                                             importe = g.id == linea.CD_LIQUIDA_SUBRUBRO.Value ? linea.VL_IMPORTE.GetValueOrDefault() : 0,
                                             nroLinea = linea.NO_LINEA,
-                                            tipo = 3
+                                            tipo = (short)TipoImputacion.Comprobantes
                                         });
                                     }
 
@@ -175,7 +175,7 @@ namespace ServicioDatos.Azure
                                                                  m.idMovimiento == cbte.ID_CBTE &&
                                                                  m.idPeriodo == periodo.periodo &&
                                                                  m.nroLinea == linea.NO_LINEA &&
-                                                                 m.tipo == 3);
+                                                                 m.tipo == (short)TipoImputacion.Comprobantes);
 
                                     if (movGrupo != null)
                                         movGrupo.importe = linea.VL_IMPORTE.GetValueOrDefault();

@@ -177,7 +177,7 @@ namespace ServicioDatos.Azure
                 var retulst = context.movimientos_por_grupo.Where(m => m.idConsorcio == idConsorcio && m.idPeriodo == idPeriodo && m.tipo == tipo).ToList();
 
                 // Only tipo 0 merges live movements; any other tipo returns just the saved rows.
-                if (tipo == 0) //periodos
+                if (tipo == (int)ModeloDatos.Enums.tipoGrupoMovimiento.Periodo) //periodos
                 {
                     // Assumes the period exists; a missing one makes per null and the next line
                     // throws.

@@ -58,7 +58,7 @@ namespace ServicioDatos.Azure
                             idPeriodoCaja = DateTime.Now.ToString("yyyy-MM"),
                             idUsuario = idUsuario,
                             tipo = tipo,
-                            tipoDoc = (tipo == 0 ? 100 : 101),
+                            tipoDoc = (tipo == 0 ? (int)ETipoDocumento.MOVIMIENTOS_VARIOS_COBRO : (int)ETipoDocumento.MOVIMIENTOS_VARIOS_PAGO),
                             total = detalles.Sum(d => d.Importe)
                         };
 
@@ -344,9 +344,9 @@ namespace ServicioDatos.Azure
                                             var m = new movimientos_detalle
                                             {
                                                 idMovimiento = mov.id,
-                                                idConcepto = -1,//Movimientos varios
+                                                idConcepto = ConsorcioConcepto.ConsorcioConceptoCajaMovimientosVarios,//Movimientos varios
                                                 anulado = false,
-                                                aplicacionPago = 17,
+                                                aplicacionPago = (int)EAplicacionPago.INGRESO,
                                                 descripcion = MensajesAplicacionMovimientosBancarios.APLICACION_MOVIMIENTO_VALOR,
                                                 idCbteDetalle = mde.idMovimiento,
                                                 idConsorcio = detalles[detalles.Count - 1].IdConsorcio, //Tomar siempre el del ultimo (si no es TESORERIA)
@@ -518,7 +518,7 @@ namespace ServicioDatos.Azure
                             cv.SaveChanges();
 
                             //Si eran referidos a movimientos de valor
-                            foreach (var dd in cv.movimientos_detalle.Where(d => d.aplicacionPago == 16 && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList())
+                            foreach (var dd in cv.movimientos_detalle.Where(d => d.aplicacionPago == TipoAplicacion.TipoOtrosIngresosVarios && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList())
                             {
                                 dd.idCbteDetalle = -1;
                                 dd.idRecibo = -1;

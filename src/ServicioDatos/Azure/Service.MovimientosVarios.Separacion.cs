@@ -124,7 +124,7 @@ namespace ServicioDatos.Azure
                             if (linea.DatosValor != null && linea.DatosValor.CodigoBancoCuenta > 0)
                                 idCuenta =
                                     (int) linea.DatosValor.CodigoBancoCuenta;
-                            if ((codValor != "MB") || (codValor == "MB" && tipo == 1))
+                            if ((codValor != "MB") || (codValor == "MB" && tipo == (int)TipoMovimiento.TipoCredito))
                             {
                                 movimientosDetalleValor
                                     = new caja_movim_valores {
@@ -308,7 +308,7 @@ namespace ServicioDatos.Azure
                                             datosValor.IdValor.Split('-')[0]);
                                         var lineamovim = Convert.ToInt32(
                                             datosValor.IdValor.Split('-')[1]);
-                                        if (tipo == 1)
+                                        if (tipo == (int)TipoMovimiento.TipoCredito)
                                         {
                                             context.bancos_cuentas.FirstOrDefault(
                                                 c => c.CD_BANCO_CUENTA == idCuenta);
@@ -372,7 +372,7 @@ namespace ServicioDatos.Azure
                                             =
                                             "Conciliado con aplicación en movimientos varios (egreso).";
                                         context.SaveChanges();
-                                        if (tipo == 1)
+                                        if (tipo == (int)TipoMovimiento.TipoCredito)
                                         {
                                             // si es un movimiento varios de pago, tengo que agregar el egreso en la otra cuenta
                                             var egreso
@@ -380,7 +380,7 @@ namespace ServicioDatos.Azure
                                                       {
                                                           idMovimiento =
                                                               movimiento.id, 
-                                                          idConcepto = -1, 
+                                                          idConcepto = ConsorcioConcepto.ConsorcioConceptoCajaMovimientosVarios, 
                                                           anulado = false, 
                                                           aplicacionPago =
                                                               (int)

@@ -26,15 +26,15 @@ namespace ServicioDatos.Azure
                                             LineaComprobante = (int)ordencbte.linea_cbte,
                                             IdRecibo = -1,
                                             IdValor = -1,
-                                            IdConsorcio = (ordencbte.tipo_cbte == 2 ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
+                                            IdConsorcio = (ordencbte.tipo_cbte == (short)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
                                                 (c => c.ID_CBTE == ordencbte.id_cbte && c.NO_LINEA == ordencbte.linea_cbte).CD_CONSORCIO),
-                                            IdCuenta = (ordencbte.tipo_cbte == 2 ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
+                                            IdCuenta = (ordencbte.tipo_cbte == (short)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
                                                 (d => d.ID_CBTE == ordencbte.id_cbte && d.NO_LINEA == ordencbte.linea_cbte).CD_LIQUIDA_SUBRUBRO),
                                             Pago = ordencbte.importe,
                                             NombreCuenta = "",
                                             Total = 0,
                                             SaldoActual = 0,
-                                            Descripcion = (ordencbte.tipo_cbte == 2 ? "Aplicación de Pago a Cuenta" : ""),
+                                            Descripcion = (ordencbte.tipo_cbte == (short)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago ? "Aplicación de Pago a Cuenta" : ""),
                                             SaldoAnterior = ordencbte.saldo_cbte,
                                             Fecha = contexto.ordenes.FirstOrDefault(o => o.id == idOrden).fecha_alta
                                         };
