@@ -193,8 +193,7 @@ namespace ServicioDatos.Azure
 
                         foreach (var cajaVal in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == op.idMovimiento).ToList())
                         {
-                            var val = (int) cajaVal.CD_BANCO_CUENTA;
-                            var rellenoBanco = val;
+                            var rellenoBanco = (int) cajaVal.CD_BANCO_CUENTA;
 
                             var cjaNue = new caja_movim_valores()
                             {

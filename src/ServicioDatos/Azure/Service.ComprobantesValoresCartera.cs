@@ -299,8 +299,7 @@ namespace ServicioDatos.Azure
         public async Task<IDictionary<string, IList<IDictionary<string, object>>>> CargarCombosConsultaComprobantes (string schema)
         {
             var combosBase = await this.CombosCargarEnDocumento (schema, "Recs", false);
-            IDictionary<string, IList<IDictionary<string, object>>> dic = JsonConvert.DeserializeObject<Dictionary<string, IList<IDictionary<string, object>>>> (combosBase);
-            return dic;
+            return JsonConvert.DeserializeObject<Dictionary<string, IList<IDictionary<string, object>>>> (combosBase);
         }
     }
 }

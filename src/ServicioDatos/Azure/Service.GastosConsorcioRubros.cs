@@ -322,9 +322,7 @@ namespace ServicioDatos.Azure
             // closed context.
             using(var contexto = Modelo.ObtenerContexto(schema))
             {
-            	var gastos = CargarGastosConsorcioEnContexto(contexto, schema, idConsorcio, idPeriodo);
-            	
-                return gastos;
+                return CargarGastosConsorcioEnContexto(contexto, schema, idConsorcio, idPeriodo);
             }
         }
         

@@ -140,7 +140,7 @@ namespace ServicioDatos.Azure
         {
             // The synchronous query runs on a thread-pool thread; a null result from the box
             // lookup gives an empty list.
-            var lst = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var lstResult = ListadoMovimientosPorCuenta(schema, idPeriodo, idPeriodoHasta, fechaDesde, fechaHasta, 
                 cdValor, tipoMov, paramSort, origenMov, idUsuario, idCuenta, idCaja);
@@ -149,12 +149,8 @@ namespace ServicioDatos.Azure
                 // whose "movimiento_anulado" is null. A row without the key or with a null flag is
                 // dropped, a flag that is not "True"/"False" text makes bool.Parse throw, and a
                 // row without the "movimiento_anulado" key throws KeyNotFoundException.
-                lstResult = (lstResult ?? new List<IDictionary<string, object>>()).Where(e => e.ContainsKey("anulado") && e["anulado"] != null && bool.Parse(e["anulado"].ToString()) == false && e["movimiento_anulado"] == null).ToList();
-
-                return lstResult;
+                return (lstResult ?? new List<IDictionary<string, object>>()).Where(e => e.ContainsKey("anulado") && e["anulado"] != null && bool.Parse(e["anulado"].ToString()) == false && e["movimiento_anulado"] == null).ToList();
             });
-
-            return lst;
         }
 
 

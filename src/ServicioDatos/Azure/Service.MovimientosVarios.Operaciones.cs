@@ -436,8 +436,7 @@ namespace ServicioDatos.Azure
         public string AnularMovimiento(string schema, int idMov1, int idMov2, int idUsuario)
         {
             //Primero chequear errores
-            var res = PuedeSerAnulado(schema, idMov1);
-            var msg1 = res;
+            var msg1 = PuedeSerAnulado(schema, idMov1);
             if (!string.IsNullOrEmpty(msg1))
             {
                 return msg1;
@@ -445,8 +444,7 @@ namespace ServicioDatos.Azure
 
             if (idMov2 != -1)
             {
-                res = PuedeSerAnulado(schema, idMov2);
-                var msg2 = res;
+                var msg2 = PuedeSerAnulado(schema, idMov2);
                 if (!string.IsNullOrEmpty(msg2))
                 {
                     return msg2;

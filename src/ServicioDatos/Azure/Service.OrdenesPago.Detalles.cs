@@ -175,8 +175,7 @@ namespace ServicioDatos.Azure
             {
                 // Max on an empty sequence of int throws, so a user with no orders raises an
                 // exception rather than returning a default.
-                var consulta = contexto.ordenes.Where(o => o.id_usuario_alta == idUsuario).Max(o => o.id);
-                return consulta;
+                return contexto.ordenes.Where(o => o.id_usuario_alta == idUsuario).Max(o => o.id);
             }
         }
     }

@@ -114,8 +114,7 @@ namespace ServicioDatos.Azure
 						{ "fecha", fechaDesde }
 					};
 
-				decimal retorno = contexto.EjecutarFuncionEscalar<decimal>("SaldoAnteriorUnidad", parametros);
-				return retorno;
+				return contexto.EjecutarFuncionEscalar<decimal>("SaldoAnteriorUnidad", parametros);
 			}
 		}
 
@@ -130,12 +129,10 @@ namespace ServicioDatos.Azure
 		{
 			using (ModeloDatosContext contexto = Modelo.ObtenerContexto(schema))
 			{
-				unidades uni =
+				return
 					(from u in contexto.unidades
 					 where u.ID_UNIDAD == idUnidad
 					 select u).FirstOrDefault();
-
-				return uni;
 			}
 		}
 
@@ -169,9 +166,7 @@ namespace ServicioDatos.Azure
 					{ "idRecibos", recibos }
 				};
 
-                var items = contexto.EjecutarFuncion<TReciboUnidad>("rep_recibos_unidad", parametros).ToList();
-
-                return items;
+                return contexto.EjecutarFuncion<TReciboUnidad>("rep_recibos_unidad", parametros).ToList();
             }
         }
 
@@ -211,9 +206,7 @@ namespace ServicioDatos.Azure
 					{ "minimo_deuda", minimoDeuda }
 				};
 
-                var items = contexto.EjecutarFuncion<TMoroso>("listado_morosos", parametros).ToList();
-
-                return items;
+                return contexto.EjecutarFuncion<TMoroso>("listado_morosos", parametros).ToList();
             }
         }
 

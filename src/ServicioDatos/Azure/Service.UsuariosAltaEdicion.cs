@@ -348,8 +348,7 @@ namespace ServicioDatos.Azure {
         }
         public int ObtenerAppID(string appName) {
             using (var context = Modelo.ObtenerContexto("adminglobal")) {
-                var id = context.administraciones.FirstOrDefault(a => a.nombreDb == appName).id;
-                return id;
+                return context.administraciones.FirstOrDefault(a => a.nombreDb == appName).id;
             }
         }
 
