@@ -92,7 +92,7 @@ namespace ServicioDatos.Azure
 					movimientoGrupo.idMovimiento =  codmovimiento;
 					movimientoGrupo.nroLinea = nrolinea;
 					movimientoGrupo.idPeriodo = idPeriodo;
-					movimientoGrupo.importe = (decimal)itemgasto.importe.GetValueOrDefault();
+					movimientoGrupo.importe = itemgasto.importe.GetValueOrDefault();
 					movimientoGrupo.tipo = 1; // Gasto.
 					movsPorGrupo.Add(movimientoGrupo);
                 }
