@@ -249,8 +249,8 @@ namespace ServicioDatos.Azure
                         {
                             var _idCbte = cbtes[c].Id;
                             var _lineaCbte = cbtes[c].Linea;
-                            var afip = contexto.proveed_cbtes_detalle.Where<proveed_cbtes_detalle>(l => l.ID_CBTE == _idCbte && l.NO_LINEA == _lineaCbte);
-                            cbtesBD = cbtesBD.Union<proveed_cbtes_detalle>(afip);
+                            var cbteBD = contexto.proveed_cbtes_detalle.Where<proveed_cbtes_detalle>(l => l.ID_CBTE == _idCbte && l.NO_LINEA == _lineaCbte);
+                            cbtesBD = cbtesBD.Union<proveed_cbtes_detalle>(cbteBD);
                         }
                     }
 
@@ -277,8 +277,8 @@ namespace ServicioDatos.Azure
                         for (int p = 1; p < pagos.Count; p++)
                         {
                             var _idPago = pagos[p].Id;
-                            var afip = contexto.proveed_opago.Where<proveed_opago>(l => l.id == _idPago);
-                            pagosBD = pagosBD.Union<proveed_opago>(afip);
+                            var pagoBD = contexto.proveed_opago.Where<proveed_opago>(l => l.id == _idPago);
+                            pagosBD = pagosBD.Union<proveed_opago>(pagoBD);
                         }
                     }
 

@@ -117,7 +117,7 @@ namespace ServicioDatos.Azure
                         // ID_CBTE = -1 is only a temporary key before the insert. The voucher
                         // total is net pay minus deductions, for example monto_neto 1000 with
                         // total_descuento 150 gives VL_SALDO and VL_TOTAL of 850.
-                        proveed_cbtes nc = new proveed_cbtes () {
+                        proveed_cbtes cbte = new proveed_cbtes () {
                             ID_CBTE = -1,
                             CD_CBTE = "FC",
                             CD_CBTE_CONCEPTO = "CS",
@@ -131,10 +131,10 @@ namespace ServicioDatos.Azure
                             NO_CBTE = "CS-" + liq.id.ToString (),
                             VL_SALDO = (liq.liquidacion_detalle.Sum (d => d.monto_neto) -  liq.liquidacion_detalle.Sum (d => d.total_descuento))
                         };
-                        nc.VL_TOTAL = nc.VL_SALDO;
-                        contexto.proveed_cbtes.Add (nc);
+                        cbte.VL_TOTAL = cbte.VL_SALDO;
+                        contexto.proveed_cbtes.Add (cbte);
                         // The line is booked to unit "00-000", which the query methods below treat
-                        // as "no unit". Adding it through nc.proveed_cbtes_detalle links it to the
+                        // as "no unit". Adding it through cbte.proveed_cbtes_detalle links it to the
                         // new voucher when both are saved.
                         proveed_cbtes_detalle det = new proveed_cbtes_detalle () {
                             anulado = false,
@@ -143,14 +143,14 @@ namespace ServicioDatos.Azure
                             CD_LIQUIDA_SUBRUBRO = p.CD_SERVICIO,
                             CD_PROVEED_DETALLE = liq.id_proveedor,
                             DS_CBTE_DETALLE = "Sueldo neto - " + liq.nombre,
-                            ID_CBTE = nc.ID_CBTE,
+                            ID_CBTE = cbte.ID_CBTE,
                             NO_LINEA = 0,
-                            VL_IMPORTE = nc.VL_SALDO.GetValueOrDefault (),
-                            VL_SALDO = nc.VL_SALDO.GetValueOrDefault (),
+                            VL_IMPORTE = cbte.VL_SALDO.GetValueOrDefault (),
+                            VL_SALDO = cbte.VL_SALDO.GetValueOrDefault (),
                             emision = DateTime.Today,
                             vencimiento = DateTime.Today.AddMonths(1)
                         };
-                        nc.proveed_cbtes_detalle.Add (det);
+                        cbte.proveed_cbtes_detalle.Add (det);
 
                         // Marking the settlement here makes any later call for the same id return
                         // -1 instead of issuing a duplicate voucher.

@@ -189,19 +189,19 @@ namespace ServicioDatos.Azure
                                         }
                                         break;
                                     case "CH":
-                                        var cx = lp.DatosValor;
+                                        var datosValor = lp.DatosValor;
                                         if (mov.tipo == 0)
                                         {
                                             // Key of an own incoming cheque, e.g. bank 011 and
                                             // number 1234 gives "CH-011-1234".
-                                            var valorId = "CH-" + cx.CodigoBanco + "-" + nro.ToString();
+                                            var valorId = "CH-" + datosValor.CodigoBanco + "-" + nro.ToString();
                                             var existe = cv.caja_valores.FirstOrDefault(c => c.id == lp.IdCheque);
                                             if (existe == null)
                                             {
                                                 var usu = cv.usuarios.FirstOrDefault(u => u.ID_USUARIO == idUsuario);
                                                 valor = new caja_valores //Caso de cheque propio ya identificado
                                                 {
-                                                    CD_BANCO = cx.CodigoBanco,
+                                                    CD_BANCO = datosValor.CodigoBanco,
                                                     CD_USUARIO_ALTA = usu.CD_USUARIO,
                                                     CD_VALOR = "CH",
                                                     CD_VALOR_ESTADO = "P",

@@ -255,7 +255,7 @@ namespace ServicioDatos.Azure
             {
                 
                 List<unidades_recibos> _recibos = ctx.unidades_recibos.Where(r => r.ID_UNIDAD == idUnidad && r.LG_ANULADO == false && string.Compare(r.ID_PERIODO_CAJA, idPeriodo, true) <= 0).ToList();
-                List<unidades_cbtes> _coumprobantes = ctx.unidades_cbtes.Where(c => c.ID_UNIDAD == idUnidad && c.LG_ANULADO == false && string.Compare(c.ID_PERIODO, idPeriodo, true) <= 0).ToList();
+                List<unidades_cbtes> _comprobantes = ctx.unidades_cbtes.Where(c => c.ID_UNIDAD == idUnidad && c.LG_ANULADO == false && string.Compare(c.ID_PERIODO, idPeriodo, true) <= 0).ToList();
                 List<movimientos_detalle> _movimientos = ctx.movimientos_detalle.Where(m => m.idUnidad == idUnidad && m.anulado == false && string.Compare(m.idPeriodo, idPeriodo, true) <= 0).ToList();
                 List<intereses> _intereses = ctx.intereses.Where(i => i.idUnidad == idUnidad && string.Compare(i.idPeriodo, idPeriodo, true) <= 0).ToList();
                 // With esInteres set, the interest payment for this period (aplicacionPago 8 whose
@@ -269,7 +269,7 @@ namespace ServicioDatos.Azure
                     {
                         movimientos _mov = ctx.movimientos.FirstOrDefault(m => m.id == _movDet.idMovimiento);
                         _recibos = _recibos.Where(r => r.ID_RECIBO < _movDet.idRecibo).ToList();
-                        _coumprobantes = _coumprobantes.Where(c => c.DT_ALTA < _mov.fecha).ToList();
+                        _comprobantes = _comprobantes.Where(c => c.DT_ALTA < _mov.fecha).ToList();
                         _movimientos = _movimientos.Where(m => m.idMovimiento < _mov.id).ToList();
                     }
                 }
@@ -299,12 +299,12 @@ namespace ServicioDatos.Azure
                     // is the fallback. The date is set one day before the earliest charge so this
                     // line sorts ahead of them. With no charges at all, Min on an empty sequence
                     // of DateTime throws.
-                    LineaSaldoPeriodoDTO _pa = new LineaSaldoPeriodoDTO() { Detalle = "Pago a cuenta", Periodo = _movsPagoACuentaAnteriores.Min(m => m.idPeriodo) ?? "0000-00", FechaEmision = _coumprobantes.Min(c => c.DT_ALTA ?? DateTime.Now).AddDays(-1), InteresAnterior = 0, Interes = 0, Total = pagoACuentaAnterior, Saldo = pagoACuentaAnterior };
+                    LineaSaldoPeriodoDTO _pa = new LineaSaldoPeriodoDTO() { Detalle = "Pago a cuenta", Periodo = _movsPagoACuentaAnteriores.Min(m => m.idPeriodo) ?? "0000-00", FechaEmision = _comprobantes.Min(c => c.DT_ALTA ?? DateTime.Now).AddDays(-1), InteresAnterior = 0, Interes = 0, Total = pagoACuentaAnterior, Saldo = pagoACuentaAnterior };
                     if (Math.Round(_pa.Saldo, 2) != 0) _ret.Add(_pa);
 
                 }
 
-                foreach (var comprobante in _coumprobantes)
+                foreach (var comprobante in _comprobantes)
                 {
                     // Interest accrued up to earlier periods counts toward the charge's carried
                     // balance. Interest for this period (alPeriodo equal to idPeriodo) is kept
