@@ -23,7 +23,7 @@ namespace ServicioDatos.Azure
                                         select new TPagoProveedor()
                                         {
                                             IdComprobante = ordencbte.id_cbte,
-                                            LineaComprobante = (int)ordencbte.linea_cbte,
+                                            LineaComprobante = ordencbte.linea_cbte,
                                             IdRecibo = -1,
                                             IdValor = -1,
                                             IdConsorcio = (ordencbte.tipo_cbte == (short)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
