@@ -92,7 +92,7 @@ namespace ServicioDatos.Azure
 					movimientoGrupo.idMovimiento =  codmovimiento;
 					movimientoGrupo.nroLinea = nrolinea;
 					movimientoGrupo.idPeriodo = idPeriodo;
-					movimientoGrupo.importe = (decimal)itemgasto.importe.GetValueOrDefault();
+					movimientoGrupo.importe = itemgasto.importe.GetValueOrDefault();
 					movimientoGrupo.tipo = 1; // Gasto.
 					movsPorGrupo.Add(movimientoGrupo);
                 }
@@ -322,9 +322,7 @@ namespace ServicioDatos.Azure
             // closed context.
             using(var contexto = Modelo.ObtenerContexto(schema))
             {
-            	var gastos = CargarGastosConsorcioEnContexto(contexto, schema, idConsorcio, idPeriodo);
-            	
-                return gastos;
+                return CargarGastosConsorcioEnContexto(contexto, schema, idConsorcio, idPeriodo);
             }
         }
         

@@ -23,18 +23,18 @@ namespace ServicioDatos.Azure
                                         select new TPagoProveedor()
                                         {
                                             IdComprobante = ordencbte.id_cbte,
-                                            LineaComprobante = (int)ordencbte.linea_cbte,
+                                            LineaComprobante = ordencbte.linea_cbte,
                                             IdRecibo = -1,
                                             IdValor = -1,
-                                            IdConsorcio = (ordencbte.tipo_cbte == 2 ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
+                                            IdConsorcio = (ordencbte.tipo_cbte == (short)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
                                                 (c => c.ID_CBTE == ordencbte.id_cbte && c.NO_LINEA == ordencbte.linea_cbte).CD_CONSORCIO),
-                                            IdCuenta = (ordencbte.tipo_cbte == 2 ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
+                                            IdCuenta = (ordencbte.tipo_cbte == (short)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago ? -1 : (int)contexto.proveed_cbtes_detalle.FirstOrDefault
                                                 (d => d.ID_CBTE == ordencbte.id_cbte && d.NO_LINEA == ordencbte.linea_cbte).CD_LIQUIDA_SUBRUBRO),
                                             Pago = ordencbte.importe,
                                             NombreCuenta = "",
                                             Total = 0,
                                             SaldoActual = 0,
-                                            Descripcion = (ordencbte.tipo_cbte == 2 ? "Aplicación de Pago a Cuenta" : ""),
+                                            Descripcion = (ordencbte.tipo_cbte == (short)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago ? "Aplicación de Pago a Cuenta" : ""),
                                             SaldoAnterior = ordencbte.saldo_cbte,
                                             Fecha = contexto.ordenes.FirstOrDefault(o => o.id == idOrden).fecha_alta
                                         };
@@ -175,8 +175,7 @@ namespace ServicioDatos.Azure
             {
                 // Max on an empty sequence of int throws, so a user with no orders raises an
                 // exception rather than returning a default.
-                var consulta = contexto.ordenes.Where(o => o.id_usuario_alta == idUsuario).Max(o => o.id);
-                return consulta;
+                return contexto.ordenes.Where(o => o.id_usuario_alta == idUsuario).Max(o => o.id);
             }
         }
     }

@@ -58,7 +58,7 @@ namespace ServicioDatos.Azure
                             idPeriodoCaja = DateTime.Now.ToString("yyyy-MM"),
                             idUsuario = idUsuario,
                             tipo = tipo,
-                            tipoDoc = (tipo == 0 ? 100 : 101),
+                            tipoDoc = (tipo == 0 ? (int)ETipoDocumento.MOVIMIENTOS_VARIOS_COBRO : (int)ETipoDocumento.MOVIMIENTOS_VARIOS_PAGO),
                             total = detalles.Sum(d => d.Importe)
                         };
 
@@ -189,19 +189,19 @@ namespace ServicioDatos.Azure
                                         }
                                         break;
                                     case "CH":
-                                        var cx = lp.DatosValor;
+                                        var datosValor = lp.DatosValor;
                                         if (mov.tipo == 0)
                                         {
                                             // Key of an own incoming cheque, e.g. bank 011 and
                                             // number 1234 gives "CH-011-1234".
-                                            var valorId = "CH-" + cx.CodigoBanco + "-" + nro.ToString();
+                                            var valorId = "CH-" + datosValor.CodigoBanco + "-" + nro.ToString();
                                             var existe = cv.caja_valores.FirstOrDefault(c => c.id == lp.IdCheque);
                                             if (existe == null)
                                             {
                                                 var usu = cv.usuarios.FirstOrDefault(u => u.ID_USUARIO == idUsuario);
                                                 valor = new caja_valores //Caso de cheque propio ya identificado
                                                 {
-                                                    CD_BANCO = cx.CodigoBanco,
+                                                    CD_BANCO = datosValor.CodigoBanco,
                                                     CD_USUARIO_ALTA = usu.CD_USUARIO,
                                                     CD_VALOR = "CH",
                                                     CD_VALOR_ESTADO = "P",
@@ -344,9 +344,9 @@ namespace ServicioDatos.Azure
                                             var m = new movimientos_detalle
                                             {
                                                 idMovimiento = mov.id,
-                                                idConcepto = -1,//Movimientos varios
+                                                idConcepto = ConsorcioConcepto.ConsorcioConceptoCajaMovimientosVarios,//Movimientos varios
                                                 anulado = false,
-                                                aplicacionPago = 17,
+                                                aplicacionPago = (int)EAplicacionPago.INGRESO,
                                                 descripcion = MensajesAplicacionMovimientosBancarios.APLICACION_MOVIMIENTO_VALOR,
                                                 idCbteDetalle = mde.idMovimiento,
                                                 idConsorcio = detalles[detalles.Count - 1].IdConsorcio, //Tomar siempre el del ultimo (si no es TESORERIA)
@@ -436,8 +436,7 @@ namespace ServicioDatos.Azure
         public string AnularMovimiento(string schema, int idMov1, int idMov2, int idUsuario)
         {
             //Primero chequear errores
-            var res = PuedeSerAnulado(schema, idMov1);
-            var msg1 = res;
+            var msg1 = PuedeSerAnulado(schema, idMov1);
             if (!string.IsNullOrEmpty(msg1))
             {
                 return msg1;
@@ -445,8 +444,7 @@ namespace ServicioDatos.Azure
 
             if (idMov2 != -1)
             {
-                res = PuedeSerAnulado(schema, idMov2);
-                var msg2 = res;
+                var msg2 = PuedeSerAnulado(schema, idMov2);
                 if (!string.IsNullOrEmpty(msg2))
                 {
                     return msg2;
@@ -518,7 +516,7 @@ namespace ServicioDatos.Azure
                             cv.SaveChanges();
 
                             //Si eran referidos a movimientos de valor
-                            foreach (var dd in cv.movimientos_detalle.Where(d => d.aplicacionPago == 16 && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList())
+                            foreach (var dd in cv.movimientos_detalle.Where(d => d.aplicacionPago == TipoAplicacion.TipoOtrosIngresosVarios && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList())
                             {
                                 dd.idCbteDetalle = -1;
                                 dd.idRecibo = -1;
