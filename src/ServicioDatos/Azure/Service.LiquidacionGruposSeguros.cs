@@ -216,13 +216,13 @@ public partial class Service : IService
                                     CD_VALOR_ESTADO = "P",
                                     CD_VALOR_ORIGEN = "MC",
                                     DS_TITULAR = ing.Titular,
-                                    DT_ALTA = (DateTime?)DateTime.Now,
-                                    DT_EMISION = (DateTime?)DateTime.Now,
+                                    DT_ALTA = DateTime.Now,
+                                    DT_EMISION = DateTime.Now,
                                     DT_VENCE = ing.Vencimiento,
                                     ID_CAJA = _context.usuarios_caja.FirstOrDefault(c => c.ID_USUARIO == idUsuario).ID_CAJA,
                                     ID_VALOR = "CH-" + ing.Banco + "-" + ing.Numero,
                                     NO_VALOR = int.Parse(ing.Numero),
-                                    VL_IMPORTE = (decimal?)ing.Monto
+                                    VL_IMPORTE = ing.Monto
                                    };
                                 _context.caja_valores.Add(cheque);
                                 // Saved now so the new cheque id can be linked from the value

@@ -98,7 +98,7 @@ public partial class Service : IService
                     movSalida.fechaAlta = DateTime.Now;
                     // The exit starts in the user's first box found in usuarios_caja. A user with
                     // no box throws inside the try, so the call returns -4.
-                    movSalida.idCaja = (int)c.usuarios_caja.FirstOrDefault(u => u.ID_USUARIO == idUsuario).ID_CAJA;
+                    movSalida.idCaja = c.usuarios_caja.FirstOrDefault(u => u.ID_USUARIO == idUsuario).ID_CAJA;
                     movSalida.idDoc = -1;
                     movSalida.idPeriodoCaja = DateTime.Now.ToString("yyyy-MM");
                     movSalida.idUsuario = idUsuario;
@@ -121,7 +121,7 @@ public partial class Service : IService
                         {
                             case "EF":
                                 cms.CD_BANCO = "000";
-                                cms.CD_BANCO_CUENTA = (Decimal)(-1);
+                                cms.CD_BANCO_CUENTA = -1;
                                 cms.CD_VALOR = "EF";
                                 cms.DS_TITULAR = " ";
                                 cms.DT_EMISION = DateTime.Now;
@@ -132,7 +132,7 @@ public partial class Service : IService
                                 // SaveChanges. Lines after this one that read movSalida.idCaja
                                 // ("EC", "BD") use the new box.
                                 if (cms.ID_CAJA != movSalida.idCaja)
-                                    movSalida.idCaja = (int)(cms.ID_CAJA ?? -1);
+                                    movSalida.idCaja = cms.ID_CAJA ?? -1;
                                 cms.ID_MOVIM = movSalida.id;
                                 // Builds the value id from the movement id padded to 8 digits,
                                 // e.g. id 1234 gives "EF-000-00001234". Every cash line of the
@@ -211,7 +211,7 @@ public partial class Service : IService
                     movEntrada.fechaAlta = DateTime.Now;
                     // The entry also starts in the user's box, regardless of where the exit ended
                     // up.
-                    movEntrada.idCaja = (int)c.usuarios_caja.FirstOrDefault(u => u.ID_USUARIO == idUsuario).ID_CAJA;
+                    movEntrada.idCaja = c.usuarios_caja.FirstOrDefault(u => u.ID_USUARIO == idUsuario).ID_CAJA;
                     movEntrada.idDoc = -1;
                     movEntrada.idPeriodoCaja = DateTime.Now.ToString("yyyy-MM");
                     movEntrada.idUsuario = idUsuario;
@@ -245,7 +245,7 @@ public partial class Service : IService
                                 cme.DT_VENCE = DateTime.Now;
                                 cme.ID_CAJA = Convert.ToInt16(entrada.Caja);
                                 if (cme.ID_CAJA != movSalida.idCaja)
-                                    movSalida.idCaja = (int)(cme.ID_CAJA ?? -1);
+                                    movSalida.idCaja = cme.ID_CAJA ?? -1;
                                 cme.ID_MOVIM = movSalida.id;
                                 cme.ID_VALOR = "EF-000-" + movSalida.id.ToString("00000000");
                                 cme.NO_VALOR = movSalida.id;

@@ -349,7 +349,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                         int maxId = (contexto.movimientos.Any()) ? ((contexto.movimientos.Max(m => m.id)) + 1) : 1;
 
                         mov = movimientos.Createmovimientos(maxId, 1, DateTime.Now, "Pago a cuenta a proveedor", DateTime.Now.ToString("yyyy-MM"), totalValores,
-                            DateTime.Now, false, (int)idCaja, idUsuario, 2, poA.id);
+                            DateTime.Now, false, idCaja, idUsuario, 2, poA.id);
                         contexto.movimientos.Add(mov);
                         poA.movimientos = mov;
                         contexto.SaveChanges();
