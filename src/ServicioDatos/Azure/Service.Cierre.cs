@@ -20,11 +20,11 @@ public partial class Service
 			var peri = db.periodos.FirstOrDefault(p => p.idConsorcio == idConsorcio && p.enCurso == true);
 			if (ConsorcioPuedeRevertirPeriodo(schema, idConsorcio, peri.periodo))
 			{
-				// The format is "yyyy-MM": the first part is the year even though the name says
+				// The format is "yyyy-MM": the first part is the year and the second the
 				// month. "2024-01" gives mesAnterior 0, so anioAnterior becomes 2023.
-				var planillaMes = int.Parse(peri.periodo.Split('-')[0]);
+				var anioActual = int.Parse(peri.periodo.Split('-')[0]);
 				int mesAnterior = int.Parse(peri.periodo.Split('-')[1]) - 1;
-				int anioAnterior = mesAnterior > 0 ? planillaMes : planillaMes - 1;
+				int anioAnterior = mesAnterior > 0 ? anioActual : anioActual - 1;
 				if (mesAnterior < 1)
 				{
 					mesAnterior = 12; //Si consorcio era planilla mes 1 , el anterior pasa a ser 12
