@@ -197,17 +197,17 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 contexto.SaveChanges();
 
                                 movd.idValor = movNC.id;
-                                string nccc = "";
+                                string periodoNC = "";
                                 try {
-                                    nccc = Modelo.EjecutarFuncionEscalar<string>(contexto, "PeriodoEnCursoConsorcio", new Dictionary<string, object>() {
+                                    periodoNC = Modelo.EjecutarFuncionEscalar<string>(contexto, "PeriodoEnCursoConsorcio", new Dictionary<string, object>() {
                                                                                                     { "idConsorcio", poCNC.CD_CONSORCIO },
                     }, false, false);
                                 }
                                 catch
                                 {
-                                    nccc = DateTime.Now.ToString("yyyy-MM");
+                                    periodoNC = DateTime.Now.ToString("yyyy-MM");
                                 }
-                                movdNC = movimientos_detalle.Createmovimientos_detalle(movNC.id, 0, movNC.total, idProveedor, poCNC.ID_CBTE,nccc , -1,
+                                movdNC = movimientos_detalle.Createmovimientos_detalle(movNC.id, 0, movNC.total, idProveedor, poCNC.ID_CBTE,periodoNC , -1,
                                     _det.CD_LIQUIDA_SUBRUBRO, 0, -1, 20, poA.id);
                                 movdNC.anulado = false;
                                 movdNC.descripcion = "Ingreso por aplicación de NC.";
