@@ -55,13 +55,13 @@ public partial class Service
 			// The join key is constant, so each supplier pairs with every active employee. The
 			// Where clause keeps only the pairs whose employee links to that supplier.
 			var proveedores = db.proveed.Join(empleados, proveedor => idAdministracion, emp => emp.id_administracion, (proveedor, emp) => new { proveedor, emp })
-				.Where(proveedor => proveedor.proveedor.es_empleado && proveedor.emp != null && proveedor.emp.id_proveedor == proveedor.proveedor.CD_PROVEEDOR)
-				.OrderBy(proveedor => proveedor.proveedor.DS_PROVEED_NOMBRE)
-				.Select(proveedor => new ComboItem()
+				.Where(par => par.proveedor.es_empleado && par.emp != null && par.emp.id_proveedor == par.proveedor.CD_PROVEEDOR)
+				.OrderBy(par => par.proveedor.DS_PROVEED_NOMBRE)
+				.Select(par => new ComboItem()
 				{
 					Activo = true,
-					ID = proveedor.proveedor.CD_PROVEEDOR,
-					Nombre = proveedor.proveedor.DS_PROVEED_NOMBRE
+					ID = par.proveedor.CD_PROVEEDOR,
+					Nombre = par.proveedor.DS_PROVEED_NOMBRE
 				}).ToList();
 
 			if (mostrarTodos)
