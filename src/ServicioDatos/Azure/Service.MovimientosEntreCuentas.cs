@@ -102,7 +102,7 @@ public partial class Service : IService
                     movSalida.idDoc = -1;
                     movSalida.idPeriodoCaja = DateTime.Now.ToString("yyyy-MM");
                     movSalida.idUsuario = idUsuario;
-                    movSalida.tipo = 1;
+                    movSalida.tipo = (int)TipoMovimiento.TipoCredito;
                     movSalida.tipoDoc = 201;
                     // The total is the sum of the requested amounts. An "EC" line records the
                     // cheque's stored amount instead, so the two can differ.
@@ -215,7 +215,7 @@ public partial class Service : IService
                     movEntrada.idDoc = -1;
                     movEntrada.idPeriodoCaja = DateTime.Now.ToString("yyyy-MM");
                     movEntrada.idUsuario = idUsuario;
-                    movEntrada.tipo = 0;
+                    movEntrada.tipo = (int)TipoMovimiento.TipoDebito;
                     movEntrada.tipoDoc = 200;
                     // Exit and entry totals are computed separately and are never compared, so
                     // unequal sides are accepted.

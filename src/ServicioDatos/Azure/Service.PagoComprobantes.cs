@@ -65,8 +65,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                             if (idCaja == 0)
                                 throw new FaultException("No se especificó caja y el usuario no tiene una caja asignada");
                         }
-                        movimientos mov = movimientos.Createmovimientos(-3, 1, DateTime.Now, "Pago a proveedor", DateTime.Now.ToString("yyyy-MM"), _totalAPagar, DateTime.Now,
-                            false, idCaja, idUsuario, 1, -1);
+                        movimientos mov = movimientos.Createmovimientos(-3, (int)TipoMovimiento.TipoCredito, DateTime.Now, "Pago a proveedor", DateTime.Now.ToString("yyyy-MM"), _totalAPagar, DateTime.Now,
+                            false, idCaja, idUsuario, (int)TipoMovimiento.compra_remito_mayordisponible, -1);
                         contexto.movimientos.Add(mov);
 
                         poA = proveed_opago.Createproveed_opago(-3, mov.id, idProveedor, DateTime.Now, mov.idPeriodoCaja, idCaja, _totalAPagar, 0, idUsuario, false, 1);
@@ -191,7 +191,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 caja_movim_valores cmv = new caja_movim_valores();
                                 //crear movimiento de ingreso a caja 
                                 int maxMov = (contexto.movimientos.Max(m => m.id)) + 1;
-                                movNC = movimientos.Createmovimientos(maxMov, 0, DateTime.Now, "Ingreso por aplicación de NC.", DateTime.Now.ToString("yyyy-MM"),
+                                movNC = movimientos.Createmovimientos(maxMov, (int)TipoMovimiento.TipoDebito, DateTime.Now, "Ingreso por aplicación de NC.", DateTime.Now.ToString("yyyy-MM"),
                                     -aPagar, DateTime.Now, false, idCaja, idUsuario, 3, poCNC.ID_CBTE);
                                 contexto.movimientos.Add(movNC);
                                 contexto.SaveChanges();
@@ -348,7 +348,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
 
                         int maxId = (contexto.movimientos.Any()) ? ((contexto.movimientos.Max(m => m.id)) + 1) : 1;
 
-                        mov = movimientos.Createmovimientos(maxId, 1, DateTime.Now, "Pago a cuenta a proveedor", DateTime.Now.ToString("yyyy-MM"), totalValores,
+                        mov = movimientos.Createmovimientos(maxId, (int)TipoMovimiento.TipoCredito, DateTime.Now, "Pago a cuenta a proveedor", DateTime.Now.ToString("yyyy-MM"), totalValores,
                             DateTime.Now, false, idCaja, idUsuario, 2, poA.id);
                         contexto.movimientos.Add(mov);
                         poA.movimientos = mov;
