@@ -115,8 +115,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 periodo = DateTime.Now.ToString("yyyy-MM");
                             }
 
-                          movd = movimientos_detalle.Createmovimientos_detalle(mov.id, linea, tipoPago != 3 ? aPagar : 0, _det.CD_PROVEED_DETALLE,
-                                _det.ID_CBTE, periodo, -1, _det.CD_LIQUIDA_SUBRUBRO, _det.NO_LINEA, -22, tipoPago != 3 ? -1 : 40, poA.id);
+                          movd = movimientos_detalle.Createmovimientos_detalle(mov.id, linea, tipoPago != (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito ? aPagar : 0, _det.CD_PROVEED_DETALLE,
+                                _det.ID_CBTE, periodo, -1, _det.CD_LIQUIDA_SUBRUBRO, _det.NO_LINEA, -22, tipoPago != (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito ? -1 : 40, poA.id);
                             movd.idMovimiento = 0;
                             contexto.movimientos_detalle.Add(movd);
                             movd.idConcepto = -1;
@@ -125,7 +125,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                             movd.movimientos = mov;
                             contexto.SaveChanges();
 
-                            if (tipoPago == 1)
+                            if (tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Factura)
                             {
                                 var pcbtedetalle = new proveed_cbtes_detalle();
                                 pcbtedetalle = contexto.proveed_cbtes_detalle.FirstOrDefault(c => c.ID_CBTE == _det.ID_CBTE && c.NO_LINEA == _det.NO_LINEA);
@@ -150,7 +150,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
 
                             }
                             else
-                            if (tipoPago == 2)
+                            if (tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago)
                             {
                                 var pocAC = new proveed_opago();
                                 var podAC = new proveed_opago_detalles();
@@ -170,7 +170,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 contexto.proveed_opago_detalles.Add(pod);
                                 pod.proveed_opago = poA;
                             }
-                            else if (tipoPago == 3)
+                            else if (tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito)
                             {
                                 var poCNC = new proveed_cbtes_detalle();
                                 poCNC = contexto.proveed_cbtes_detalle.FirstOrDefault(c => c.ID_CBTE == _det.ID_CBTE && c.NO_LINEA == _det.NO_LINEA);
@@ -497,8 +497,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
 
                                 foreach (var cbte in cbtes)
                                 {
-                                    if ((_det.tipoPago == 1 && (_det.VL_SALDO - _det.pagar) < cbte.importe) || (_det.tipoPago == 2 && (_det.VL_SALDO - _det.pagar) > cbte.importe)
-                                        || (_det.tipoPago == 3 && (_det.VL_SALDO - _det.pagar) > cbte.importe))
+                                    if ((_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Factura && (_det.VL_SALDO - _det.pagar) < cbte.importe) || (_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago && (_det.VL_SALDO - _det.pagar) > cbte.importe)
+                                        || (_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito && (_det.VL_SALDO - _det.pagar) > cbte.importe))
                                     {
                                         var ordenCbte = contexto.ordenes.FirstOrDefault(o => o.id == cbte.id_orden && o.estado == (short)EOrden.NOAPLICADA);
                                         if (ordenCbte != null)
@@ -538,8 +538,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 
                                     foreach (var cbte in cbtes)
                                     {
-                                        if ((_det.tipoPago == 1 && (_det.VL_SALDO - _det.pagar) < cbte.importe) || (_det.tipoPago == 2 && (_det.VL_SALDO - _det.pagar) > cbte.importe)
-                                            || (_det.tipoPago == 3 && (_det.VL_SALDO - _det.pagar) > cbte.importe))
+                                        if ((_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Factura && (_det.VL_SALDO - _det.pagar) < cbte.importe) || (_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago && (_det.VL_SALDO - _det.pagar) > cbte.importe)
+                                            || (_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito && (_det.VL_SALDO - _det.pagar) > cbte.importe))
                                         {
                                             var orden = contexto.ordenes.FirstOrDefault(o => o.id == cbte.id_orden && o.estado == (short)EOrden.NOAPLICADA);
                                             if (orden != null)
