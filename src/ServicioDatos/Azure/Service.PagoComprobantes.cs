@@ -101,7 +101,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                         decimal elTotal = 0;
                         foreach (var _det in dets)
                         {
-                            int tipoPago = Convert.ToInt32(_det.tipoPago);
+                            int tipoPago = _det.tipoPago;
                             decimal aPagar = _det.pagar;
                             string periodo = "";
                             try
