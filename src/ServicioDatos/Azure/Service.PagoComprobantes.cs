@@ -65,8 +65,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                             if (idCaja == 0)
                                 throw new FaultException("No se especificó caja y el usuario no tiene una caja asignada");
                         }
-                        movimientos mov = movimientos.Createmovimientos(-3, 1, DateTime.Now, "Pago a proveedor", DateTime.Now.ToString("yyyy-MM"), _totalAPagar, DateTime.Now,
-                            false, idCaja, idUsuario, 1, -1);
+                        movimientos mov = movimientos.Createmovimientos(-3, (int)TipoMovimiento.TipoCredito, DateTime.Now, "Pago a proveedor", DateTime.Now.ToString("yyyy-MM"), _totalAPagar, DateTime.Now,
+                            false, idCaja, idUsuario, (int)TipoMovimiento.compra_remito_mayordisponible, -1);
                         contexto.movimientos.Add(mov);
 
                         poA = proveed_opago.Createproveed_opago(-3, mov.id, idProveedor, DateTime.Now, mov.idPeriodoCaja, idCaja, _totalAPagar, 0, idUsuario, false, 1);
@@ -101,7 +101,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                         decimal elTotal = 0;
                         foreach (var _det in dets)
                         {
-                            int tipoPago = Convert.ToInt32(_det.tipoPago);
+                            int tipoPago = _det.tipoPago;
                             decimal aPagar = _det.pagar;
                             string periodo = "";
                             try
@@ -115,8 +115,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 periodo = DateTime.Now.ToString("yyyy-MM");
                             }
 
-                          movd = movimientos_detalle.Createmovimientos_detalle(mov.id, linea, tipoPago != 3 ? aPagar : 0, _det.CD_PROVEED_DETALLE,
-                                _det.ID_CBTE, periodo, -1, _det.CD_LIQUIDA_SUBRUBRO, _det.NO_LINEA, -22, tipoPago != 3 ? -1 : 40, poA.id);
+                          movd = movimientos_detalle.Createmovimientos_detalle(mov.id, linea, tipoPago != (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito ? aPagar : 0, _det.CD_PROVEED_DETALLE,
+                                _det.ID_CBTE, periodo, -1, _det.CD_LIQUIDA_SUBRUBRO, _det.NO_LINEA, -22, tipoPago != (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito ? -1 : 40, poA.id);
                             movd.idMovimiento = 0;
                             contexto.movimientos_detalle.Add(movd);
                             movd.idConcepto = -1;
@@ -125,7 +125,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                             movd.movimientos = mov;
                             contexto.SaveChanges();
 
-                            if (tipoPago == 1)
+                            if (tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Factura)
                             {
                                 var pcbtedetalle = new proveed_cbtes_detalle();
                                 pcbtedetalle = contexto.proveed_cbtes_detalle.FirstOrDefault(c => c.ID_CBTE == _det.ID_CBTE && c.NO_LINEA == _det.NO_LINEA);
@@ -150,7 +150,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
 
                             }
                             else
-                            if (tipoPago == 2)
+                            if (tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago)
                             {
                                 var pocAC = new proveed_opago();
                                 var podAC = new proveed_opago_detalles();
@@ -170,7 +170,7 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 contexto.proveed_opago_detalles.Add(pod);
                                 pod.proveed_opago = poA;
                             }
-                            else if (tipoPago == 3)
+                            else if (tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito)
                             {
                                 var poCNC = new proveed_cbtes_detalle();
                                 poCNC = contexto.proveed_cbtes_detalle.FirstOrDefault(c => c.ID_CBTE == _det.ID_CBTE && c.NO_LINEA == _det.NO_LINEA);
@@ -191,23 +191,23 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 caja_movim_valores cmv = new caja_movim_valores();
                                 //crear movimiento de ingreso a caja 
                                 int maxMov = (contexto.movimientos.Max(m => m.id)) + 1;
-                                movNC = movimientos.Createmovimientos(maxMov, 0, DateTime.Now, "Ingreso por aplicación de NC.", DateTime.Now.ToString("yyyy-MM"),
+                                movNC = movimientos.Createmovimientos(maxMov, (int)TipoMovimiento.TipoDebito, DateTime.Now, "Ingreso por aplicación de NC.", DateTime.Now.ToString("yyyy-MM"),
                                     -aPagar, DateTime.Now, false, idCaja, idUsuario, 3, poCNC.ID_CBTE);
                                 contexto.movimientos.Add(movNC);
                                 contexto.SaveChanges();
 
                                 movd.idValor = movNC.id;
-                                string nccc = "";
+                                string periodoNC = "";
                                 try {
-                                    nccc = Modelo.EjecutarFuncionEscalar<string>(contexto, "PeriodoEnCursoConsorcio", new Dictionary<string, object>() {
+                                    periodoNC = Modelo.EjecutarFuncionEscalar<string>(contexto, "PeriodoEnCursoConsorcio", new Dictionary<string, object>() {
                                                                                                     { "idConsorcio", poCNC.CD_CONSORCIO },
                     }, false, false);
                                 }
                                 catch
                                 {
-                                    nccc = DateTime.Now.ToString("yyyy-MM");
+                                    periodoNC = DateTime.Now.ToString("yyyy-MM");
                                 }
-                                movdNC = movimientos_detalle.Createmovimientos_detalle(movNC.id, 0, movNC.total, idProveedor, poCNC.ID_CBTE,nccc , -1,
+                                movdNC = movimientos_detalle.Createmovimientos_detalle(movNC.id, 0, movNC.total, idProveedor, poCNC.ID_CBTE,periodoNC , -1,
                                     _det.CD_LIQUIDA_SUBRUBRO, 0, -1, 20, poA.id);
                                 movdNC.anulado = false;
                                 movdNC.descripcion = "Ingreso por aplicación de NC.";
@@ -348,8 +348,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
 
                         int maxId = (contexto.movimientos.Any()) ? ((contexto.movimientos.Max(m => m.id)) + 1) : 1;
 
-                        mov = movimientos.Createmovimientos(maxId, 1, DateTime.Now, "Pago a cuenta a proveedor", DateTime.Now.ToString("yyyy-MM"), totalValores,
-                            DateTime.Now, false, (int)idCaja, idUsuario, 2, poA.id);
+                        mov = movimientos.Createmovimientos(maxId, (int)TipoMovimiento.TipoCredito, DateTime.Now, "Pago a cuenta a proveedor", DateTime.Now.ToString("yyyy-MM"), totalValores,
+                            DateTime.Now, false, idCaja, idUsuario, 2, poA.id);
                         contexto.movimientos.Add(mov);
                         poA.movimientos = mov;
                         contexto.SaveChanges();
@@ -497,8 +497,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
 
                                 foreach (var cbte in cbtes)
                                 {
-                                    if ((_det.tipoPago == 1 && (_det.VL_SALDO - _det.pagar) < cbte.importe) || (_det.tipoPago == 2 && (_det.VL_SALDO - _det.pagar) > cbte.importe)
-                                        || (_det.tipoPago == 3 && (_det.VL_SALDO - _det.pagar) > cbte.importe))
+                                    if ((_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Factura && (_det.VL_SALDO - _det.pagar) < cbte.importe) || (_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago && (_det.VL_SALDO - _det.pagar) > cbte.importe)
+                                        || (_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito && (_det.VL_SALDO - _det.pagar) > cbte.importe))
                                     {
                                         var ordenCbte = contexto.ordenes.FirstOrDefault(o => o.id == cbte.id_orden && o.estado == (short)EOrden.NOAPLICADA);
                                         if (ordenCbte != null)
@@ -538,8 +538,8 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 
                                     foreach (var cbte in cbtes)
                                     {
-                                        if ((_det.tipoPago == 1 && (_det.VL_SALDO - _det.pagar) < cbte.importe) || (_det.tipoPago == 2 && (_det.VL_SALDO - _det.pagar) > cbte.importe)
-                                            || (_det.tipoPago == 3 && (_det.VL_SALDO - _det.pagar) > cbte.importe))
+                                        if ((_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Factura && (_det.VL_SALDO - _det.pagar) < cbte.importe) || (_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago && (_det.VL_SALDO - _det.pagar) > cbte.importe)
+                                            || (_det.tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito && (_det.VL_SALDO - _det.pagar) > cbte.importe))
                                         {
                                             var orden = contexto.ordenes.FirstOrDefault(o => o.id == cbte.id_orden && o.estado == (short)EOrden.NOAPLICADA);
                                             if (orden != null)
