@@ -289,7 +289,7 @@ namespace ServicioDatos.Azure
             {
                 foreach(ComboRelacionesItem det in movimientos)
                 {
-                    IQueryable<archivos> archivos = dbContext.archivos.Where(a => a.tipo_relacion == 2 && a.id_relacion == det.ID && a.linea_relacion == det.Linea);
+                    IQueryable<archivos> archivos = dbContext.archivos.Where(a => a.tipo_relacion == (short)ModeloDatos.Tipos.Enum.AdjuntosRelacionTipo.LiquidacionDetalle && a.id_relacion == det.ID && a.linea_relacion == det.Linea);
                     if (archivos.Count() > 0)
                     {
                         foreach (archivos archivo in archivos)
