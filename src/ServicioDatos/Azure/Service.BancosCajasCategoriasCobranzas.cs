@@ -131,11 +131,11 @@ namespace ServicioDatos.Azure
                 decimal SaldoGastos = 0;
 
                 //Saldo de efectivo
-                try { SaldoIngresos = ctx.caja_movim_valores.Where(v => v.movimientos.tipo == 0 && v.CD_VALOR == "EF" && v.ID_CAJA == idCaja).Sum(v => v.VL_IMPORTE); }
+                try { SaldoIngresos = ctx.caja_movim_valores.Where(v => v.movimientos.tipo == (int)TipoMovimiento.TipoDebito && v.CD_VALOR == "EF" && v.ID_CAJA == idCaja).Sum(v => v.VL_IMPORTE); }
                 catch { }
                 // Each sum sits in its own try with an empty catch, so a failed query leaves that
                 // side at 0 and the balance is worked out from the other side alone.
-                try { SaldoGastos = ctx.caja_movim_valores.Where(v => v.movimientos.tipo == 1 && v.CD_VALOR == "EF" && v.ID_CAJA == idCaja).Sum(v => v.VL_IMPORTE); }
+                try { SaldoGastos = ctx.caja_movim_valores.Where(v => v.movimientos.tipo == (int)TipoMovimiento.TipoCredito && v.CD_VALOR == "EF" && v.ID_CAJA == idCaja).Sum(v => v.VL_IMPORTE); }
                 catch { }
 
                 // The cash balance is rounded to two decimals before the zero test. The box can

@@ -67,7 +67,7 @@ namespace ServicioDatos.Azure
                     Descripcion = movimiento.descripcion,
                     Fecha = movimiento.fecha,
                     Id = movimiento.id,
-                    Tipo = (movimiento.tipo == 0) ? "Ingreso" : "Egreso",
+                    Tipo = (movimiento.tipo == (int)TipoMovimiento.TipoDebito) ? "Ingreso" : "Egreso",
                     Total = 0,
                     Usuario = contexto.usuarios.FirstOrDefault(u => u.ID_USUARIO == movimiento.idUsuario).DS_USUARIO
                 }).ToList().Select(m =>
@@ -235,8 +235,8 @@ namespace ServicioDatos.Azure
                             idDoc = -1,
                             idPeriodoCaja = DateTime.Now.ToString("yyyy-MM"),
                             idUsuario = idUsuario,
-                            tipo = 0,
-                            tipoDoc = 100,
+                            tipo = (int)TipoMovimiento.TipoDebito,
+                            tipoDoc = (int)ETipoDocumento.MOVIMIENTOS_VARIOS_COBRO,
                             total = movimiento.total
                         };
                         // creo movimiento de administración

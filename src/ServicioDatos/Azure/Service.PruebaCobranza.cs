@@ -771,7 +771,7 @@ namespace ServicioDatos.Azure
                             movimiento.idCaja = idCaja;
                             movimiento.idPeriodoCaja = DateTime.Now.ToString("yyyy-MM");
                             movimiento.idUsuario = usuarioId;
-                            movimiento.tipo = 0;
+                            movimiento.tipo = (int)TipoMovimiento.TipoDebito;
                             movimiento.tipoDoc = 0;
                             movimiento.idDoc = 0;
                             movimiento.total = Math.Round(totalEfectivo + totalValores, 2);
