@@ -168,7 +168,7 @@ namespace ServicioDatos.Azure
         {
             using (ModeloDatosContext contexto = Modelo.ObtenerContexto(schema))
             {
-                var consorcios = contexto.consorcios.Where(c => idsConsorcios.Contains((int)c.CD_CONSORCIO)).ToList();
+                var consorcios = contexto.consorcios.Where(c => idsConsorcios.Contains(c.CD_CONSORCIO)).ToList();
 
                 var unidades = contexto.unidades.ToList();
                 foreach (var con in consorcios)
@@ -577,7 +577,7 @@ namespace ServicioDatos.Azure
                         retorno.Add(p);
                     }
                     #endregion 
-                    return (IList<UnidadesListado>)retorno;
+                    return retorno;
                 }
             });
         }

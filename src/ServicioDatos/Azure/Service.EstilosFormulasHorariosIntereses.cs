@@ -520,8 +520,8 @@ namespace ServicioDatos.Azure
                                         idCbte = item.ID,
                                         montoDeuda = cbte.VL_SALDO.GetValueOrDefault(),
                                         porcentaje = item.Porcentaje,
-                                        interes = (decimal)item.Interes,
-                                        saldo = (decimal)item.Interes
+                                        interes = item.Interes,
+                                        saldo = item.Interes
                                     };
                                     biz.intereses.Add(interes);
                                 }

@@ -470,8 +470,8 @@ namespace ServicioDatos.Azure
                     config.MargenInferior = estilo.margen_inferior;
                     config.MargenIzquierdo = estilo.margen_izquierdo;
                     config.MargenSuperior = estilo.margen_superior;
-                    config.TamanoLetra = (int)estilo.tamano_letra;
-                    config.TamanoPagina = (int)estilo.tamano_pagina;
+                    config.TamanoLetra = estilo.tamano_letra;
+                    config.TamanoPagina = estilo.tamano_pagina;
                     config.UsarMembrete = estilo.usar_membrete;
                 }
                 return config;
