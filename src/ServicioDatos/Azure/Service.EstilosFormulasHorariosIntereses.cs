@@ -250,11 +250,11 @@ namespace ServicioDatos.Azure
                 .Replace("{horas_extra_semana_periodo}", "C")
                 .Replace("{horas_extra_fin_de_semana_periodo}", "D")
                 .Replace("{suma_conceptos_remunerativos}", "E");
-            int integer = 0;
+            int indiceParametro = 0;
 
             // Parameter slots are assigned by position: the first five values fill A to E, and
-            // integer then points at the next free slot for concept references.
-            foreach (VariableFormula variable in VariablesFormulas(schema, idConcepto)) parser.Parameters.Add((MathFunctions.Parameters)integer++, variable.Valor);
+            // indiceParametro then points at the next free slot for concept references.
+            foreach (VariableFormula variable in VariablesFormulas(schema, idConcepto)) parser.Parameters.Add((MathFunctions.Parameters)indiceParametro++, variable.Valor);
             // Each remaining {concepto_name} token is swapped for the next parameter letter and
             // bound to that concept's formula amount. Each pass replaces every occurrence of that
             // token, so the loop ends once no braces remain.
@@ -264,12 +264,12 @@ namespace ServicioDatos.Azure
                 // character, the token runs to the end of the string. This assumes the first "}"
                 // belongs to the first "{".
                 string variable = formula.IndexOf("}") + 1 < formula.Length ? formula.Substring(formula.IndexOf("{"), formula.IndexOf("}") - formula.IndexOf("{") + 1) : formula.Substring(formula.IndexOf("{"));
-                formula = formula.Replace(variable, ((MathFunctions.Parameters)integer).ToString());
+                formula = formula.Replace(variable, ((MathFunctions.Parameters)indiceParametro).ToString());
                 variable = variable.Replace("{concepto_", "").Replace("}", "");
                 // First throws if no concept has that name, so an unknown concept name raises an
                 // exception instead of producing decimal.MinValue.
-                decimal num = FormulasConConcepto(schema, -1).Where(va => va.Nombre == variable).Select(va => va.Valor).First();
-                parser.Parameters.Add((MathFunctions.Parameters)integer++, num);
+                decimal montoConcepto = FormulasConConcepto(schema, -1).Where(va => va.Nombre == variable).Select(va => va.Valor).First();
+                parser.Parameters.Add((MathFunctions.Parameters)indiceParametro++, montoConcepto);
             }
             try
             {
