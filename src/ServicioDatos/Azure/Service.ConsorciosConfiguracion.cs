@@ -553,12 +553,12 @@ namespace ServicioDatos.Azure
             {
                 using (ModeloDatosContext contexto = Modelo.ObtenerContexto(schema))
                 {
-                    var Ufunc = contexto.unidades.Where(u => u.CD_UNIDAD_TIPO != "PT" && u.CD_CONSORCIO == idConsorcio);
-                    var usersfunc = contexto.usuarios.ToList();
+                    var unidadesConsorcio = contexto.unidades.Where(u => u.CD_UNIDAD_TIPO != "PT" && u.CD_CONSORCIO == idConsorcio);
+                    var listaUsuarios = contexto.usuarios.ToList();
                     var tipos = contexto.unidades_tipos.ToList();
                     List<UnidadesListado> retorno = new List<ModeloDatos.Tipos.UnidadesListado>();
                     #region Funcion Foreach
-                    foreach (var u in Ufunc)
+                    foreach (var u in unidadesConsorcio)
                     {
                         usuarios user; unidades_tipos tipo;
                         var p = new ModeloDatos.Tipos.UnidadesListado();
@@ -567,7 +567,7 @@ namespace ServicioDatos.Azure
                         p.DS_UNIDAD_NOMBRE = u.DS_UNIDAD_NOMBRE;
                         p.QT_TITULARES = u.QT_TITULARES;
 
-                        user = usersfunc.FirstOrDefault(us => us.ID_USUARIO == u.ID_USUARIO);
+                        user = listaUsuarios.FirstOrDefault(us => us.ID_USUARIO == u.ID_USUARIO);
                         if (user == null) p.titular = "";
                         else p.titular = user.DS_USUARIO;
 

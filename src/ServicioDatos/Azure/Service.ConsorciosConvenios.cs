@@ -19,7 +19,7 @@ namespace ServicioDatos.Azure
                 // mostrarExpensaGenerada is true, it also needs either an in-progress period whose
                 // expense is not yet generated, or an unsettled row (VL_LIQUIDA null or 0) in its
                 // latest settlement-group period.
-                var tmp = from con in consorcios
+                var consorciosFiltrados = from con in consorcios
                           where (con.activo == true
                                  && con.CD_CONSORCIO > 0
                                  && (mostrarExpensaGenerada ? true :
@@ -30,7 +30,7 @@ namespace ServicioDatos.Azure
                                      ))
                           select con;
 
-                var consorciosTodos = tmp
+                var consorciosTodos = consorciosFiltrados
                     .OrderBy(con => con.CD_CONSORCIO)
                     .Select(con => new ModeloDatos.Tipos.ComboItem { ID = con.CD_CONSORCIO, Nombre = con.DS_CONSORCIO_NOMBRE })
                     .ToList();
