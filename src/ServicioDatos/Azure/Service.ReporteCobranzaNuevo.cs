@@ -95,7 +95,7 @@ namespace ServicioDatos.Azure
                 //Ubicar aquellas unidades que están en el consorcio y no fueron recuperadas con el query, son unidades que no se usan
                 //en los movimientos y por ende no tienen datos son el query
                 List<string> unidadesEnQuery = data.Select(r => r.IdUnidad).ToList();
-                var movimiento = dbContext.unidades.Where(u => u.CD_CONSORCIO == idConsorcio && !unidadesEnQuery.Contains(u.ID_UNIDAD)).Select(u => new TReporteCobranza()
+                var unidadesSinMovimientos = dbContext.unidades.Where(u => u.CD_CONSORCIO == idConsorcio && !unidadesEnQuery.Contains(u.ID_UNIDAD)).Select(u => new TReporteCobranza()
                 {
                     Id = -1,
                     IdRecibo = -1,
@@ -116,7 +116,7 @@ namespace ServicioDatos.Azure
                     NombreUnidad = u.NO_UNIDAD + "-" + (u.DS_PISO ?? "") + " " + (u.DS_LETRA ?? "") + " " + (u.DS_LIQUIDACION_NOMBRE ?? ""),
                     IdUnidad = u.ID_UNIDAD
                 }).ToList();
-                data.AddRange(movimiento);
+                data.AddRange(unidadesSinMovimientos);
 
                 return data;
             }
