@@ -235,7 +235,7 @@ namespace ServicioDatos.Azure
                             contexto.liquidacion.Attach(existeLiquidacionSimilar);
                         }
 
-                        var z = contexto.liquidacion.Where(l =>
+                        var similares = contexto.liquidacion.Where(l =>
                             l.id_administracion == liqui.id_administracion &&
                             l.id_relacion == liqui.id_relacion &&
                             l.id_proveedor == liqui.id_proveedor &&
@@ -246,9 +246,9 @@ namespace ServicioDatos.Azure
 
                         int count = 0;
 
-                        if (z != null)
+                        if (similares != null)
                         {
-                            count = z.Count();
+                            count = similares.Count();
                         }
 
                         contexto.liquidacion.AttachAsModified<liquidacion>(liqui);
@@ -276,9 +276,9 @@ namespace ServicioDatos.Azure
                             // A detail line counts as existing when the settlement already has a
                             // stored line with the same number. Existing lines are updated and the
                             // others are inserted.
-                            var detalla = contexto.liquidacion_detalle.FirstOrDefault(d => d.id_liquidacion == liqui.id && d.linea == detalle.linea);
+                            var detalleEnBd = contexto.liquidacion_detalle.FirstOrDefault(d => d.id_liquidacion == liqui.id && d.linea == detalle.linea);
 
-                            if (detalla != null)
+                            if (detalleEnBd != null)
                             {
                                 detallesExistentesEnBd.Add(detalle);
                             }
