@@ -107,23 +107,23 @@ namespace ServicioDatos.Azure
                 // position is skipped so that the saved group can take it.
                 var _DragDropPosFinal = 0;
                 //Reordenar grupos
-                foreach (var _escuchador in _Grupos)
+                foreach (var _Grupo in _Grupos)
                 {
                     //IMPLEMENTACIÓN DE PRINCIPAL 
 
                     //SI EL GRUPO ES PRINCIPAL, OBTENGO EL ANTERIOR QUE ERA PRINCIPAL Y LO PONGO EN FALSO
-                    if (grupo.principal.GetValueOrDefault() && _escuchador.id != grupo.id)
+                    if (grupo.principal.GetValueOrDefault() && _Grupo.id != grupo.id)
                     {
-                        _escuchador.principal = false;
+                        _Grupo.principal = false;
                     }
 
                     if (sonuevo || _DragDropPosPrevia != _LogicTo)
                     {
-                        if (_escuchador.id != grupo.id)
+                        if (_Grupo.id != grupo.id)
                         {
                             // Example: target 1 with three other groups gives them 0, 2 and 3.
                             if (_DragDropPosFinal == _DragDropPosPrevia) _DragDropPosFinal++;
-                            _escuchador.NO_ORDEN = _DragDropPosFinal++;
+                            _Grupo.NO_ORDEN = _DragDropPosFinal++;
                         }
                     }
                 }
