@@ -40,8 +40,7 @@ namespace ServicioDatos.Azure
             {
                 using (var dbContext = Modelo.ObtenerContexto(schema))
                 {
-                    administraciones administracion = dbContext.administraciones.FirstOrDefault(a => a.nombreDb == schema);
-                    return administracion;
+                    return dbContext.administraciones.FirstOrDefault(a => a.nombreDb == schema);
                 } 
             }).ConfigureAwait(false);
         }
@@ -51,8 +50,7 @@ namespace ServicioDatos.Azure
             {
                 using (var dbContext = Modelo.ObtenerContexto("adminglobal"))
                 {
-                    administraciones administracion = dbContext.administraciones.FirstOrDefault(a => a.id == idAdministracion);
-                    return administracion;
+                    return dbContext.administraciones.FirstOrDefault(a => a.id == idAdministracion);
                 } 
             }).ConfigureAwait(false);
         }
@@ -243,8 +241,7 @@ namespace ServicioDatos.Azure
         {
             using (var dbContext = Modelo.ObtenerContexto(schema))
             {
-                archivos archivo = dbContext.archivos.FirstOrDefault(a => a.id == idArchivo);
-                return archivo;
+                return dbContext.archivos.FirstOrDefault(a => a.id == idArchivo);
             }
         }
         public int GuardarArchivo(string schema, archivos archivo)
@@ -268,8 +265,7 @@ namespace ServicioDatos.Azure
         {
             using (var dbContext = Modelo.ObtenerContexto(schema))
             {
-                IList<archivos> archivos = dbContext.archivos.Where(a => a.tipo_relacion == tipoRelacion && a.id_relacion == idRelacion).ToList();
-                return archivos;
+                return dbContext.archivos.Where(a => a.tipo_relacion == tipoRelacion && a.id_relacion == idRelacion).ToList();
             }
         }
 
@@ -277,8 +273,7 @@ namespace ServicioDatos.Azure
         {
             using (var dbContext = Modelo.ObtenerContexto(schema))
             {
-                IList<archivos> archivos = dbContext.archivos.Where(a => a.tipo_relacion == tipoRelacion && a.id_relacion == idRelacion && a.linea_relacion == lineaRelacion).ToList();
-                return archivos;
+                return dbContext.archivos.Where(a => a.tipo_relacion == tipoRelacion && a.id_relacion == idRelacion && a.linea_relacion == lineaRelacion).ToList();
             }
         }
         public IList<ComboSeleccionArchivos> MovimientosConArchivos(string schema, IList<ComboRelacionesItem> movimientos)

@@ -53,8 +53,7 @@ namespace ServicioDatos.Azure
         {
             using (var ctx = Modelo.ObtenerContexto(schema))
             {
-                var c = ctx.bancos_cuentas.FirstOrDefault(x => x.CD_BANCO_CUENTA == idCuenta);
-                return c;
+                return ctx.bancos_cuentas.FirstOrDefault(x => x.CD_BANCO_CUENTA == idCuenta);
             }
         }
 
@@ -73,8 +72,7 @@ namespace ServicioDatos.Azure
             {
                 // When a consortium has several active accounts, the one that comes first by name
                 // is returned.
-                var cuenta = ctx.bancos_cuentas.OrderBy(bc => bc.DS_BANCO_CUENTA_NOMBRE).Where(bc => bc.CD_CONSORCIO_ASOCIADO == idConsorcio && bc.LG_ANULADO == false).FirstOrDefault();
-                return cuenta;
+                return ctx.bancos_cuentas.OrderBy(bc => bc.DS_BANCO_CUENTA_NOMBRE).Where(bc => bc.CD_CONSORCIO_ASOCIADO == idConsorcio && bc.LG_ANULADO == false).FirstOrDefault();
             }
         }
 
@@ -85,8 +83,7 @@ namespace ServicioDatos.Azure
         {
             using (var ctx = Modelo.ObtenerContexto(schema))
             {
-                var c = ctx.cajas.FirstOrDefault(x => x.ID_CAJA == idCaja);
-                return c;
+                return ctx.cajas.FirstOrDefault(x => x.ID_CAJA == idCaja);
             }
         }
         public bool GuardarCaja(string schema, cajas caja)

@@ -126,8 +126,7 @@ namespace ServicioDatos.Azure
  
         public static DateTime ObtenerDateTimeUltimoDiaDelMes(DateTime dateTime)
         {
-            DateTime result = new DateTime(dateTime.Year, dateTime.Month, DateTime.DaysInMonth(dateTime.Year, dateTime.Month));
-            return result;
+            return new DateTime(dateTime.Year, dateTime.Month, DateTime.DaysInMonth(dateTime.Year, dateTime.Month));
 
         }
         #region Logging
