@@ -66,9 +66,8 @@ namespace ServicioDatos.Azure
             {
                 try
                 {
-                    juicios liq = juicio;
                     int maxId = 0;
-                    if (liq.id == -1)
+                    if (juicio.id == -1)
                     {
                         try
                         {
@@ -80,17 +79,17 @@ namespace ServicioDatos.Azure
                             maxId = 1;
                         }
 
-                        liq.id = maxId;
+                        juicio.id = maxId;
                     }
                     else
                     {
                         // For example, a lawsuit saved at line 3 is stored again as line 4, and 4
                         // is returned. For a new lawsuit the return value is the new id instead.
                         maxId = juicio.linea + 1;
-                        liq.linea = maxId;
+                        juicio.linea = maxId;
                     }
                     juicio.alta = DateTime.Now;
-                    contexto.juicios.Add(liq);
+                    contexto.juicios.Add(juicio);
                     contexto.SaveChanges();
                     return maxId;
                 }
@@ -404,7 +403,7 @@ namespace ServicioDatos.Azure
                 {
                     aux.Add(item);
                 }
-                return aux = aux.OrderByDescending(o => o.Nombre).ToList();
+                return aux.OrderByDescending(o => o.Nombre).ToList();
             }
         }
 
