@@ -74,15 +74,15 @@ namespace ServicioDatos.Azure
                         var _PeriodoActual = ObtenerPeriodoActualConsorcio(schema, grupo.CD_CONSORCIO);
                         // The period is read as "year-month". Example: "2020-01" gives year 2020,
                         // month 1, and the previous period is "2019-12".
-                        var _Per = Convert.ToInt32(_PeriodoActual.periodo.Split('-')[0]);
+                        var _Anio = Convert.ToInt32(_PeriodoActual.periodo.Split('-')[0]);
                         var _Mes = Convert.ToInt32(_PeriodoActual.periodo.Split('-')[1]);
                         _Mes--;
                         if (_Mes < 1)
                         {
                             _Mes = 12;
-                            _Per--;
+                            _Anio--;
                         }
-                        var _PeriodoAnterior = string.Format("{0}-{1:00}", _Per, _Mes);
+                        var _PeriodoAnterior = string.Format("{0}-{1:00}", _Anio, _Mes);
                         var _Saldos = contexto.saldos_grupos.FirstOrDefault(s => s.idConsorcio == grupo.CD_CONSORCIO && s.idGrupo == grupo.id && s.idPeriodo == _PeriodoAnterior);
                         if (_Saldos != null)
                         {
@@ -214,7 +214,7 @@ namespace ServicioDatos.Azure
                     var _Gastos = _Conceptos.Where(c => c.idconsorcio == conso.ID).OrderBy(c => c.orden).ToList();
                     //Para tomar los datos de la última generación
                     var partesPeriodo = _Periodo.periodo.Split('-');
-                    var _Per = Convert.ToInt32(partesPeriodo[0]);
+                    var _Anio = Convert.ToInt32(partesPeriodo[0]);
                     var _Mes = Convert.ToInt32(partesPeriodo[1]);
                     _Mes--;
                     // January goes back to December of the previous year, so the amounts of the
@@ -222,10 +222,10 @@ namespace ServicioDatos.Azure
                     if (_Mes == 0)
                     {
                         _Mes = 12;
-                        _Per--;
+                        _Anio--;
                     }
                     var _Grupos = _Db.liquida_grupos.Where(g => g.CD_CONSORCIO == conso.ID).ToList();
-                    var _periodoviejo = _Per.ToString() + "-" + _Mes.ToString("00");
+                    var _periodoviejo = _Anio.ToString() + "-" + _Mes.ToString("00");
                     var _Ultimos = _Db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == conso.ID && l.ID_PERIODO == _periodoviejo).ToList();
                     var _Periodos2 = _Db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == conso.ID && l.ID_PERIODO == _Periodo.periodo).ToList();
                     foreach (var concepto in _Gastos)
