@@ -316,16 +316,16 @@ namespace ServicioDatos.Azure
                     {
                         //obtener id_unidad
                         //obtener pares concepto y pc
-                        foreach (var pif in pgu.Where(p => p.Key.StartsWith("concepto_")).Select(p => new { id = Convert.ToInt32(p.Key.Split('_')[1]), pc = Convert.ToDecimal(p.Value) }).ToList())
+                        foreach (var conceptoPorcentaje in pgu.Where(p => p.Key.StartsWith("concepto_")).Select(p => new { id = Convert.ToInt32(p.Key.Split('_')[1]), pc = Convert.ToDecimal(p.Value) }).ToList())
                         {
                             var idUnidad = (string)pgu["id_unidad"];
-                            var idConcepto = pif.id;
+                            var idConcepto = conceptoPorcentaje.id;
                             // Pairs with no existing row are skipped silently; no new share rows
                             // are created here.
                             var g = pcgus.SingleOrDefault(l => l.ID_UNIDAD == idUnidad && l.ID_CONCEPTO == idConcepto);
                             if (g != null)
                             {
-                                g.PC_GRUPO = pif.pc;
+                                g.PC_GRUPO = conceptoPorcentaje.pc;
                             }
                         }
                     }
