@@ -53,8 +53,7 @@ namespace ServicioDatos.Azure
         {
             using (var ctx = Modelo.ObtenerContexto(schema))
             {
-                var c = ctx.bancos_cuentas.FirstOrDefault(x => x.CD_BANCO_CUENTA == idCuenta);
-                return c;
+                return ctx.bancos_cuentas.FirstOrDefault(x => x.CD_BANCO_CUENTA == idCuenta);
             }
         }
 
@@ -73,8 +72,7 @@ namespace ServicioDatos.Azure
             {
                 // When a consortium has several active accounts, the one that comes first by name
                 // is returned.
-                var cuenta = ctx.bancos_cuentas.OrderBy(bc => bc.DS_BANCO_CUENTA_NOMBRE).Where(bc => bc.CD_CONSORCIO_ASOCIADO == idConsorcio && bc.LG_ANULADO == false).FirstOrDefault();
-                return cuenta;
+                return ctx.bancos_cuentas.OrderBy(bc => bc.DS_BANCO_CUENTA_NOMBRE).Where(bc => bc.CD_CONSORCIO_ASOCIADO == idConsorcio && bc.LG_ANULADO == false).FirstOrDefault();
             }
         }
 
@@ -85,8 +83,7 @@ namespace ServicioDatos.Azure
         {
             using (var ctx = Modelo.ObtenerContexto(schema))
             {
-                var c = ctx.cajas.FirstOrDefault(x => x.ID_CAJA == idCaja);
-                return c;
+                return ctx.cajas.FirstOrDefault(x => x.ID_CAJA == idCaja);
             }
         }
         public bool GuardarCaja(string schema, cajas caja)
@@ -131,11 +128,11 @@ namespace ServicioDatos.Azure
                 decimal SaldoGastos = 0;
 
                 //Saldo de efectivo
-                try { SaldoIngresos = ctx.caja_movim_valores.Where(v => v.movimientos.tipo == 0 && v.CD_VALOR == "EF" && v.ID_CAJA == idCaja).Sum(v => v.VL_IMPORTE); }
+                try { SaldoIngresos = ctx.caja_movim_valores.Where(v => v.movimientos.tipo == (int)TipoMovimiento.TipoDebito && v.CD_VALOR == "EF" && v.ID_CAJA == idCaja).Sum(v => v.VL_IMPORTE); }
                 catch { }
                 // Each sum sits in its own try with an empty catch, so a failed query leaves that
                 // side at 0 and the balance is worked out from the other side alone.
-                try { SaldoGastos = ctx.caja_movim_valores.Where(v => v.movimientos.tipo == 1 && v.CD_VALOR == "EF" && v.ID_CAJA == idCaja).Sum(v => v.VL_IMPORTE); }
+                try { SaldoGastos = ctx.caja_movim_valores.Where(v => v.movimientos.tipo == (int)TipoMovimiento.TipoCredito && v.CD_VALOR == "EF" && v.ID_CAJA == idCaja).Sum(v => v.VL_IMPORTE); }
                 catch { }
 
                 // The cash balance is rounded to two decimals before the zero test. The box can

@@ -66,9 +66,8 @@ namespace ServicioDatos.Azure
             {
                 try
                 {
-                    juicios liq = juicio;
                     int maxId = 0;
-                    if (liq.id == -1)
+                    if (juicio.id == -1)
                     {
                         try
                         {
@@ -80,17 +79,17 @@ namespace ServicioDatos.Azure
                             maxId = 1;
                         }
 
-                        liq.id = maxId;
+                        juicio.id = maxId;
                     }
                     else
                     {
                         // For example, a lawsuit saved at line 3 is stored again as line 4, and 4
                         // is returned. For a new lawsuit the return value is the new id instead.
                         maxId = juicio.linea + 1;
-                        liq.linea = maxId;
+                        juicio.linea = maxId;
                     }
                     juicio.alta = DateTime.Now;
-                    contexto.juicios.Add(liq);
+                    contexto.juicios.Add(juicio);
                     contexto.SaveChanges();
                     return maxId;
                 }
@@ -235,7 +234,7 @@ namespace ServicioDatos.Azure
                             contexto.liquidacion.Attach(existeLiquidacionSimilar);
                         }
 
-                        var z = contexto.liquidacion.Where(l =>
+                        var similares = contexto.liquidacion.Where(l =>
                             l.id_administracion == liqui.id_administracion &&
                             l.id_relacion == liqui.id_relacion &&
                             l.id_proveedor == liqui.id_proveedor &&
@@ -246,9 +245,9 @@ namespace ServicioDatos.Azure
 
                         int count = 0;
 
-                        if (z != null)
+                        if (similares != null)
                         {
-                            count = z.Count();
+                            count = similares.Count();
                         }
 
                         contexto.liquidacion.AttachAsModified<liquidacion>(liqui);
@@ -276,9 +275,9 @@ namespace ServicioDatos.Azure
                             // A detail line counts as existing when the settlement already has a
                             // stored line with the same number. Existing lines are updated and the
                             // others are inserted.
-                            var detalla = contexto.liquidacion_detalle.FirstOrDefault(d => d.id_liquidacion == liqui.id && d.linea == detalle.linea);
+                            var detalleEnBd = contexto.liquidacion_detalle.FirstOrDefault(d => d.id_liquidacion == liqui.id && d.linea == detalle.linea);
 
-                            if (detalla != null)
+                            if (detalleEnBd != null)
                             {
                                 detallesExistentesEnBd.Add(detalle);
                             }
@@ -404,7 +403,7 @@ namespace ServicioDatos.Azure
                 {
                     aux.Add(item);
                 }
-                return aux = aux.OrderByDescending(o => o.Nombre).ToList();
+                return aux.OrderByDescending(o => o.Nombre).ToList();
             }
         }
 
