@@ -24,12 +24,10 @@ namespace ServicioDatos.Azure
                 {
                     // The scalar function's result is returned as is; any exception, whether from
                     // the connection or the function, ends up as false.
-                    var cur = Modelo.EjecutarFuncionEscalar<bool>(contexto, "actualizar_ultima_actividad", new Dictionary<string, object>
+                    return Modelo.EjecutarFuncionEscalar<bool>(contexto, "actualizar_ultima_actividad", new Dictionary<string, object>
                     {
                         {"usuario", idUsuario}
                     }, true, false);
-
-                    return cur;
                 }
             }
             catch (Exception)
@@ -90,8 +88,7 @@ namespace ServicioDatos.Azure
                 {
                     contexto.usuarios.Remove(user);
                     // Success means that at least one row was saved.
-                    var hecho = contexto.SaveChanges() > 0;
-                    return Task.FromResult(hecho);
+                    return Task.FromResult(contexto.SaveChanges() > 0);
                 }
             }
             // An id with no matching user gives false.
@@ -111,14 +108,12 @@ namespace ServicioDatos.Azure
             {
                 // ConfigureAwait(false) avoids resuming on the captured context, and the result is
                 // returned before the context is disposed.
-                var data = await Modelo.EjecutarFuncionAsync<AsociacionUsuarioUnidadDTO>(contexto,
+                return await Modelo.EjecutarFuncionAsync<AsociacionUsuarioUnidadDTO>(contexto,
                     "usuarios_asociados_unidad", new Dictionary<string, object>()
                     {
                         {"id_administracion", idAdministracion},
                         {"id_unidad", idUnidad}
                     }, true, true).ConfigureAwait(false);
-
-                return data ;
             }
         }
 

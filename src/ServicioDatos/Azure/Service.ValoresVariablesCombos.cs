@@ -324,12 +324,10 @@ namespace ServicioDatos.Azure
         {
             using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                var resultado = contexto.Database
+                return contexto.Database
                                         .SqlQuery<TotalesUnidadesBanco>("SELECT * FROM select_totales_unidades()", null, true)
                                         .Where(t => t.totalSumado > 0)
                                         .ToList();
-
-                return resultado;
             }
         }
 
@@ -337,12 +335,10 @@ namespace ServicioDatos.Azure
         {
             using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                var resultado = Modelo.EjecutarFuncion(contexto, "select_totales_unidades_ref", new Dictionary<string, object>
+                return Modelo.EjecutarFuncion(contexto, "select_totales_unidades_ref", new Dictionary<string, object>
                 {
                     { "ids_edis", ids }
                 }, true, true, new Materializer<IDictionary<string, object>>(r => FuncMaterializeIDictionary(r)), false).ToList();
-
-                return resultado;
             }
         }
 
@@ -384,11 +380,9 @@ namespace ServicioDatos.Azure
         {
             using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                var valor = (from uni in contexto.unidades
+                return (from uni in contexto.unidades
                              where uni.CD_CONSORCIO == idConsorcio
                              select uni.ID_UNIDAD.Length).FirstOrDefault();
-
-                return valor;
             }
         }
 

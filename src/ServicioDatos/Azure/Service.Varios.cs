@@ -329,8 +329,7 @@ namespace ServicioDatos.Azure
             {
                 // A null desde is passed through unchanged. How it is handled is left to the
                 // database function.
-                var saldo = Modelo.EjecutarFuncionEscalar<Decimal>(d, "SaldoAnteriorCuentaContable", new Dictionary<string, object>() { { "_consorcio", consorcio }, { "cuenta", cuenta }, { "_fecha", desde }, { "_periodo", periodo }, { "categoria", categoria } });
-                return saldo;
+                return Modelo.EjecutarFuncionEscalar<Decimal>(d, "SaldoAnteriorCuentaContable", new Dictionary<string, object>() { { "_consorcio", consorcio }, { "cuenta", cuenta }, { "_fecha", desde }, { "_periodo", periodo }, { "categoria", categoria } });
             }
         }
 
@@ -408,10 +407,8 @@ namespace ServicioDatos.Azure
                 // The unused filters are sent as empty strings, the user as -1 and the movement
                 // type fixed at 1, sorted by date. Only the period and the building restrict the
                 // result.
-                var egresos = Modelo.EjecutarFuncion<TSelectEgresosPeriodo>(d, "select_egresos_periodo", new Dictionary<string, object>() { { "paramPeriodo", idPeriodo }, { "fechaDesde", ""}, { "fechaHasta", ""}, { "cdValor", ""}, { "tipoMov", 1}, { "paramSort", "fecha"}
+                return Modelo.EjecutarFuncion<TSelectEgresosPeriodo>(d, "select_egresos_periodo", new Dictionary<string, object>() { { "paramPeriodo", idPeriodo }, { "fechaDesde", ""}, { "fechaHasta", ""}, { "cdValor", ""}, { "tipoMov", 1}, { "paramSort", "fecha"}
                         , { "origenMov", ""}, { "idUsuario", -1}, { "idConsorcio", idConsorcio} }).ToList();
-
-                return egresos;
             }
         }
 
