@@ -240,7 +240,7 @@ namespace ServicioDatos.Azure {
 					nuevo.LG_ANULADO = false;
 					nuevo.bloqueado = true;
 					nuevo.idAdministracion = admin.id;
-					nuevo.idConsorcio = (int?)unidad.CD_CONSORCIO;
+					nuevo.idConsorcio = unidad.CD_CONSORCIO;
 					nuevo.idUnidad = idUnidad;
 					nuevo.dbAdmin = schema;
 					contexto.usuarios.Add(nuevo);
