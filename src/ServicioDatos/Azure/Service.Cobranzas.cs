@@ -257,7 +257,7 @@ namespace ServicioDatos.Azure
                             idDoc = -1,
                             idPeriodoCaja = DateTime.Now.ToString("yyyy-MM"),
                             idUsuario = idUsuario,
-                            tipo = 1,
+                            tipo = (int)TipoMovimiento.TipoCredito,
                             tipoDoc = -1000,
                             total = mov.total
                         };
@@ -359,7 +359,7 @@ namespace ServicioDatos.Azure
                         // through both idCbteDetalle and idRecibo are detached by setting both to
                         // -1 and the building to -2, so they no longer link to the voided
                         // movement.
-                        var ajustes = contextoDatos.movimientos_detalle.Where(d => d.aplicacionPago == 16 && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList();
+                        var ajustes = contextoDatos.movimientos_detalle.Where(d => d.aplicacionPago == TipoAplicacion.TipoOtrosIngresosVarios && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList();
                         foreach (var ajuste in ajustes)
                         {
                             ajuste.idCbteDetalle = -1;

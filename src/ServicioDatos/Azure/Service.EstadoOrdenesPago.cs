@@ -57,7 +57,7 @@ namespace ServicioDatos.Azure
                         orden.ACuenta = orden.TotalPago - orden.TotalComprobantes;
 
                         //Verificar que no estén anuladas ni aplicadas
-                        if (orden.Estado == 0)
+                        if (orden.Estado == (int)EOrden.NOAPLICADA)
                         {
                             ordenes ordencom = modelo.ordenes.FirstOrDefault(o => o.id == orden.IdOrden);
 
