@@ -62,8 +62,8 @@ namespace ServicioDatos.Azure
             // alone. Flattening keeps every line but puts same-key lines next to each other, in
             // order of first appearance.
             var resultado = con.GroupBy(gasto => ctasAgruparAmbas.Contains(gasto.IdCuenta)?
-                new ap<int, int>(gasto.IdCuenta, gasto.IdProveedor): 
-                new ap<int, int>(gasto.IdCuenta, -1)
+                new Tuple<int, int>(gasto.IdCuenta, gasto.IdProveedor): 
+                new Tuple<int, int>(gasto.IdCuenta, -1)
                 ).SelectMany(l => l.ToList());
             // OrderBy is stable, so the grouped order stays within each Cuenta. Lines are sorted
             // by account name, not IdCuenta.
