@@ -259,15 +259,15 @@ namespace ServicioDatos.Azure
                     {
                     // Missing keys read as zero, so absent concept columns in the trace show 0
                     // instead of throwing.
-                    decimal going(string key) { return lineaDiag.ContainsKey(key) ? System.Convert.ToDecimal(lineaDiag[key]) : decimal.Zero; }
-	                    var idC19 = going("idConcepto_19");
-	                    var idC20 = going("idConcepto_20");
-	                    var pC19 = going("pctConcepto_19");
-	                    var pC20 = going("pctConcepto_20");
-	                    var sumExp = going("SumaExpensas");
+                    decimal valorLinea(string key) { return lineaDiag.ContainsKey(key) ? System.Convert.ToDecimal(lineaDiag[key]) : decimal.Zero; }
+	                    var idC19 = valorLinea("idConcepto_19");
+	                    var idC20 = valorLinea("idConcepto_20");
+	                    var pC19 = valorLinea("pctConcepto_19");
+	                    var pC20 = valorLinea("pctConcepto_20");
+	                    var sumExp = valorLinea("SumaExpensas");
 	                    var debitos = lineaDiag.debitos;
 	                    var creditos = lineaDiag.creditos;
-	                    var saldoAntes = going("SaldoAntesExpensas");
+	                    var saldoAntes = valorLinea("SaldoAntesExpensas");
 	                    var saldoApe = lineaDiag.saldoApertura;
 	                    var saldoCierre = lineaDiag.SaldoAlCierre;
                         LogManager.GetCurrentClassLogger().Debug(string.Format("[DistribucionDiag] unidad={0} idc19={1} idc20={2} pct19={3} pct20={4} SumaExpensas={5} debitos={6} creditos={7} SaldoAntesExpensas={8} saldoApertura={9} SaldoAlCierre={10}", unidadDiag, idC19, idC20, pC19, pC20, sumExp, debitos, creditos, saldoAntes, saldoApe, saldoCierre));
