@@ -139,13 +139,13 @@ namespace ServicioDatos.Azure
                         if (consorcio != null)
                             if (consorcio.activo == true)
                             { 
-                                    var uno = Convert.ToInt32(item.Substring(4));
+                                    var numeroUnidad = Convert.ToInt32(item.Substring(4));
 
                                     if (listaUnidades.Count > 0)
                                     {
                                         // Leading zeros are stripped from the stored unit number
                                         // so "045" matches the parsed number 45.
-                                        var unidad = listaUnidades.FirstOrDefault(u => u.NO_UNIDAD.TrimStart('0') == uno.ToString());
+                                        var unidad = listaUnidades.FirstOrDefault(u => u.NO_UNIDAD.TrimStart('0') == numeroUnidad.ToString());
 
 
                                         // Codes whose unit is not found, or whose building is
