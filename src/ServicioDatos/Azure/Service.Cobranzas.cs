@@ -509,9 +509,9 @@ namespace ServicioDatos.Azure
                         
                         var cobranza = new List<TUnidadesCbtesParaCobranzas>();
                         var Lineas = new LineasPago();
-                        // These totals are declared per building but saldoDeInteres and
+                        // These totals are declared per building but saldoAnticipos and
                         // totalaPagar are overwritten for each unit.
-                        var saldoDeInteres = new decimal();
+                        var saldoAnticipos = new decimal();
                         var totalPago = new decimal();
                         var totalaPagar = new decimal();
                         var cbtes = ComprobantesParaCobranzas(schema, cons.ID, "", DateTime.Today,false);
@@ -546,25 +546,25 @@ namespace ServicioDatos.Azure
                             else if (saldoDeLaUnidad > 0)
                             {
                                 // sigo con la logica de si la suma dio positivo 
-                                saldoDeInteres = -totalNegativos;
+                                saldoAnticipos = -totalNegativos;
 
                                 foreach (var pendiente in unidadesPorConsorcio)
                                 {
                                     // si el saldo de una devolucion es menor a lo pendiente me aplica toda la devolucion del anticipo 
-                                    if (pendiente.saldoSumado < saldoDeInteres)
+                                    if (pendiente.saldoSumado < saldoAnticipos)
                                     {
                                         pendiente.aPagar = pendiente.saldoSumado;
                                         cobranza.Add(pendiente);
                                         if(pendiente.saldoSumado > 0)
-                                        saldoDeInteres -= pendiente.saldoSumado;
+                                        saldoAnticipos -= pendiente.saldoSumado;
                                        
                                     }
-                                    else if(saldoDeInteres > 0)
+                                    else if(saldoAnticipos > 0)
                                     {
                                         // si el saldo de una devolucion es mayor a lo pendiente me aplica parcial de la devolucion del anticipo 
-                                        pendiente.aPagar = saldoDeInteres;
+                                        pendiente.aPagar = saldoAnticipos;
                                         cobranza.Add(pendiente);
-                                        saldoDeInteres = 0;
+                                        saldoAnticipos = 0;
                                     }
 
                                 }
