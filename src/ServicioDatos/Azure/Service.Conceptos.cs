@@ -86,10 +86,10 @@ namespace ServicioDatos.Azure
                     // edita concepto
                     int convenioId = concepto.id_convenio;
                     int formulaId = concepto.id_formula;
-                    var f = concepto.formulas;
+                    var formula = concepto.formulas;
                     // Breaking the formula's back reference to its concepts keeps AttachAsModified
                     // on the formula from pulling those concepts into the context.
-                    f.conceptos_salariales = null;
+                    formula.conceptos_salariales = null;
                     int origen = concepto.origen;
                     concepto.convenios = null;
                     concepto.formulas = null;
@@ -111,7 +111,7 @@ namespace ServicioDatos.Azure
                     }
 
                     //Guardo la fórmula
-                    context.formulas.AttachAsModified(f);
+                    context.formulas.AttachAsModified(formula);
 
                     context.SaveChanges();
                     return "Concepto guardado correctamente.";
