@@ -155,7 +155,7 @@ namespace ServicioDatos.Azure
             using (var contexto = Modelo.ObtenerContexto(schema))
             {
 
-                var consultaO = (from variable in contexto.variables
+                var consultaVariables = (from variable in contexto.variables
                                  select new ConceptoVariable
                                  {
                                      EsConcepto = false,
@@ -165,7 +165,7 @@ namespace ServicioDatos.Azure
                                  }
 
                               );
-                var consultaC = (from concepto in contexto.conceptos_salariales.Where(concepto => concepto.id_administracion == idAdministracion || concepto.id_administracion==-1)
+                var conceptos = (from concepto in contexto.conceptos_salariales.Where(concepto => concepto.id_administracion == idAdministracion || concepto.id_administracion==-1)
                                 select new ConceptoVariable
                                 {
                                     EsConcepto = true,
@@ -174,9 +174,9 @@ namespace ServicioDatos.Azure
                                     Descripcion = concepto.nombre
                                 }
                               ).ToList<ConceptoVariable>();
-                var consulta1 = consultaO.ToList<ConceptoVariable>();
+                var listaVariables = consultaVariables.ToList<ConceptoVariable>();
 
-                return consultaC.Concat(consulta1).ToList();
+                return conceptos.Concat(listaVariables).ToList();
             }
         }
 
