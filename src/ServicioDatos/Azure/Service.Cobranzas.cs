@@ -610,7 +610,7 @@ namespace ServicioDatos.Azure
                         {
                             // Sent as compensated with zero cash, values and on-account amount, no
                             // payment lines and totalPago zero.
-                            var movimiento = GuardarCobranza(schema, cobranza, Lineas, 0, 0, totalPago, true, 0, idUsuario, idCaja, cons.ID, "", null);
+                            GuardarCobranza(schema, cobranza, Lineas, 0, 0, totalPago, true, 0, idUsuario, idCaja, cons.ID, "", null);
                         }
                     }
                     result = true;
