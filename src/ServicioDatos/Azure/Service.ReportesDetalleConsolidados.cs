@@ -21,7 +21,7 @@ namespace ServicioDatos.Azure
             List<int> ctasAgruparPorCuenta, List<int> ctasAgruparPorProveedor, List<int> ctasAgruparAmbas, List<int> ctasMostrarNroCbte)
         {
             // The consolidated report starts from the full detail list with no excluded accounts
-            // and the current consorcio (null id). The consorcio id used at line 88 is taken from
+            // and the current consorcio (null id). The consorcio id of the select below is taken from
             // this list.
             List<LineaGastos> gastosDetalle = this.TraerRegistrosGastos(periodoDesde, periodoHasta, ctasMostrarCuenta, new List<int> { }, null);
 
@@ -68,7 +68,7 @@ namespace ServicioDatos.Azure
             }).ToList();
 
             // Per-supplier lines are appended after the per-account lines, so the result order is:
-            // by account, then by account and supplier, then the lines from line 89.
+            // by account, then by account and supplier, then the gastosVarios lines.
             gastosAIncluir.AddRange(gastosPorCuentaProveedorAgrupados.Select(grupoGastos => new LineaGastos()
             {
                 IdMovimiento = grupoGastos.FirstOrDefault().IdMovimiento,
@@ -98,7 +98,7 @@ namespace ServicioDatos.Azure
             IList<TSelectEgresosPeriodo> selectReporteConsorcios = this.context.TEGRESOSPERIODOSELECT(periodoDesde, periodoHasta, gastosDetalle.FirstOrDefault()?.IdConsorcio ?? this.ConsorcioActual, null);
             // Only account-and-supplier rows whose account is also in ctasAgruparAmbas reach this
             // grouping. They are grouped again by account alone, so one account can appear both
-            // per supplier (line 64) and once in total here.
+            // per supplier (above) and once in total here.
             List<LineaGastos> gastosVarios = (from grupoGastos in regGastosPorCuentaYProveedor.Where(gasto => ctasAgruparAmbas.Contains(gasto.IdCuenta))
                                               group grupoGastos by grupoGastos.IdCuenta)
                                                      .Select(grupoGastos => new LineaGastos()
@@ -227,8 +227,8 @@ namespace ServicioDatos.Azure
             List<TReporteCobranza> cbtesResult;
             IQueryable<int> idsRecibos;
 
-            // This is still a deferred query. It is run again at line 318 through idsRecibos, not
-            // through the list made at line 236.
+            // This is still a deferred query. It is run again in the cbtesResult query through idsRecibos,
+            // not through idsRecibosToList.
             idsRecibos = (from r in this.context.caja_movimientos
                           where
                               r.ID_CONSORCIO == idConsorcio &&
@@ -237,7 +237,7 @@ namespace ServicioDatos.Azure
                               (r.ID_RECIBO == soloUnRecibo || !soloUnRegistro)
                           select r.ID_RECIBO);
             // Counting the query here sends a separate database round trip; the same query then
-            // runs again when it is materialized at line 236.
+            // runs again when it is materialized into idsRecibosToList.
             if (idsRecibos == null || idsRecibos.Count() == 0)
             {
                 // Si no hay recibos, puede ser que hayan anulado el unico recibo del reporte por lo que ahora no hay nada.
