@@ -139,13 +139,13 @@ namespace ServicioDatos.Azure
                         if (consorcio != null)
                             if (consorcio.activo == true)
                             { 
-                                    var uno = Convert.ToInt32(item.Substring(4));
+                                    var numeroUnidad = Convert.ToInt32(item.Substring(4));
 
                                     if (listaUnidades.Count > 0)
                                     {
                                         // Leading zeros are stripped from the stored unit number
                                         // so "045" matches the parsed number 45.
-                                        var unidad = listaUnidades.FirstOrDefault(u => u.NO_UNIDAD.TrimStart('0') == uno.ToString());
+                                        var unidad = listaUnidades.FirstOrDefault(u => u.NO_UNIDAD.TrimStart('0') == numeroUnidad.ToString());
 
 
                                         // Codes whose unit is not found, or whose building is
@@ -257,7 +257,7 @@ namespace ServicioDatos.Azure
                             idDoc = -1,
                             idPeriodoCaja = DateTime.Now.ToString("yyyy-MM"),
                             idUsuario = idUsuario,
-                            tipo = 1,
+                            tipo = (int)TipoMovimiento.TipoCredito,
                             tipoDoc = -1000,
                             total = mov.total
                         };
@@ -359,7 +359,7 @@ namespace ServicioDatos.Azure
                         // through both idCbteDetalle and idRecibo are detached by setting both to
                         // -1 and the building to -2, so they no longer link to the voided
                         // movement.
-                        var ajustes = contextoDatos.movimientos_detalle.Where(d => d.aplicacionPago == 16 && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList();
+                        var ajustes = contextoDatos.movimientos_detalle.Where(d => d.aplicacionPago == TipoAplicacion.TipoOtrosIngresosVarios && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList();
                         foreach (var ajuste in ajustes)
                         {
                             ajuste.idCbteDetalle = -1;
@@ -509,9 +509,9 @@ namespace ServicioDatos.Azure
                         
                         var cobranza = new List<TUnidadesCbtesParaCobranzas>();
                         var Lineas = new LineasPago();
-                        // These totals are declared per building but saldoDeInteres and
+                        // These totals are declared per building but saldoAnticipos and
                         // totalaPagar are overwritten for each unit.
-                        var saldoDeInteres = new decimal();
+                        var saldoAnticipos = new decimal();
                         var totalPago = new decimal();
                         var totalaPagar = new decimal();
                         var cbtes = ComprobantesParaCobranzas(schema, cons.ID, "", DateTime.Today,false);
@@ -546,25 +546,25 @@ namespace ServicioDatos.Azure
                             else if (saldoDeLaUnidad > 0)
                             {
                                 // sigo con la logica de si la suma dio positivo 
-                                saldoDeInteres = -totalNegativos;
+                                saldoAnticipos = -totalNegativos;
 
                                 foreach (var pendiente in unidadesPorConsorcio)
                                 {
                                     // si el saldo de una devolucion es menor a lo pendiente me aplica toda la devolucion del anticipo 
-                                    if (pendiente.saldoSumado < saldoDeInteres)
+                                    if (pendiente.saldoSumado < saldoAnticipos)
                                     {
                                         pendiente.aPagar = pendiente.saldoSumado;
                                         cobranza.Add(pendiente);
                                         if(pendiente.saldoSumado > 0)
-                                        saldoDeInteres -= pendiente.saldoSumado;
+                                        saldoAnticipos -= pendiente.saldoSumado;
                                        
                                     }
-                                    else if(saldoDeInteres > 0)
+                                    else if(saldoAnticipos > 0)
                                     {
                                         // si el saldo de una devolucion es mayor a lo pendiente me aplica parcial de la devolucion del anticipo 
-                                        pendiente.aPagar = saldoDeInteres;
+                                        pendiente.aPagar = saldoAnticipos;
                                         cobranza.Add(pendiente);
-                                        saldoDeInteres = 0;
+                                        saldoAnticipos = 0;
                                     }
 
                                 }
@@ -610,7 +610,7 @@ namespace ServicioDatos.Azure
                         {
                             // Sent as compensated with zero cash, values and on-account amount, no
                             // payment lines and totalPago zero.
-                            var movimiento = GuardarCobranza(schema, cobranza, Lineas, 0, 0, totalPago, true, 0, idUsuario, idCaja, cons.ID, "", null);
+                            GuardarCobranza(schema, cobranza, Lineas, 0, 0, totalPago, true, 0, idUsuario, idCaja, cons.ID, "", null);
                         }
                     }
                     result = true;
