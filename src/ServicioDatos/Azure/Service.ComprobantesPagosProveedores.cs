@@ -138,9 +138,9 @@ namespace ServicioDatos.Azure
 
             foreach (Dictionary<string, object> registro in json)
             {
-                if (transaccion.Claims != null && transaccion.Claims.Exists(p => p.Saates == "consorcios"))
+                if (transaccion.Claims != null && transaccion.Claims.Exists(p => p.Tipo == "consorcios"))
                 {
-                    if (!transaccion.Claims.Exists(p => p.Saates == "consorcios" && p.Id == (int)registro["CD_CONSORCIO"]))
+                    if (!transaccion.Claims.Exists(p => p.Tipo == "consorcios" && p.Id == (int)registro["CD_CONSORCIO"]))
                         continue;
                 }
                 if (registro.ContainsKey("claseInmueble"))
@@ -523,9 +523,9 @@ namespace ServicioDatos.Azure
 
             foreach (var registro in json)
             {
-                if (transaccion.Claims != null && transaccion.Claims.Exists(p => p.Saates == "consorcios"))
+                if (transaccion.Claims != null && transaccion.Claims.Exists(p => p.Tipo == "consorcios"))
                 {
-                    if (!transaccion.Claims.Exists(p => p.Saates == "consorcios" && p.Id == (int)registro["CD_CONSORCIO"]))
+                    if (!transaccion.Claims.Exists(p => p.Tipo == "consorcios" && p.Id == (int)registro["CD_CONSORCIO"]))
                         continue;
                 }
 

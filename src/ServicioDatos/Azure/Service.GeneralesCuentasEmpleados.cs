@@ -108,7 +108,7 @@ namespace ServicioDatos.Azure
                     limit = Convert.ToInt32(parametros["limit"]);
                     parametros.Remove("limit");
                 }
-                var reader = Modelo.EjecutarFuncion<IDictionary<string, object>>(context, funcion, parametros, true, true, new Materializer<IDictionary<string, object>>(messages => FuncMaterializeIDictionary(messages)), false);
+                var reader = Modelo.EjecutarFuncion<IDictionary<string, object>>(context, funcion, parametros, true, true, new Materializer<IDictionary<string, object>>(r => FuncMaterializeIDictionary(r)), false);
                 var count = reader == null ? 0 : reader.Count();
                 reader = reader.Skip(start);
                 if (limit > 0)
