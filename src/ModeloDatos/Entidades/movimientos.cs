@@ -23,22 +23,22 @@ namespace ModeloDatos
 
         public virtual ICollection<movimientos_detalle> movimientos_detalle { get; set; } = new HashSet<movimientos_detalle>();
 
-        public static movimientos Createmovimientos(int cbte, int ordenPago, DateTime fechaEmision, string concepto, string periodoResumen, decimal total, DateTime fecha, bool anulado, int idCaja, int _userId, int idReferencia, int tipoRecibo)
+        public static movimientos Createmovimientos(int id, int tipo, DateTime fechaAlta, string descripcion, string idPeriodoCaja, decimal total, DateTime fecha, bool anulado, int idCaja, int idUsuario, int tipoDoc, int idDoc)
         {
             return new movimientos
             {
-                id = cbte,
-                tipo = ordenPago,
-                fechaAlta = fechaEmision,
-                descripcion = concepto,
-                idPeriodoCaja = periodoResumen,
+                id = id,
+                tipo = tipo,
+                fechaAlta = fechaAlta,
+                descripcion = descripcion,
+                idPeriodoCaja = idPeriodoCaja,
                 total = total,
                 fecha = fecha,
                 anulado = anulado,
                 idCaja = idCaja,
-                idUsuario = _userId,
-                tipoDoc = idReferencia,
-                idDoc = tipoRecibo
+                idUsuario = idUsuario,
+                tipoDoc = tipoDoc,
+                idDoc = idDoc
             };
         }
     }

@@ -141,7 +141,7 @@ public partial class Service : IService
                     }
 
                     // GUARDAR MOVIMIENTO
-                    var mov_ing = ModeloDatos.movimientos.Createmovimientos(cbte: -3, ordenPago: (int)TipoMovimiento.TipoDebito, fechaEmision: DateTime.Now, concepto: "Ajuste de saldos de grupo - Ingreso", periodoResumen: DateTime.Now.ToString("yyyy-MM"), total: totalIngreso, fecha: DateTime.Now, anulado: false, idCaja: idCaja, _userId: idUsuario, idReferencia: (int)ETipoDocumento.MOVIMIENTOS_VARIOS_COBRO, tipoRecibo: -1);
+                    var mov_ing = ModeloDatos.movimientos.Createmovimientos(id: -3, tipo: (int)TipoMovimiento.TipoDebito, fechaAlta: DateTime.Now, descripcion: "Ajuste de saldos de grupo - Ingreso", idPeriodoCaja: DateTime.Now.ToString("yyyy-MM"), total: totalIngreso, fecha: DateTime.Now, anulado: false, idCaja: idCaja, idUsuario: idUsuario, tipoDoc: (int)ETipoDocumento.MOVIMIENTOS_VARIOS_COBRO, idDoc: -1);
                     _context.movimientos.Add(mov_ing);
                     // Saved now so the database assigns the movement id that the detail, value and
                     // group rows below need.
@@ -295,7 +295,7 @@ public partial class Service : IService
                 if (ptRedondeo.Count > 0 || egresos.Count > 0)
                 {
                     // EGRESOS
-                    var _mov = ModeloDatos.movimientos.Createmovimientos(cbte: -3, ordenPago: (int)TipoMovimiento.TipoCredito, fechaEmision: DateTime.Now, concepto: "Ajuste de saldos de grupo - Egreso", periodoResumen: DateTime.Now.ToString("yyyy-MM"), total: Math.Max(-ptRedondeo.Sum(i => i.Redondeo), -egresos.Sum(c => c.Monto)), fecha: DateTime.Now, anulado: false, idCaja: idCaja, _userId: idUsuario, idReferencia: (int)ETipoDocumento.MOVIMIENTOS_VARIOS_PAGO, tipoRecibo: -1);
+                    var _mov = ModeloDatos.movimientos.Createmovimientos(id: -3, tipo: (int)TipoMovimiento.TipoCredito, fechaAlta: DateTime.Now, descripcion: "Ajuste de saldos de grupo - Egreso", idPeriodoCaja: DateTime.Now.ToString("yyyy-MM"), total: Math.Max(-ptRedondeo.Sum(i => i.Redondeo), -egresos.Sum(c => c.Monto)), fecha: DateTime.Now, anulado: false, idCaja: idCaja, idUsuario: idUsuario, tipoDoc: (int)ETipoDocumento.MOVIMIENTOS_VARIOS_PAGO, idDoc: -1);
                     _context.movimientos.Add(_mov);
                     _context.SaveChanges();
 
