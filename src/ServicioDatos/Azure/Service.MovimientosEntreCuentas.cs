@@ -252,41 +252,41 @@ public partial class Service : IService
                                 cme.VL_IMPORTE = entrada.Monto;
                                 break;
                             case "CH":
-                                var valorActualizado = new caja_valores();
-                                valorActualizado.CD_BANCO = entrada.Banco;
-                                valorActualizado.CD_USUARIO_ALTA = c.usuarios.FirstOrDefault(u => u.ID_USUARIO == idUsuario).CD_USUARIO;
-                                valorActualizado.CD_VALOR = "CH";
+                                var chequeRecibido = new caja_valores();
+                                chequeRecibido.CD_BANCO = entrada.Banco;
+                                chequeRecibido.CD_USUARIO_ALTA = c.usuarios.FirstOrDefault(u => u.ID_USUARIO == idUsuario).CD_USUARIO;
+                                chequeRecibido.CD_VALOR = "CH";
                                 // A received cheque starts in state "P", one of the two states the
                                 // withdrawal check above accepts.
-                                valorActualizado.CD_VALOR_ESTADO = "P";
-                                valorActualizado.CD_VALOR_ORIGEN = "MC";
-                                valorActualizado.DS_TITULAR = entrada.Titular;
-                                valorActualizado.DT_ALTA = DateTime.Now;
-                                valorActualizado.DT_EMISION = DateTime.Now;
-                                valorActualizado.DT_VENCE = entrada.Vencimiento;
-                                valorActualizado.ID_CAJA = c.usuarios_caja.FirstOrDefault(u => u.ID_USUARIO == idUsuario).ID_CAJA;
-                                valorActualizado.ID_VALOR = "CH-" + valorActualizado.CD_BANCO + "-" + entrada.Numero;
+                                chequeRecibido.CD_VALOR_ESTADO = "P";
+                                chequeRecibido.CD_VALOR_ORIGEN = "MC";
+                                chequeRecibido.DS_TITULAR = entrada.Titular;
+                                chequeRecibido.DT_ALTA = DateTime.Now;
+                                chequeRecibido.DT_EMISION = DateTime.Now;
+                                chequeRecibido.DT_VENCE = entrada.Vencimiento;
+                                chequeRecibido.ID_CAJA = c.usuarios_caja.FirstOrDefault(u => u.ID_USUARIO == idUsuario).ID_CAJA;
+                                chequeRecibido.ID_VALOR = "CH-" + chequeRecibido.CD_BANCO + "-" + entrada.Numero;
                                 // A cheque number that is not an integer throws here, and the
                                 // whole transfer returns -4.
-                                valorActualizado.NO_VALOR = int.Parse(entrada.Numero);
-                                valorActualizado.VL_IMPORTE = entrada.Monto;
-                                c.caja_valores.Add(valorActualizado);
+                                chequeRecibido.NO_VALOR = int.Parse(entrada.Numero);
+                                chequeRecibido.VL_IMPORTE = entrada.Monto;
+                                c.caja_valores.Add(chequeRecibido);
                                 // The new cheque is saved inside the loop so its generated id can
                                 // be linked through id_cheque below.
                                 c.SaveChanges();
 
-                                cme.id_cheque = valorActualizado.id;
-                                cme.CD_BANCO = valorActualizado.CD_BANCO;
+                                cme.id_cheque = chequeRecibido.id;
+                                cme.CD_BANCO = chequeRecibido.CD_BANCO;
                                 cme.CD_BANCO_CUENTA = 0;
-                                cme.CD_VALOR = valorActualizado.CD_VALOR;
-                                cme.DS_TITULAR = valorActualizado.DS_TITULAR;
-                                cme.DT_EMISION = valorActualizado.DT_EMISION;
-                                cme.DT_VENCE = valorActualizado.DT_VENCE;
-                                cme.ID_CAJA = valorActualizado.ID_CAJA;
+                                cme.CD_VALOR = chequeRecibido.CD_VALOR;
+                                cme.DS_TITULAR = chequeRecibido.DS_TITULAR;
+                                cme.DT_EMISION = chequeRecibido.DT_EMISION;
+                                cme.DT_VENCE = chequeRecibido.DT_VENCE;
+                                cme.ID_CAJA = chequeRecibido.ID_CAJA;
                                 cme.ID_MOVIM = movSalida.id;
-                                cme.ID_VALOR = valorActualizado.ID_VALOR;
-                                cme.NO_VALOR = valorActualizado.NO_VALOR;
-                                cme.VL_IMPORTE = valorActualizado.VL_IMPORTE ?? 0;
+                                cme.ID_VALOR = chequeRecibido.ID_VALOR;
+                                cme.NO_VALOR = chequeRecibido.NO_VALOR;
+                                cme.VL_IMPORTE = chequeRecibido.VL_IMPORTE ?? 0;
                                 break;
                             case "BD":
                                 cme.CD_BANCO = entrada.Banco;
