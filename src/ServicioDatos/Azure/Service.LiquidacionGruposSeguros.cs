@@ -40,8 +40,8 @@ public partial class Service : IService
                 // Positive roundings are group gains that go to the income movement, and negative
                 // ones are group losses that go to the expense movement. Zero roundings fall into
                 // neither list.
-                var obRedondeo = saldos.Where(s => s.Redondeo > 0).ToList();
-                var ptRedondeo = saldos.Where(s => s.Redondeo < 0).ToList();
+                var redondeosIngreso = saldos.Where(s => s.Redondeo > 0).ToList();
+                var redondeosEgreso = saldos.Where(s => s.Redondeo < 0).ToList();
 
                 // Positive amounts are inflow values and negative amounts are outflow values. A
                 // zero-amount line is dropped from both lists.
@@ -50,11 +50,11 @@ public partial class Service : IService
 
                 // The income side is booked when there is either a positive rounding or an inflow
                 // value, so it can be written with only one of them present.
-                if (obRedondeo.Count > 0 || ingresos.Count > 0)
+                if (redondeosIngreso.Count > 0 || ingresos.Count > 0)
                 {
                     // INGRESOS
                     var sumaIngresos = ingresos.Sum(c => c.Monto);
-                    var sumaRedondeoIngreso = obRedondeo.Sum(i => i.Redondeo);
+                    var sumaRedondeoIngreso = redondeosIngreso.Sum(i => i.Redondeo);
                     // The movement total is the larger of the two sums. For example, roundings of
                     // 150 against inflow values of 100 give a total of 150.
                     var totalIngreso = sumaRedondeoIngreso > sumaIngresos ? sumaRedondeoIngreso : sumaIngresos;
@@ -114,25 +114,25 @@ public partial class Service : IService
                         // Groups are matched to rounding lines by comparing the group id written
                         // as text with IdUnidad. This throws if the consortium has no group
                         // flagged as principal.
-                        var red_princip_ingreso = obRedondeo.FirstOrDefault(i => i.IdUnidad == principal.id.ToString());
+                        var red_princip_ingreso = redondeosIngreso.FirstOrDefault(i => i.IdUnidad == principal.id.ToString());
                         if (red_princip_ingreso == null)
                         {
                             red_princip_ingreso = new LineaRedondeo();
                             red_princip_ingreso.IdUnidad = principal.id.ToString();
                             red_princip_ingreso.NombreUnidad = principal.DS_LIQUIDA_GRUPO;
                             red_princip_ingreso.Redondeo = 0;
-                            obRedondeo.Add(red_princip_ingreso);
+                            redondeosIngreso.Add(red_princip_ingreso);
                         }
                         red_princip_ingreso.Redondeo += (sumaIngresos - sumaRedondeoIngreso);
 
-                        var red_princip_egreso = ptRedondeo.FirstOrDefault(i => i.IdUnidad == principal.id.ToString());
+                        var red_princip_egreso = redondeosEgreso.FirstOrDefault(i => i.IdUnidad == principal.id.ToString());
                         if (red_princip_egreso == null)
                         {
                             red_princip_egreso = new LineaRedondeo();
                             red_princip_egreso.IdUnidad = principal.id.ToString();
                             red_princip_egreso.NombreUnidad = principal.DS_LIQUIDA_GRUPO;
                             red_princip_egreso.Redondeo = 0;
-                            ptRedondeo.Add(red_princip_egreso);
+                            redondeosEgreso.Add(red_princip_egreso);
                         }
                         // The loss line is negative, so subtracting the surplus makes it larger in
                         // size. This also means the expense block below runs even when no losses
@@ -274,7 +274,7 @@ public partial class Service : IService
                     // MOV X GRUPO
                     foreach (var grupo in grupos)
                     {
-                        var _red = obRedondeo.FirstOrDefault(i => i.IdUnidad == grupo.id.ToString());
+                        var _red = redondeosIngreso.FirstOrDefault(i => i.IdUnidad == grupo.id.ToString());
                         var _movxgrupo = new movimientos_por_grupo
                         {
                             idConsorcio = idConsorcio,
@@ -292,10 +292,10 @@ public partial class Service : IService
                 // The expense side is booked when there is either a loss or an outflow value (such
                 // as the cash outflow that covers the gap above), as on the income side. Its total
                 // is the larger of the two sums.
-                if (ptRedondeo.Count > 0 || egresos.Count > 0)
+                if (redondeosEgreso.Count > 0 || egresos.Count > 0)
                 {
                     // EGRESOS
-                    var _mov = ModeloDatos.movimientos.Createmovimientos(id: -3, tipo: (int)TipoMovimiento.TipoCredito, fechaAlta: DateTime.Now, descripcion: "Ajuste de saldos de grupo - Egreso", idPeriodoCaja: DateTime.Now.ToString("yyyy-MM"), total: Math.Max(-ptRedondeo.Sum(i => i.Redondeo), -egresos.Sum(c => c.Monto)), fecha: DateTime.Now, anulado: false, idCaja: idCaja, idUsuario: idUsuario, tipoDoc: (int)ETipoDocumento.MOVIMIENTOS_VARIOS_PAGO, idDoc: -1);
+                    var _mov = ModeloDatos.movimientos.Createmovimientos(id: -3, tipo: (int)TipoMovimiento.TipoCredito, fechaAlta: DateTime.Now, descripcion: "Ajuste de saldos de grupo - Egreso", idPeriodoCaja: DateTime.Now.ToString("yyyy-MM"), total: Math.Max(-redondeosEgreso.Sum(i => i.Redondeo), -egresos.Sum(c => c.Monto)), fecha: DateTime.Now, anulado: false, idCaja: idCaja, idUsuario: idUsuario, tipoDoc: (int)ETipoDocumento.MOVIMIENTOS_VARIOS_PAGO, idDoc: -1);
                     _context.movimientos.Add(_mov);
                     _context.SaveChanges();
 
@@ -396,7 +396,7 @@ public partial class Service : IService
                     // MOV X GRUPO
                     foreach (var grupo in grupos)
                     {
-                        var _red = ptRedondeo.FirstOrDefault(e => e.IdUnidad == grupo.id.ToString());
+                        var _red = redondeosEgreso.FirstOrDefault(e => e.IdUnidad == grupo.id.ToString());
                         var _movxgrupo = new movimientos_por_grupo
                         {
                             idConsorcio = idConsorcio,
