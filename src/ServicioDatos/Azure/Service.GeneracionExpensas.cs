@@ -134,15 +134,15 @@ public partial class Service
                                 // Units with a zero share get no voucher.
                                 List<liquida_grupo_unidades> lineasDist = db.liquida_grupo_unidades.Where(l => l.CD_CONSORCIO == idConsorcio && l.ID_CONCEPTO == linea.IdConcepto).ToList();
                                 ModeloDatos.conceptosfacturacion concepto = db.conceptosfacturacion.FirstOrDefault(c => c.id == linea.IdConcepto);
-                                foreach (var linea2 in lineasDist)
+                                foreach (var lineaDist in lineasDist)
                                 {
-                                    if (linea2.PC_GRUPO > 0)
+                                    if (lineaDist.PC_GRUPO > 0)
                                     {
                                         var cbte = new ModeloDatos.unidades_cbtes()
                                         {
                                             CD_CBTE = "FC",
                                             CD_CBTE_CONCEPTO = concepto.codigo,
-                                            CD_CONSORCIO = linea2.CD_CONSORCIO,
+                                            CD_CONSORCIO = lineaDist.CD_CONSORCIO,
                                             CD_USUARIO_ALTA = usuario.CD_USUARIO,
                                             DS_CBTE_DETALLE = concepto.nombre,
                                             DT_ALTA = DateTime.Now,
@@ -150,11 +150,11 @@ public partial class Service
                                             DT_VENCE = linea.Vencimiento,
                                             ID_CBTE_ORIGEN = -1,
                                             ID_PERIODO = periodo.periodo,
-                                            ID_UNIDAD = linea2.ID_UNIDAD,
-                                            idConcepto = linea2.ID_CONCEPTO,
+                                            ID_UNIDAD = lineaDist.ID_UNIDAD,
+                                            idConcepto = lineaDist.ID_CONCEPTO,
                                             LG_ANULADO = false,
-                                            VL_SALDO = (linea.Monto / 100) * linea2.PC_GRUPO,
-                                            VL_TOTAL = (linea.Monto / 100) * linea2.PC_GRUPO,
+                                            VL_SALDO = (linea.Monto / 100) * lineaDist.PC_GRUPO,
+                                            VL_TOTAL = (linea.Monto / 100) * lineaDist.PC_GRUPO,
                                             TP_INGRESO = "A"
                                         };
 
