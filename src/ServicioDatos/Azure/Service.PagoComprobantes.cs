@@ -153,7 +153,6 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                             if (tipoPago == (int)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago)
                             {
                                 var pocAC = new proveed_opago();
-                                var podAC = new proveed_opago_detalles();
                                 pocAC = contexto.proveed_opago.FirstOrDefault(o => o.id == _det.ID_CBTE);
                                 if (Math.Round(pocAC.aCuenta, 2) != Math.Round(_det.VL_SALDO, 2))
                                 {
@@ -306,11 +305,9 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 if (lp.DatosValor != null)
                                 {
                                     var dv = lp.DatosValor;
-                                    caja_valores cvalor = new caja_valores();
                                     switch (mov_val.CD_VALOR)
                                     {
                                         case "CP":
-                                            var _idCONS = dv.IdConsorcioAsociado;
                                             mov_val.CD_BANCO = dv.CodigoBanco;
                                             mov_val.CD_BANCO_CUENTA = dv.CodigoBancoCuenta;
                                             break;
@@ -320,7 +317,6 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                             cCheque.CD_VALOR_ESTADO = "E";
                                             break;
                                         case "BD":
-                                            var _idCONS2 = dv.IdConsorcioAsociado;
                                             mov_val.CD_BANCO = dv.CodigoBanco;
                                             mov_val.CD_BANCO_CUENTA = dv.CodigoBancoCuenta;
                                             break;
@@ -447,11 +443,9 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                 if (lpac.DatosValor != null)
                                 {
                                     var dv = lpac.DatosValor;
-                                    caja_valores cvalor = new caja_valores();
                                     switch (mov_val_AC.CD_VALOR)
                                     {
                                         case "CP":
-                                            var _idCONS = dv.IdConsorcioAsociado;
                                             mov_val_AC.CD_BANCO = dv.CodigoBanco;
                                             mov_val_AC.CD_BANCO_CUENTA = dv.CodigoBancoCuenta;
                                             break;
@@ -461,7 +455,6 @@ public Tuple<int, int> PagarComprobante(string schema, IList<TDetalleComprobante
                                             cCheque.CD_VALOR_ESTADO = "E";
                                             break;
                                         case "BD":
-                                            var _idCONS2 = dv.IdConsorcioAsociado;
                                             mov_val_AC.CD_BANCO = dv.CodigoBanco;
                                             mov_val_AC.CD_BANCO_CUENTA = dv.CodigoBancoCuenta;
                                             break;
