@@ -86,8 +86,8 @@ public partial class Service
 			string ultimoPeriodo = periodos.First().Nombre;
 			DateTime ultimaFecha = new DateTime(Convert.ToInt32(ultimoPeriodo.Split('-')[0]), Convert.ToInt32(ultimoPeriodo.Split('-')[1]), 1);
 
-			// Fills forward, one month at a time, up to the month before today. With a newest
-			// period of "2024-01" and today in mid-April, it adds 2024-02 and 2024-03 at the top,
+			// Fills forward, one month at a time, up to the current month. With a newest
+			// period of "2024-01" and today in mid-April, it adds 2024-02 to 2024-04 at the top,
 			// keeping the newest-first order.
 			while (ultimaFecha.AddMonths(1) < fechaActual)
 			{

@@ -49,7 +49,7 @@ public partial class Service
         using (var db = Modelo.ObtenerContexto(schema))
         {
             // A provincia of -1 means all provinces. The province name is then looked up
-            // separately for each locality and stays empty when a given province is known.
+            // separately for each locality, and nProv stays empty.
             // A province that does not exist gives no name.
             string nProv = provincia != -1 ? db.provincias.FirstOrDefault(p => p.CD_PAIS == pais && p.CD_PROVINCIA == provincia)?.DS_PROVINCIA : "";
 

@@ -128,7 +128,7 @@ public partial class Service : IService
                                 cms.DT_VENCE = DateTime.Now;
                                 cms.ID_CAJA = (short?)salida.Caja;
                                 // A cash line from another box moves the whole outgoing movement
-                                // to that box. The change reaches the database only at the final
+                                // to that box. The change reaches the database only at the next
                                 // SaveChanges. Lines after this one that read movSalida.idCaja
                                 // ("EC", "BD") use the new box.
                                 if (cms.ID_CAJA != movSalida.idCaja)
