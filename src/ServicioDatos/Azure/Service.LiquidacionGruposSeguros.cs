@@ -444,40 +444,40 @@ public partial class Service : IService
                 // insured sum. Existing data is left unchanged.
                 if (item.ExtraData == null)
                 {
-                    string t = "";
+                    string nombreTipo = "";
                     switch (item.tipo)
                     {
                         // Type codes 0 to 6 have fixed names, and any other code is labelled
                         // "Varios".
                         case 0:
-                            t = "Integral";
+                            nombreTipo = "Integral";
                             break;
                         case 1:
-                            t = "Incendio";
+                            nombreTipo = "Incendio";
                             break;
                         case 2:
-                            t = "Responsabilidad Civil";
+                            nombreTipo = "Responsabilidad Civil";
                             break;
                         case 3:
-                            t = "Cristales";
+                            nombreTipo = "Cristales";
                             break;
                         case 4:
-                            t = "ART";
+                            nombreTipo = "ART";
                             break;
                         case 5:
-                            t = "Vida Obligatorio";
+                            nombreTipo = "Vida Obligatorio";
                             break;
                         case 6:
-                            t = "Vida Colectivo";
+                            nombreTipo = "Vida Colectivo";
                             break;
                         default:
-                            t = "Varios";
+                            nombreTipo = "Varios";
                             break;
                     }
                     item.ExtraData = new DataSeguros
                     {
-                        Tipo = t,
-                        Detalles = new List<DetalleSeguros> { new DetalleSeguros { Concepto = t, Monto = item.suma_asegurada} }
+                        Tipo = nombreTipo,
+                        Detalles = new List<DetalleSeguros> { new DetalleSeguros { Concepto = nombreTipo, Monto = item.suma_asegurada} }
                     };
 
                 }
@@ -507,38 +507,38 @@ public partial class Service : IService
             {
                 if (item.ExtraData == null)
                 {
-                    string t = "";
+                    string nombreTipo = "";
                     switch (item.tipo)
                     {
                         case 0:
-                            t = "Integral";
+                            nombreTipo = "Integral";
                             break;
                         case 1:
-                            t = "Incendio";
+                            nombreTipo = "Incendio";
                             break;
                         case 2:
-                            t = "Responsabilidad Civil";
+                            nombreTipo = "Responsabilidad Civil";
                             break;
                         case 3:
-                            t = "Cristales";
+                            nombreTipo = "Cristales";
                             break;
                         case 4:
-                            t = "ART";
+                            nombreTipo = "ART";
                             break;
                         case 5:
-                            t = "Vida Obligatorio";
+                            nombreTipo = "Vida Obligatorio";
                             break;
                         case 6:
-                            t = "Vida Colectivo";
+                            nombreTipo = "Vida Colectivo";
                             break;
                         default:
-                            t = "Varios";
+                            nombreTipo = "Varios";
                             break;
                     }
                     item.ExtraData = new DataSeguros
                     {
-                        Tipo = t,
-                        Detalles = new List<DetalleSeguros> { new DetalleSeguros { Concepto = t, Monto = item.suma_asegurada } }
+                        Tipo = nombreTipo,
+                        Detalles = new List<DetalleSeguros> { new DetalleSeguros { Concepto = nombreTipo, Monto = item.suma_asegurada } }
                     };
 
                 }
