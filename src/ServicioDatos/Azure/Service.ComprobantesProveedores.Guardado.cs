@@ -113,7 +113,7 @@ namespace ServicioDatos.Azure
 
                         var idsConsorcios = lineas.Select(l => l.CD_CONSORCIO.GetValueOrDefault(-1));
                         var conceptos = contexto.conceptosfacturacion.Where(c => c.idconsorcio == -1 || idsConsorcios.Contains(c.idconsorcio)).ToList();
-                        bool noExiste = false;
+                        bool existe = false;
                         periodos periodo = new periodos();
 
                         foreach (var linea in lineas.OrderBy(l => l.NO_LINEA).ThenBy(l => l.ID_CBTE).ToList())
@@ -123,7 +123,7 @@ namespace ServicioDatos.Azure
                                 if (linea.CD_CONSORCIO > 0)
                                     periodo = ObtenerPeriodoActualConsorcio(schema, linea.CD_CONSORCIO.Value);
 
-                                noExiste = false;
+                                existe = false;
 
                                 var detalle = new proveed_cbtes_detalle()
                                     {
@@ -147,7 +147,7 @@ namespace ServicioDatos.Azure
                             }
                             else if (linea.ID_CBTE == 1)
                             {
-                                if (!noExiste)
+                                if (!existe)
                                 {
                                     foreach (var g in contexto.liquida_grupos.Where(g => g.CD_CONSORCIO == linea.CD_CONSORCIO && !g.LG_ANULADO).ToList())
                                     {
@@ -164,7 +164,7 @@ namespace ServicioDatos.Azure
                                     }
 
                                     contexto.SaveChanges();
-                                    noExiste = true;
+                                    existe = true;
                                 }
                                 else
                                 {
@@ -284,12 +284,12 @@ namespace ServicioDatos.Azure
 
                     foreach (var pagoOriginal in pagosBD)
                     {
-                        var cbteUsuario = pagos.FirstOrDefault(p => p.Id == pagoOriginal.id);
+                        var pagoUsuario = pagos.FirstOrDefault(p => p.Id == pagoOriginal.id);
 
                         if (pagoOriginal.anulado)
                             return false;
 
-                        if (Math.Round(pagoOriginal.aCuenta, 2) != Math.Round(cbteUsuario.Saldo, 2))
+                        if (Math.Round(pagoOriginal.aCuenta, 2) != Math.Round(pagoUsuario.Saldo, 2))
                             return false;
                     }
                 }

@@ -319,8 +319,8 @@ namespace ServicioDatos.Azure
                     // These values are interest still unpaid, not interest paid: accrued interest
                     // minus the interest payments recorded against it. For example, 50 accrued
                     // minus 20 paid gives 30.
-                    decimal _pagadoIntAnteriores = _interesesAnteriores - Convert.ToDecimal(_movDet.Where(m => m.aplicacionPago == 8 && string.Compare(m.descripcion, idPeriodo, true) < 0).Sum(m => m.importe));
-                    decimal _pagadoIntActual = _interesesActuales - Convert.ToDecimal(_movDet.Where(m => m.aplicacionPago == 8 && m.descripcion == idPeriodo).Sum(m => m.importe));
+                    decimal _impagoIntAnteriores = _interesesAnteriores - Convert.ToDecimal(_movDet.Where(m => m.aplicacionPago == 8 && string.Compare(m.descripcion, idPeriodo, true) < 0).Sum(m => m.importe));
+                    decimal _impagoIntActual = _interesesActuales - Convert.ToDecimal(_movDet.Where(m => m.aplicacionPago == 8 && m.descripcion == idPeriodo).Sum(m => m.importe));
                     // Charge balance = total − all payments, including interest payments, +
                     // earlier interest. For example, 1000 − 300 + 50 = 750.
                     decimal _saldoCbte = Convert.ToDecimal(Math.Round(_tot - _pagos + _interesesAnteriores, 2));
@@ -339,8 +339,8 @@ namespace ServicioDatos.Azure
                             Detalle = comprobante.DS_CBTE_DETALLE,
                             Periodo = comprobante.ID_PERIODO,
                             FechaEmision = comprobante.DT_ALTA ?? DateTime.Now,
-                            InteresAnterior = _pagadoIntAnteriores,
-                            Interes = _pagadoIntActual,
+                            InteresAnterior = _impagoIntAnteriores,
+                            Interes = _impagoIntActual,
                             Total = _tot,
                             Saldo = _saldoCbte + _interesesActuales,
                             SaldoCapital = _saldoCapital
