@@ -347,7 +347,7 @@ namespace ServicioDatos.Azure
         {
             List<unidades> unidades = new List<unidades>();
 
-            for (int i = 1, numeroUnidad = 1; numeroUnidad <= cantidad;)
+            for (int i = 1, nroGenerada = 1; nroGenerada <= cantidad;)
             {
                 if (excluir.Split(',').Contains(i.ToString()))
                 {
@@ -363,7 +363,7 @@ namespace ServicioDatos.Azure
                         DS_LIQUIDACION_NOMBRE = "Unidad " + i,
                     });
                 i += 1;
-                numeroUnidad++;
+                nroGenerada++;
             }
 
             using (ModeloDatosContext contexto = Modelo.ObtenerContexto(schema))
@@ -536,14 +536,14 @@ namespace ServicioDatos.Azure
                 contexto.Database.Connection.Open();
                 using (var transaccion = contexto.Database.BeginTransaction(IsolationLevel.ReadCommitted))
                 {
-                    List<ModeloDatos.Tipos.ComboItem> pos = new List<ModeloDatos.Tipos.ComboItem>();
+                    List<ModeloDatos.Tipos.ComboItem> resultado = new List<ModeloDatos.Tipos.ComboItem>();
                     try
                     {
                         // All incoming units are assumed to share the first unit's consortium. An
                         // empty list throws, and the call returns null.
                         var idConsorcio = unis.FirstOrDefault().CD_CONSORCIO;
                         var unisActuales = contexto.unidades.Where(u => u.CD_CONSORCIO == idConsorcio).ToList();
-                        var liquidaGrupo =
+                        var conceptos =
                             contexto.conceptosfacturacion.Where(c => c.idconsorcio == idConsorcio).ToList();
 
                         foreach (var unidad in unis)
@@ -558,7 +558,7 @@ namespace ServicioDatos.Azure
                                     unidad.CD_UNIDAD_USO = null;
                                     contexto.unidades.Add(unidad);
 
-                                    foreach (var conceptosfacturacion in liquidaGrupo)
+                                    foreach (var conceptosfacturacion in conceptos)
                                     {
                                         var nuevoId = 0L;
 
@@ -598,7 +598,7 @@ namespace ServicioDatos.Azure
                         transaccion.Commit();
                     }
                     catch { return null; }
-                    return pos;
+                    return resultado;
                 }
             }
         }

@@ -173,11 +173,11 @@ namespace ServicioDatos.Azure {
         public async Task<usuarios> CargarUsuarioPorId(string schema, int id) {
             using (var contexto = Modelo.ObtenerContexto(!string.IsNullOrEmpty(schema) ? schema : "adminglobal")) {
                 var comm = Modelo.CreateStoreCommand(contexto, "cargar_usuario_por_id", CommandType.StoredProcedure);
-                var paramNombre = comm.CreateParameter();
-                paramNombre.DbType = DbType.Int32;
-                paramNombre.ParameterName = "_id_usuario";
-                paramNombre.Value = id;
-                comm.Parameters.Add(paramNombre);
+                var paramId = comm.CreateParameter();
+                paramId.DbType = DbType.Int32;
+                paramId.ParameterName = "_id_usuario";
+                paramId.Value = id;
+                comm.Parameters.Add(paramId);
                 comm.Connection.Open();
                 try {
                     using (var transaccion = comm.Connection.BeginTransaction(IsolationLevel.ReadUncommitted)) {
