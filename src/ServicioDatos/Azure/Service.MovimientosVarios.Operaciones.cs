@@ -258,8 +258,8 @@ namespace ServicioDatos.Azure
                                                 return -2; //CASO CUENTA ASOCIADA
                                             }
                                         }
-                                        var ctadir = lp.DatosValor;
-                                        valores.CD_BANCO = ctadir.CodigoBanco;
+                                        var datosBancoDirecto = lp.DatosValor;
+                                        valores.CD_BANCO = datosBancoDirecto.CodigoBanco;
                                         valores.CD_BANCO_CUENTA = cuenta;
                                         valores.CD_VALOR = "BD";
                                         valores.DS_TITULAR = lp.TitularValor;
@@ -273,11 +273,11 @@ namespace ServicioDatos.Azure
                                         cv.SaveChanges();
                                         continue;
                                     case "MB":
-                                        var mbi = lp.DatosValor;
+                                        var datosMovBancario = lp.DatosValor;
                                         // IdValor carries "movementId-line" of the bank movement
                                         // being applied, e.g. "532-2" is movement 532, line 2.
-                                        var idmovim = Convert.ToInt32(mbi.IdValor.Split('-')[0]);
-                                        var lineamovim = Convert.ToInt32(mbi.IdValor.Split('-')[1]);
+                                        var idmovim = Convert.ToInt32(datosMovBancario.IdValor.Split('-')[0]);
+                                        var lineamovim = Convert.ToInt32(datosMovBancario.IdValor.Split('-')[1]);
                                         if (tipo == (int)TipoMovimiento.TipoCredito)
                                         {
                                             var bank = cv.bancos_cuentas.FirstOrDefault(c => c.CD_BANCO_CUENTA == cuenta);
@@ -292,18 +292,18 @@ namespace ServicioDatos.Azure
                                             // Copies bank, holder and amount from the value row of
                                             // the original bank movement; the line amount is
                                             // ignored here.
-                                            var ord = cv.caja_movim_valores.FirstOrDefault(c => c.ID_MOVIM == idmovim);
-                                            valores.CD_BANCO = ord.CD_BANCO;
-                                            valores.CD_BANCO_CUENTA = ord.CD_BANCO_CUENTA;
-                                            valores.CD_VALOR = ord.CD_VALOR;
-                                            valores.DS_TITULAR = ord.DS_TITULAR;
-                                            valores.DT_EMISION = ord.DT_EMISION;
+                                            var movValorOriginal = cv.caja_movim_valores.FirstOrDefault(c => c.ID_MOVIM == idmovim);
+                                            valores.CD_BANCO = movValorOriginal.CD_BANCO;
+                                            valores.CD_BANCO_CUENTA = movValorOriginal.CD_BANCO_CUENTA;
+                                            valores.CD_VALOR = movValorOriginal.CD_VALOR;
+                                            valores.DS_TITULAR = movValorOriginal.DS_TITULAR;
+                                            valores.DT_EMISION = movValorOriginal.DT_EMISION;
                                             valores.DT_VENCE = DateTime.Now;
                                             valores.ID_CAJA = (short)idCaja;
                                             valores.ID_MOVIM = mov.id;
-                                            valores.NO_VALOR = ord.NO_VALOR;
+                                            valores.NO_VALOR = movValorOriginal.NO_VALOR;
                                             valores.ID_VALOR = "BD-" + valores.CD_BANCO + "-" + valores.NO_VALOR.ToString();
-                                            valores.VL_IMPORTE = ord.VL_IMPORTE;
+                                            valores.VL_IMPORTE = movValorOriginal.VL_IMPORTE;
                                         }
 
                                         var mde = cv.movimientos_detalle.FirstOrDefault(m => m.idMovimiento == idmovim && m.nroLinea == lineamovim);
@@ -377,10 +377,10 @@ namespace ServicioDatos.Azure
                                     // account is taken from any earlier value row with the same
                                     // key.
                                     valor.CD_VALOR_ESTADO = "D";
-                                    var cvex = cv.caja_movim_valores.FirstOrDefault(c => c.ID_VALOR == valor.ID_VALOR);
-                                    if (cvex != null)
+                                    var movValorAnterior = cv.caja_movim_valores.FirstOrDefault(c => c.ID_VALOR == valor.ID_VALOR);
+                                    if (movValorAnterior != null)
                                     {
-                                        cuenta = (int)cvex.CD_BANCO_CUENTA;
+                                        cuenta = (int)movValorAnterior.CD_BANCO_CUENTA;
                                     }
                                     valores.CD_BANCO = valor.CD_BANCO;
                                     valores.CD_BANCO_CUENTA = cuenta;
@@ -751,9 +751,9 @@ namespace ServicioDatos.Azure
                             if (datax.Any())
                             {
                                 //tomar los id del datax y donde, en los encabezados, les corresponda..
-                                var c = datax[0][NombresPropiedades.Propiedades.ID_VALOR].ToString();
-                                var d = int.Parse(datax[0][NombresPropiedades.Propiedades.NO_VALOR].ToString());
-                                var items1 = resultvc.Where(r => r.Field<int>(NombresPropiedades.Propiedades.ID_MOVIMIENTO_DETALLE) == d && r.Field<string>(NombresPropiedades.Propiedades.ID_VALOR) == c).ToList();
+                                var idValorMov = datax[0][NombresPropiedades.Propiedades.ID_VALOR].ToString();
+                                var nroValorMov = int.Parse(datax[0][NombresPropiedades.Propiedades.NO_VALOR].ToString());
+                                var items1 = resultvc.Where(r => r.Field<int>(NombresPropiedades.Propiedades.ID_MOVIMIENTO_DETALLE) == nroValorMov && r.Field<string>(NombresPropiedades.Propiedades.ID_VALOR) == idValorMov).ToList();
                                 if (items1.Any())
                                 {
                                     rtn.Add(ids[i].ToString(), result.Where(r => r.Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) == items1[0].Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) && r.Field<string>(NombresPropiedades.Propiedades.PERIODO) == items1[0].Field<string>(NombresPropiedades.Propiedades.PERIODO) && r.Field<byte>(NombresPropiedades.Propiedades.NO_LINEA) == items1[0].Field<byte>(NombresPropiedades.Propiedades.NO_LINEA)).Concat(data.Where(r => r[NombresPropiedades.Propiedades.MOVIMIENTO].ToString() == items1[0].Field<string>(NombresPropiedades.Propiedades.MOVIMIENTO) && r[NombresPropiedades.Propiedades.PERIODO].ToString() == items1[0].Field<string>(NombresPropiedades.Propiedades.PERIODO) && r[NombresPropiedades.Propiedades.NO_LINEA] as string == items1[0].Field<byte>(NombresPropiedades.Propiedades.NO_LINEA).ToString(""))).ToList<IDictionary<string, object>>());

@@ -179,17 +179,17 @@ namespace ServicioDatos.Azure
                                             != "R")
                                             return -1;
                                         cajaValores.CD_VALOR_ESTADO = "D";
-                                        var mov
+                                        var movValorAnterior
                                             = context.caja_movim_valores
                                                 .FirstOrDefault
                                                 (c => c.ID_VALOR
                                                       ==
                                                       cajaValores
                                                           .ID_VALOR);
-                                        if (mov != null)
+                                        if (movValorAnterior != null)
                                             idCuenta
                                                 = (int)
-                                                  mov.CD_BANCO_CUENTA;
+                                                  movValorAnterior.CD_BANCO_CUENTA;
                                         movimientosDetalleValor.CD_BANCO
                                             = cajaValores.CD_BANCO;
                                         movimientosDetalleValor
