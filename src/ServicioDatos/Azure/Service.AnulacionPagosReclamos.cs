@@ -147,7 +147,7 @@ namespace ServicioDatos.Azure
                                 var mvOriginal = contexto.movimientos.Include("movimientos_detalle").FirstOrDefault(m => m.id == det.idValor);
                                 if (mvOriginal != null)
                                 {
-                                    var mvAnulacion2 = new movimientos
+                                    var mvAnulacionNC = new movimientos
                                     {
                                         anulado = false,
                                         descripcion = "Egreso por anulación de aplicación de NC.",
@@ -162,28 +162,28 @@ namespace ServicioDatos.Azure
                                         total = mvOriginal.total,
                                         movimientos_detalle = new List<movimientos_detalle>(),
                                     };
-                                    contexto.movimientos.Add(mvAnulacion2);
+                                    contexto.movimientos.Add(mvAnulacionNC);
                                     mvOriginal.anulado = true;
-                                    foreach (var detalle1 in mvOriginal.movimientos_detalle)
+                                    foreach (var detOriginalNC in mvOriginal.movimientos_detalle)
                                     {
-                                        detalle1.anulado = true;
-                                        var detalle2 = new movimientos_detalle
+                                        detOriginalNC.anulado = true;
+                                        var detalleAnulacionNC = new movimientos_detalle
                                         {
-                                            aplicacionPago = detalle1.aplicacionPago,
-                                            idCbteDetalle = detalle1.idCbteDetalle,
-                                            idConcepto = detalle1.idConcepto,
-                                            idConsorcio = detalle1.idConsorcio,
-                                            idPeriodo = detalle1.idPeriodo,
-                                            idProveedor = detalle1.idProveedor,
-                                            idRecibo = detalle1.idRecibo,
-                                            idSubrubro = detalle1.idSubrubro,
-                                            idUnidad = detalle1.idUnidad,
-                                            idValor = detalle1.idValor,
-                                            importe = detalle1.importe,
-                                            noLineaDetalle = detalle1.noLineaDetalle,
-                                            nroLinea = detalle1.nroLinea,
+                                            aplicacionPago = detOriginalNC.aplicacionPago,
+                                            idCbteDetalle = detOriginalNC.idCbteDetalle,
+                                            idConcepto = detOriginalNC.idConcepto,
+                                            idConsorcio = detOriginalNC.idConsorcio,
+                                            idPeriodo = detOriginalNC.idPeriodo,
+                                            idProveedor = detOriginalNC.idProveedor,
+                                            idRecibo = detOriginalNC.idRecibo,
+                                            idSubrubro = detOriginalNC.idSubrubro,
+                                            idUnidad = detOriginalNC.idUnidad,
+                                            idValor = detOriginalNC.idValor,
+                                            importe = detOriginalNC.importe,
+                                            noLineaDetalle = detOriginalNC.noLineaDetalle,
+                                            nroLinea = detOriginalNC.nroLinea,
                                         };
-                                        mvAnulacion2.movimientos_detalle.Add(detalle2);
+                                        mvAnulacionNC.movimientos_detalle.Add(detalleAnulacionNC);
                                     }
                                 }
                             }
@@ -195,7 +195,7 @@ namespace ServicioDatos.Azure
                         {
                             var rellenoBanco = (int) cajaVal.CD_BANCO_CUENTA;
 
-                            var cjaNue = new caja_movim_valores()
+                            var cajaValAnulacion = new caja_movim_valores()
                             {
                                 CD_BANCO = string.IsNullOrEmpty(cajaVal.CD_BANCO) ? "000" : cajaVal.CD_BANCO,
                                 CD_BANCO_CUENTA = Convert.ToDecimal(rellenoBanco),
@@ -211,7 +211,7 @@ namespace ServicioDatos.Azure
                                 VL_IMPORTE = cajaVal.VL_IMPORTE,
                                 id_cheque = cajaVal.id_cheque
                             };
-                            contexto.caja_movim_valores.Add(cjaNue);
+                            contexto.caja_movim_valores.Add(cajaValAnulacion);
                             if (cajaVal.CD_VALOR == "CH" && cajaVal.CD_BANCO_CUENTA <= 0)
                             {
                                 var cheque = contexto.caja_valores.FirstOrDefault(v => v.id == cajaVal.id_cheque);
