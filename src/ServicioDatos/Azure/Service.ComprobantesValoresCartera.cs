@@ -35,7 +35,7 @@ namespace ServicioDatos.Azure
         {
             using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                IQueryable<TValorEnCartera> TmpListado = from val in contexto.caja_valores
+                IQueryable<TValorEnCartera> consulta = from val in contexto.caja_valores
                                                       where val.CD_VALOR_ESTADO == "P" || val.CD_VALOR_ESTADO == "R"
                                                       select new TValorEnCartera
                                                       {
@@ -56,7 +56,7 @@ namespace ServicioDatos.Azure
                                                           IdCheque = val.id
                                                       };
 
-                return TmpListado.ToList();
+                return consulta.ToList();
             }
         }
         /// <summary>
@@ -97,12 +97,12 @@ namespace ServicioDatos.Azure
                         {
                             return -1;
                         }
-                        var p = (from pr in contexto.proveed
+                        var proveedor = (from pr in contexto.proveed
                                  where pr.CD_PROVEEDOR == liq.id_proveedor
                                  select pr).FirstOrDefault ();
                         // A null or zero CD_SERVICIO counts as missing, because that value becomes
                         // the account of the voucher line.
-                        if(!(p.CD_SERVICIO.GetValueOrDefault () > 0)){
+                        if(!(proveedor.CD_SERVICIO.GetValueOrDefault () > 0)){
                             return -2;
                         }
                         var detalles = (from d in contexto.liquidacion_detalle
@@ -140,7 +140,7 @@ namespace ServicioDatos.Azure
                             anulado = false,
                             CD_CONSORCIO = liq.id_consorcio,
                             ID_UNIDAD = "00-000",
-                            CD_LIQUIDA_SUBRUBRO = p.CD_SERVICIO,
+                            CD_LIQUIDA_SUBRUBRO = proveedor.CD_SERVICIO,
                             CD_PROVEED_DETALLE = liq.id_proveedor,
                             DS_CBTE_DETALLE = "Sueldo neto - " + liq.nombre,
                             ID_CBTE = cbte.ID_CBTE,
@@ -174,7 +174,7 @@ namespace ServicioDatos.Azure
         public IList<LineaComprobante> ObtenerComprobantesAnteriores (string schema, int idProveedor, int idConsorcio, string idUnidad, int idSubrubro)
         {
             using (var contexto = Modelo.ObtenerContexto (schema)) {
-                var TmpListado = from cbte in contexto.proveed_cbtes_detalle
+                var consulta = from cbte in contexto.proveed_cbtes_detalle
                                  where   cbte.proveed_cbtes.CD_PROVEEDOR == idProveedor
                                  &&      (idConsorcio != -1 ? cbte.CD_CONSORCIO == idConsorcio:true)
                                  &&      (idUnidad != "" && idUnidad != "00-000" && idUnidad != "-1" ? cbte.ID_UNIDAD == idUnidad : true)
@@ -183,7 +183,7 @@ namespace ServicioDatos.Azure
                                  select cbte;
 
                 List<LineaComprobante> ret = new List<LineaComprobante> ();
-                var anteriores = TmpListado.Take (3).ToList ();
+                var anteriores = consulta.Take (3).ToList ();
                 foreach (var cbte in anteriores) {
                     // Each line runs two extra lookups to get the consortium and account names.
                     // The .Value reads assume the line has both a consortium and an account.

@@ -387,10 +387,10 @@ namespace ServicioDatos.Azure
 	        Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             using(var contexto = Modelo.ObtenerContexto(schema))
             {
-                var Arguments = new Dictionary<String, object> { { "consorcio", idConsorcio }, { "periodo", idPeriodo } };
+                var argumentos = new Dictionary<String, object> { { "consorcio", idConsorcio }, { "periodo", idPeriodo } };
                 // The database function takes arguments by name, so the "consorcio" and "periodo"
                 // keys must match its parameter names.
-                var result = Modelo.EjecutarFuncion<TRepRecibosPreimpresos>(contexto, "rep_recibos_preimpresos", Arguments, singleColumn: false, singleRow: false);
+                var result = Modelo.EjecutarFuncion<TRepRecibosPreimpresos>(contexto, "rep_recibos_preimpresos", argumentos, singleColumn: false, singleRow: false);
 
                 return result.ToList();
             }
@@ -401,8 +401,8 @@ namespace ServicioDatos.Azure
 	        Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             using(var contexto = Modelo.ObtenerContexto(schema))
             {
-                var Arguments = new Dictionary<String, object> { { "consorcio", idConsorcio }, { "periodo", idPeriodo } };
-                var result = Modelo.EjecutarFuncion<TBalanceConsorcio>(contexto, "BalanceConsorcio", Arguments, singleColumn: false, singleRow: false);
+                var argumentos = new Dictionary<String, object> { { "consorcio", idConsorcio }, { "periodo", idPeriodo } };
+                var result = Modelo.EjecutarFuncion<TBalanceConsorcio>(contexto, "BalanceConsorcio", argumentos, singleColumn: false, singleRow: false);
 
                 return result.ToList();
             }

@@ -160,8 +160,8 @@ namespace ServicioDatos.Azure {
 					int viejoId = incidente.Id;
 					int detallesCount = _context.incidente_detalle.Where(i => i.id_incidente == viejoId).Count();
 
-					incidente_detalle inciDetB = _context.incidente_detalle.First(i => i.id_incidente == incidente.Id && i.linea == incidente.Linea);
-					_context.incidente_detalle.Remove(inciDetB);
+					incidente_detalle detalleMovido = _context.incidente_detalle.First(i => i.id_incidente == incidente.Id && i.linea == incidente.Linea);
+					_context.incidente_detalle.Remove(detalleMovido);
 
 					incidente incidenteModelo =
 						_context.incidente.Include("incidente_detalle").FirstOrDefault(i => i.id == idNuevo);
@@ -169,7 +169,7 @@ namespace ServicioDatos.Azure {
 					short maxLinea = incidenteModelo.incidente_detalle.Max(i => i.linea);
 					maxLinea++;
 
-					inciDetB = new incidente_detalle() {
+					detalleMovido = new incidente_detalle() {
 						id_incidente = idNuevo,
 						linea = maxLinea,
 						id_responsable = incidente.IdResponsable,
@@ -186,7 +186,7 @@ namespace ServicioDatos.Azure {
 						id_administracion = idAdministracion
 					};
 
-					incidenteModelo.incidente_detalle.Add(inciDetB);
+					incidenteModelo.incidente_detalle.Add(detalleMovido);
 
 					if (detallesCount == 1) {
 						incidente incidenteViejo = _context.incidente.FirstOrDefault(i => i.id == viejoId);

@@ -170,7 +170,7 @@ namespace ServicioDatos.Azure
             using (ModeloDatosContext context = Modelo.ObtenerContexto(schema))
             {
                 //carga lo previamente guardado en la base
-                var retulst = context.movimientos_por_grupo.Where(m => m.idConsorcio == idConsorcio && m.idPeriodo == idPeriodo && m.tipo == tipo).ToList();
+                var movimientosGrupo = context.movimientos_por_grupo.Where(m => m.idConsorcio == idConsorcio && m.idPeriodo == idPeriodo && m.tipo == tipo).ToList();
 
                 // Only tipo 0 merges live movements; any other tipo returns just the saved rows.
                 if (tipo == (int)ModeloDatos.Enums.tipoGrupoMovimiento.Periodo) //periodos
@@ -201,7 +201,7 @@ namespace ServicioDatos.Azure
 
                                     // Matching is by movement, line and group together, so one
                                     // movement line can have one row per group.
-                                    foreach (var lr in retulst)
+                                    foreach (var lr in movimientosGrupo)
                                     {
                                         if (lr.idMovimiento == d.IdMovimiento && lr.nroLinea == d.Linea && lr.idGrupo == g.id)
                                         {
@@ -226,7 +226,7 @@ namespace ServicioDatos.Azure
                                                 tipo = (short)ModeloDatos.Enums.tipoGrupoMovimiento.Periodo
                                             };
 
-                                            retulst.Add(m);
+                                            movimientosGrupo.Add(m);
                                         }
                                     }
                                 }
@@ -236,16 +236,16 @@ namespace ServicioDatos.Azure
                                 // A voided movement drops only the first matching row, whatever
                                 // its group; further rows for the same line stay. If none matches,
                                 // Remove is called with null and removes nothing.
-                                retulst.Remove(retulst.FirstOrDefault(m => m.idMovimiento == d.IdMovimiento && m.nroLinea == d.Linea));
+                                movimientosGrupo.Remove(movimientosGrupo.FirstOrDefault(m => m.idMovimiento == d.IdMovimiento && m.nroLinea == d.Linea));
                             }
                         }
 
                         //quita los movimientos que no están en el listado de detalles por si se borraron y seguian en la base de datos
-                        retulst = retulst.Where(m => detalles.Select(d => d.IdMovimiento).Contains(m.idMovimiento) && detalles.Select(d => d.Linea).Contains(m.nroLinea)).ToList();
+                        movimientosGrupo = movimientosGrupo.Where(m => detalles.Select(d => d.IdMovimiento).Contains(m.idMovimiento) && detalles.Select(d => d.Linea).Contains(m.nroLinea)).ToList();
                     }
                 }
 
-                return retulst;
+                return movimientosGrupo;
             }
         }
 
