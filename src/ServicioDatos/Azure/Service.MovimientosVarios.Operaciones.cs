@@ -38,9 +38,9 @@ namespace ServicioDatos.Azure
             // Invariant culture keeps the "yyyy-MM" period strings and numeric formatting
             // independent of the server locale.
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-            using (var cv = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                using (var transac = cv.Database.BeginTransaction(System.Data.IsolationLevel.ReadCommitted))
+                using (var transac = contexto.Database.BeginTransaction(System.Data.IsolationLevel.ReadCommitted))
                 {
                     try
                     {
@@ -62,10 +62,10 @@ namespace ServicioDatos.Azure
                             total = detalles.Sum(d => d.Importe)
                         };
 
-                        cv.movimientos.Add(mov);
+                        contexto.movimientos.Add(mov);
                         // Saved first so the generated mov.id exists before it is copied into
                         // details, reconciliations and value rows.
-                        cv.SaveChanges();
+                        contexto.SaveChanges();
 
                         //Detalles de Movimientos de Caja
                         foreach (var d in detalles)
@@ -89,7 +89,7 @@ namespace ServicioDatos.Azure
                                 nroLinea = d.Linea
                             };
 
-                            cv.movimientos_detalle.Add(mde);
+                            contexto.movimientos_detalle.Add(mde);
 
                             //Tambien alta conciliacion
                             if (d.IdConsorcio == -2)
@@ -107,10 +107,10 @@ namespace ServicioDatos.Azure
                                         lineasPago[0].NumeroValor)
                                 };
 
-                                cv.conciliaciones.Add(concil);
+                                contexto.conciliaciones.Add(concil);
                             }
                             
-                            cv.SaveChanges();
+                            contexto.SaveChanges();
                         }
 
                         //Alta Movimiento(Valores/caja)
@@ -153,7 +153,7 @@ namespace ServicioDatos.Azure
                                 if (!(idValorTipo == "CH" && tipo == 0))
                                 {
                                     valores.movimientos = mov;
-                                    cv.caja_movim_valores.Add(valores);
+                                    contexto.caja_movim_valores.Add(valores);
                                 }
                                 valores.id_cheque = -1;
                             }
@@ -174,13 +174,13 @@ namespace ServicioDatos.Azure
                                         valores.DT_VENCE = DateTime.Now;
                                         valores.ID_VALOR = "EF-000-" + mov.id.ToString("00000000");
                                         valores.NO_VALOR = mov.id;
-                                        cv.SaveChanges();
+                                        contexto.SaveChanges();
                                         continue;
                                     case "EC":
                                         // Assumes the cheque exists; a missing id makes 'valor'
                                         // null and the state check throws, which ends in the null
                                         // return.
-                                        valor = cv.caja_valores.FirstOrDefault(c => c.id == lp.IdCheque);
+                                        valor = contexto.caja_valores.FirstOrDefault(c => c.id == lp.IdCheque);
                                         if (valor.CD_VALOR_ESTADO != "P" &&
                                             valor.CD_VALOR_ESTADO != "R")
                                         {
@@ -195,10 +195,10 @@ namespace ServicioDatos.Azure
                                             // Key of an own incoming cheque, e.g. bank 011 and
                                             // number 1234 gives "CH-011-1234".
                                             var valorId = "CH-" + datosValor.CodigoBanco + "-" + nro.ToString();
-                                            var existe = cv.caja_valores.FirstOrDefault(c => c.id == lp.IdCheque);
+                                            var existe = contexto.caja_valores.FirstOrDefault(c => c.id == lp.IdCheque);
                                             if (existe == null)
                                             {
-                                                var usu = cv.usuarios.FirstOrDefault(u => u.ID_USUARIO == idUsuario);
+                                                var usu = contexto.usuarios.FirstOrDefault(u => u.ID_USUARIO == idUsuario);
                                                 valor = new caja_valores //Caso de cheque propio ya identificado
                                                 {
                                                     CD_BANCO = datosValor.CodigoBanco,
@@ -215,8 +215,8 @@ namespace ServicioDatos.Azure
                                                     NO_VALOR = nro,
                                                     VL_IMPORTE = lp.MontoValor
                                                 };
-                                                cv.caja_valores.Add(valor);
-                                                cv.SaveChanges();
+                                                contexto.caja_valores.Add(valor);
+                                                contexto.SaveChanges();
 
                                                 valores.id_cheque = valor.id;
                                             }
@@ -231,11 +231,11 @@ namespace ServicioDatos.Azure
                                                 valores.id_cheque = existe.id;
                                             }
                                             valores.movimientos = mov;
-                                            cv.caja_movim_valores.Add(valores);
+                                            contexto.caja_movim_valores.Add(valores);
                                         }
                                         else
                                         {
-                                            var bank = cv.bancos_cuentas.FirstOrDefault(c => c.CD_BANCO_CUENTA == cuenta);
+                                            var bank = contexto.bancos_cuentas.FirstOrDefault(c => c.CD_BANCO_CUENTA == cuenta);
                                             if (bank != null)
                                             {
                                                 // An account tied to a consorcio (code > -1) may
@@ -250,7 +250,7 @@ namespace ServicioDatos.Azure
                                         break;
                                     case "BD":
                                         //BANCO DIRECTO
-                                        var bancos_cuenta = cv.bancos_cuentas.FirstOrDefault(c => c.CD_BANCO_CUENTA == cuenta);
+                                        var bancos_cuenta = contexto.bancos_cuentas.FirstOrDefault(c => c.CD_BANCO_CUENTA == cuenta);
                                         if (bancos_cuenta != null)
                                         {
                                             if (bancos_cuenta.CD_CONSORCIO_ASOCIADO > -1 && detalles.Count(d => d.IdConsorcio > 0 && d.IdConsorcio != bancos_cuenta.CD_CONSORCIO_ASOCIADO.Value) > 0)
@@ -270,7 +270,7 @@ namespace ServicioDatos.Azure
                                         valores.NO_VALOR = nro;
                                         valores.ID_VALOR = "BD-" + valores.CD_BANCO + "-" + valores.NO_VALOR;
                                         valores.VL_IMPORTE = lp.MontoValor;
-                                        cv.SaveChanges();
+                                        contexto.SaveChanges();
                                         continue;
                                     case "MB":
                                         var datosMovBancario = lp.DatosValor;
@@ -280,7 +280,7 @@ namespace ServicioDatos.Azure
                                         var lineamovim = Convert.ToInt32(datosMovBancario.IdValor.Split('-')[1]);
                                         if (tipo == (int)TipoMovimiento.TipoCredito)
                                         {
-                                            var bank = cv.bancos_cuentas.FirstOrDefault(c => c.CD_BANCO_CUENTA == cuenta);
+                                            var bank = contexto.bancos_cuentas.FirstOrDefault(c => c.CD_BANCO_CUENTA == cuenta);
                                             if (bank != null)
                                             {
                                                 if (bank.CD_CONSORCIO_ASOCIADO > -1 && detalles.Count(d => d.IdConsorcio > 0 && d.IdConsorcio != bank.CD_CONSORCIO_ASOCIADO.Value) > 0)
@@ -292,7 +292,7 @@ namespace ServicioDatos.Azure
                                             // Copies bank, holder and amount from the value row of
                                             // the original bank movement; the line amount is
                                             // ignored here.
-                                            var movValorOriginal = cv.caja_movim_valores.FirstOrDefault(c => c.ID_MOVIM == idmovim);
+                                            var movValorOriginal = contexto.caja_movim_valores.FirstOrDefault(c => c.ID_MOVIM == idmovim);
                                             valores.CD_BANCO = movValorOriginal.CD_BANCO;
                                             valores.CD_BANCO_CUENTA = movValorOriginal.CD_BANCO_CUENTA;
                                             valores.CD_VALOR = movValorOriginal.CD_VALOR;
@@ -306,7 +306,7 @@ namespace ServicioDatos.Azure
                                             valores.VL_IMPORTE = movValorOriginal.VL_IMPORTE;
                                         }
 
-                                        var mde = cv.movimientos_detalle.FirstOrDefault(m => m.idMovimiento == idmovim && m.nroLinea == lineamovim);
+                                        var mde = contexto.movimientos_detalle.FirstOrDefault(m => m.idMovimiento == idmovim && m.nroLinea == lineamovim);
                                         // Reassigns the bank line to miscellaneous movements and
                                         // points its voucher and receipt at the new movement,
                                         // which the void logic later undoes for lines with
@@ -318,7 +318,7 @@ namespace ServicioDatos.Azure
                                         // Reuses any reconciliation of the bank movement, creating
                                         // one when absent, and marks it as reconciled
                                         // automatically.
-                                        var concil = cv.conciliaciones.FirstOrDefault(c => c.idMovimiento == idmovim);
+                                        var concil = contexto.conciliaciones.FirstOrDefault(c => c.idMovimiento == idmovim);
                                         if (concil == null)
                                         {
                                             concil = new conciliaciones
@@ -327,13 +327,13 @@ namespace ServicioDatos.Azure
                                                 idPeriodo = mde.idPeriodo,
                                                 id_valor = ""
                                             };
-                                            cv.conciliaciones.Add(concil);
+                                            contexto.conciliaciones.Add(concil);
                                         }
                                         concil.fecha = DateTime.Now;
                                         concil.conciliado = true;
                                         concil.comentario = MensajesAplicacionMovimientosBancarios.CONCILIACION_MOVIMIENTO_AUTOMATICO;
 
-                                        cv.SaveChanges();
+                                        contexto.SaveChanges();
 
                                         // On a credit, an extra line with the negated amount
                                         // offsets the applied bank line, numbered after the last
@@ -362,8 +362,8 @@ namespace ServicioDatos.Azure
 
                                             };
                                         
-                                            cv.movimientos_detalle.Add(m);
-                                            cv.SaveChanges();
+                                            contexto.movimientos_detalle.Add(m);
+                                            contexto.SaveChanges();
                                         }
                                         continue;
                                     default:
@@ -377,7 +377,7 @@ namespace ServicioDatos.Azure
                                     // account is taken from any earlier value row with the same
                                     // key.
                                     valor.CD_VALOR_ESTADO = "D";
-                                    var movValorAnterior = cv.caja_movim_valores.FirstOrDefault(c => c.ID_VALOR == valor.ID_VALOR);
+                                    var movValorAnterior = contexto.caja_movim_valores.FirstOrDefault(c => c.ID_VALOR == valor.ID_VALOR);
                                     if (movValorAnterior != null)
                                     {
                                         cuenta = (int)movValorAnterior.CD_BANCO_CUENTA;
@@ -412,11 +412,11 @@ namespace ServicioDatos.Azure
                                     valores.VL_IMPORTE = lp.MontoValor;
                                 }
                                 
-                                cv.SaveChanges();
+                                contexto.SaveChanges();
                             }
                         }
                         
-                        cv.SaveChanges();
+                        contexto.SaveChanges();
                         transac.Commit();
                         return 0;
                     }
@@ -452,15 +452,15 @@ namespace ServicioDatos.Azure
             }
 
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-            using (var cv = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                cv.Database.Connection.Open();
-                using (var transac = cv.Database.BeginTransaction(System.Data.IsolationLevel.ReadCommitted))
+                contexto.Database.Connection.Open();
+                using (var transac = contexto.Database.BeginTransaction(System.Data.IsolationLevel.ReadCommitted))
                 {
                     try
                     {
                         // Ordered by id so the pair is reversed in a fixed order.
-                        var movs = cv.movimientos.Where(m => m.id == idMov1 || (idMov2 != -1 ? m.id == idMov2 : false)).OrderBy(m => m.id).ToList();
+                        var movs = contexto.movimientos.Where(m => m.id == idMov1 || (idMov2 != -1 ? m.id == idMov2 : false)).OrderBy(m => m.id).ToList();
                         if (movs.Any(m => m.anulado))
                         {
                             return "El movimiento ya se encuentra anulado";
@@ -485,11 +485,11 @@ namespace ServicioDatos.Azure
 
                             };
 
-                            cv.movimientos.Add(movi);
-                            cv.SaveChanges();
+                            contexto.movimientos.Add(movi);
+                            contexto.SaveChanges();
 
                             //Detalles de Movimientos de Caja (inverso)
-                            foreach (var d in cv.movimientos_detalle.Where(m => m.idMovimiento == mov.id).OrderBy(m => m.nroLinea).ToList())
+                            foreach (var d in contexto.movimientos_detalle.Where(m => m.idMovimiento == mov.id).OrderBy(m => m.nroLinea).ToList())
                             {
                                 d.anulado = true;
                                 var mde = new movimientos_detalle
@@ -511,12 +511,12 @@ namespace ServicioDatos.Azure
                                     nroLinea = d.nroLinea
                                 };
 
-                                cv.movimientos_detalle.Add(mde);
+                                contexto.movimientos_detalle.Add(mde);
                             }
-                            cv.SaveChanges();
+                            contexto.SaveChanges();
 
                             //Si eran referidos a movimientos de valor
-                            foreach (var dd in cv.movimientos_detalle.Where(d => d.aplicacionPago == TipoAplicacion.TipoOtrosIngresosVarios && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList())
+                            foreach (var dd in contexto.movimientos_detalle.Where(d => d.aplicacionPago == TipoAplicacion.TipoOtrosIngresosVarios && d.idCbteDetalle == mov.id && d.idRecibo == mov.id).ToList())
                             {
                                 dd.idCbteDetalle = -1;
                                 dd.idRecibo = -1;
@@ -524,12 +524,12 @@ namespace ServicioDatos.Azure
                             }
 
                             //Valores caja (inverso), solo caso CHEQUE
-                            foreach (var cajaVal in cv.caja_movim_valores.Where(c => c.ID_MOVIM == mov.id).ToList())
+                            foreach (var cajaVal in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == mov.id).ToList())
                             {
                                 if (cajaVal.CD_VALOR == "CH")
                                 {
                                     //Anulo el cheque y pasa a estado P
-                                    var chq = cv.caja_valores.FirstOrDefault(v => v.id == cajaVal.id_cheque);
+                                    var chq = contexto.caja_valores.FirstOrDefault(v => v.id == cajaVal.id_cheque);
                                     if (chq != null)
                                     {
                                         // A cheque in state P or R goes to A; one in any other
@@ -543,7 +543,7 @@ namespace ServicioDatos.Azure
                                         {
                                             chq.CD_VALOR_ESTADO = "P";
                                         }
-                                        cv.SaveChanges();
+                                        contexto.SaveChanges();
                                     }
                                 }
                                 var movv = new caja_movim_valores
@@ -561,7 +561,7 @@ namespace ServicioDatos.Azure
                                     VL_IMPORTE = cajaVal.VL_IMPORTE,
                                     id_cheque = cajaVal.id_cheque
                                 };
-                                cv.caja_movim_valores.Add(movv);
+                                contexto.caja_movim_valores.Add(movv);
                             }
 
                             // tipoDoc 100 or 101 divided by 100 gives 1; whether that equals the
@@ -582,8 +582,8 @@ namespace ServicioDatos.Azure
                                 idContra = movi.id
                             };
 
-                            cv.anulaciones.Add(anulacion);
-                            cv.SaveChanges();
+                            contexto.anulaciones.Add(anulacion);
+                            contexto.SaveChanges();
                         }
                         transac.Commit();
                         return "";
@@ -605,7 +605,7 @@ namespace ServicioDatos.Azure
         {
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             //setear los meses del periodo
-            using (var cv = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
                 List<int> idsMovs2 = ids.ToList();
                 //movimientos varios o aplicados a otros conceptos (todos en caja con otro concepto != de ccc, etc, etc)
@@ -614,7 +614,7 @@ namespace ServicioDatos.Azure
                     // Adds movements referenced by details of the requested ones, skipping "other
                     // miscellaneous income" applications; ids may repeat, and repeats just widen
                     // the IN list.
-                    idsMovs2.AddRange(cv.movimientos_detalle.Where(d =>
+                    idsMovs2.AddRange(contexto.movimientos_detalle.Where(d =>
                         (d.idCbteDetalle != -1 && d.idCbteDetalle == d.idMovimiento &&
                             d.idMovimiento != -1 && ids.Contains(d.idMovimiento) &&
                             d.aplicacionPago != TipoAplicacion.TipoOtrosIngresosVarios &&
@@ -629,14 +629,14 @@ namespace ServicioDatos.Azure
                     {
                         //Agregar movimientos de valores.
                         //Tomar los id_movim de caja_movim_valores que tienen estos ids (sino estan en la condicion anterior)
-                        idsMovs2.AddRange(cv.caja_movim_valores.Where(c => ids.Contains(c.ID_MOVIM)).Select(m => m.ID_MOVIM).ToList());
+                        idsMovs2.AddRange(contexto.caja_movim_valores.Where(c => ids.Contains(c.ID_MOVIM)).Select(m => m.ID_MOVIM).ToList());
                     }
                 }
                 var idValorFiltro = "";
                 if (!string.IsNullOrEmpty(idValor))
                 {
                     //Caso extra para movimientos de conciliacion
-                    idsMovs2.AddRange(cv.caja_movim_valores.Where(c => c.ID_VALOR == idValor).Select(m => m.ID_MOVIM).ToList());
+                    idsMovs2.AddRange(contexto.caja_movim_valores.Where(c => c.ID_VALOR == idValor).Select(m => m.ID_MOVIM).ToList());
                     idValorFiltro = idValor;
                 }
                 // The period string is zero-padded to "yyyy-MM", e.g. "2023-4" becomes "2023-04".
@@ -656,7 +656,7 @@ namespace ServicioDatos.Azure
                     cmd.Parameters.Add(param);
                     var trans = CreateTransaction(TransactionScopeOption.RequiresNew);
                     var resultMovimientos = await cmd.ExecuteReaderAsync();
-                    var result = await cv.Database.Connection.QueryAsync(resultMovimientos);
+                    var result = await contexto.Database.Connection.QueryAsync(resultMovimientos);
                     //para cada movimiento anterior..ver si tiene movimientos de los seleccionados en valores (cajamovimvalores =>idvalor concil => 
                     cmd.Parameters.Remove(pdet);
                     cmd.Parameters.Remove(identif);
@@ -670,7 +670,7 @@ namespace ServicioDatos.Azure
                     cmd.Parameters.Add(param2);
                     cmd.CommandText = QueryConstants.ObtenerMovimientosEncabezado;
                     var resultCabecera = await cmd.ExecuteReaderAsync();
-                    var resultrr = await cv.Database.Connection.QueryAsync(resultCabecera);
+                    var resultrr = await contexto.Database.Connection.QueryAsync(resultCabecera);
 
                     cmd.CommandText = QueryConstants.ObtenerMovimientosEncabezadoYValoresYConsorcios;
                     // The third query is limited to the movement ids actually returned by the
@@ -681,7 +681,7 @@ namespace ServicioDatos.Azure
                     cmd.Parameters.Remove(identif2);
                     cmd.Parameters.Remove(param2);
                     var resultVC = await cmd.ExecuteReaderAsync();
-                    var resultvc = await cv.Database.Connection.QueryAsync(resultVC);
+                    var resultvc = await contexto.Database.Connection.QueryAsync(resultVC);
                     trans.Dispose();
 
                     //Movimientos detalle y encabezados (sin valores)
@@ -798,7 +798,7 @@ namespace ServicioDatos.Azure
         public async Task<IList<IDictionary<string, object>>> MovimientosNoIdentificadosPeriodoConsorcio(string schema, int idConsorcio, string idPeriodo)
         {
             //setear los meses del periodo
-            using (var cv = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
                 var span = this.GetStringPeriodo(schema).Result.Split('-');
                 var ini = idPeriodo.Split('-')[0] + "-" + idPeriodo.Split('-')[1] + "-01";
@@ -815,7 +815,7 @@ namespace ServicioDatos.Azure
                     cmd.Parameters.Add(parfin);
 
                     var resultEncabezado = await cmd.ExecuteReaderAsync();
-                    var result = await cv.Database.Connection.QueryAsync(resultEncabezado);
+                    var result = await contexto.Database.Connection.QueryAsync(resultEncabezado);
                     
                     var resDecCab2 = result.Cast<dynamic>().ToDynamic();
 
