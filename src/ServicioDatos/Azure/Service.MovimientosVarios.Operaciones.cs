@@ -306,14 +306,14 @@ namespace ServicioDatos.Azure
                                             valores.VL_IMPORTE = movValorOriginal.VL_IMPORTE;
                                         }
 
-                                        var mde = contexto.movimientos_detalle.FirstOrDefault(m => m.idMovimiento == idmovim && m.nroLinea == lineamovim);
+                                        var movOriginal = contexto.movimientos_detalle.FirstOrDefault(m => m.idMovimiento == idmovim && m.nroLinea == lineamovim);
                                         // Reassigns the bank line to miscellaneous movements and
                                         // points its voucher and receipt at the new movement,
                                         // which the void logic later undoes for lines with
                                         // aplicacionPago 16.
-                                        mde.idConsorcio = -1; //Movimientos varios
-                                        mde.idCbteDetalle = mov.id;
-                                        mde.idRecibo = mov.id;
+                                        movOriginal.idConsorcio = -1; //Movimientos varios
+                                        movOriginal.idCbteDetalle = mov.id;
+                                        movOriginal.idRecibo = mov.id;
 
                                         // Reuses any reconciliation of the bank movement, creating
                                         // one when absent, and marks it as reconciled
@@ -323,8 +323,8 @@ namespace ServicioDatos.Azure
                                         {
                                             concil = new conciliaciones
                                             {
-                                                idMovimiento = mde.idMovimiento,
-                                                idPeriodo = mde.idPeriodo,
+                                                idMovimiento = movOriginal.idMovimiento,
+                                                idPeriodo = movOriginal.idPeriodo,
                                                 id_valor = ""
                                             };
                                             contexto.conciliaciones.Add(concil);
@@ -348,15 +348,15 @@ namespace ServicioDatos.Azure
                                                 anulado = false,
                                                 aplicacionPago = (int)EAplicacionPago.INGRESO,
                                                 descripcion = MensajesAplicacionMovimientosBancarios.APLICACION_MOVIMIENTO_VALOR,
-                                                idCbteDetalle = mde.idMovimiento,
+                                                idCbteDetalle = movOriginal.idMovimiento,
                                                 idConsorcio = detalles[detalles.Count - 1].IdConsorcio, //Tomar siempre el del ultimo (si no es TESORERIA)
                                                 idPeriodo = mov.idPeriodoCaja,
                                                 idProveedor = -1,
-                                                idRecibo = mde.idMovimiento,
-                                                idSubrubro = mde.idSubrubro,
+                                                idRecibo = movOriginal.idMovimiento,
+                                                idSubrubro = movOriginal.idSubrubro,
                                                 idUnidad = string.Empty,
                                                 idValor = -1,
-                                                importe = -mde.importe,
+                                                importe = -movOriginal.importe,
                                                 noLineaDetalle = 0,
                                                 nroLinea = detalles[detalles.Count - 1].Linea + 1
 
