@@ -193,12 +193,12 @@ namespace ServicioDatos.Azure
 
                         foreach (var cajaVal in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == op.idMovimiento).ToList())
                         {
-                            var rellenoBanco = (int) cajaVal.CD_BANCO_CUENTA;
+                            var cuentaBanco = (int) cajaVal.CD_BANCO_CUENTA;
 
                             var cajaValAnulacion = new caja_movim_valores()
                             {
                                 CD_BANCO = string.IsNullOrEmpty(cajaVal.CD_BANCO) ? "000" : cajaVal.CD_BANCO,
-                                CD_BANCO_CUENTA = Convert.ToDecimal(rellenoBanco),
+                                CD_BANCO_CUENTA = Convert.ToDecimal(cuentaBanco),
                                 CD_VALOR = cajaVal.CD_VALOR,
                                 DS_TITULAR = string.IsNullOrEmpty(cajaVal.DS_TITULAR) ? " " : cajaVal.DS_TITULAR,
                                 DT_EMISION = cajaVal.DT_EMISION,
