@@ -29,7 +29,7 @@ namespace ServicioDatos.Azure
     {
         public async System.Threading.Tasks.Task<TDistribucionExpensas> DistribucionExpensas(string schema, string idPeriodo, int idConsorcio)
         {
-            var l = NLog.LogManager.GetCurrentClassLogger();
+            var logger = NLog.LogManager.GetCurrentClassLogger();
             using (var db = Modelo.ObtenerContexto(schema))
             {
                 var cmd = Modelo.CreateStoreCommand(db, "reporte_distribucion_refcursor", CommandType.StoredProcedure);
@@ -122,14 +122,14 @@ namespace ServicioDatos.Azure
                         if (distPorUnidad == null) distPorUnidad = new List<TUnidadesCbtesAgrupadosDistribucion>();
                         var sumaDist = distPorUnidad.Sum(c => c.VL_TOTAL);
                         var registrosDiag = string.Join(", ", distPorUnidad.Select(c => string.Format("coddist={0} periodo={1} total={2}", c.CODSEC5, c.ID_PERIODO, c.VL_TOTAL)));
-                        l.Debug(string.Format("[DistribucionDiag] schema={0} consorcio={1} periodo={2} cbtes_dist[{3}].count={4} sum={5} detalle=[{6}]", schema, idConsorcio, idPeriodo, unidadDiag, distPorUnidad.Count, sumaDist, registrosDiag));
+                        logger.Debug(string.Format("[DistribucionDiag] schema={0} consorcio={1} periodo={2} cbtes_dist[{3}].count={4} sum={5} detalle=[{6}]", schema, idConsorcio, idPeriodo, unidadDiag, distPorUnidad.Count, sumaDist, registrosDiag));
                         System.Diagnostics.Trace.WriteLine(string.Format("[DistribucionDiag] schema={0} consorcio={1} periodo={2} cbtes_dist[{3}].count={4} sum={5} detalle=[{6}]", schema, idConsorcio, idPeriodo, unidadDiag, distPorUnidad.Count, sumaDist, registrosDiag));
                         Console.WriteLine(string.Format("[DistribucionDiag] schema={0} consorcio={1} periodo={2} cbtes_dist[{3}].count={4} sum={5} detalle=[{6}]", schema, idConsorcio, idPeriodo, unidadDiag, distPorUnidad.Count, sumaDist, registrosDiag));
                         DiagWrite(string.Format("[DistribucionDiag] schema={0} consorcio={1} periodo={2} cbtes_dist[{3}].count={4} sum={5} detalle=[{6}]", schema, idConsorcio, idPeriodo, unidadDiag, distPorUnidad.Count, sumaDist, registrosDiag));
                     }
                     catch (Exception exDiag)
                     {
-                        l.Debug(exDiag, "[DistribucionDiag] error armando log de cbtes_dist");
+                        logger.Debug(exDiag, "[DistribucionDiag] error armando log de cbtes_dist");
                         System.Diagnostics.Trace.WriteLine(string.Format("[DistribucionDiag] error armando log de cbtes_dist: {0}", exDiag));
                         Console.WriteLine(string.Format("[DistribucionDiag] error armando log de cbtes_dist: {0}", exDiag));
                         DiagWrite(string.Format("[DistribucionDiag] error armando log de cbtes_dist: {0}", exDiag));
@@ -214,18 +214,18 @@ namespace ServicioDatos.Azure
                 var interesSegundoVencimiento= db.consorcios.Where(c => c.CD_CONSORCIO == idConsorcio).FirstOrDefault()?.PC_INTERES_2 ?? 0; 
                 foreach (var linea in Distribucion.Lineas)
                 {
-                    var SaldoAperturaPeriodoActual = default(decimal);
-                    var n = linea.saldoApertura;
-                    var s = linea.SumaImporte;
-                    var d = linea.debitos;
-                    var c = linea.creditos;
-                    var m = linea.interesesPeriodo;
+                    var saldoAntesExpensas = default(decimal);
+                    var saldoApertura = linea.saldoApertura;
+                    var sumaImporte = linea.SumaImporte;
+                    var debitos = linea.debitos;
+                    var creditos = linea.creditos;
+                    var interesesPeriodo = linea.interesesPeriodo;
                     // The balance before expenses is the opening balance minus what was already
                     // distributed to groups in this period.
-                    SaldoAperturaPeriodoActual += n;
-                    SaldoAperturaPeriodoActual -= s;
-                    linea.SaldoAntesExpensas = SaldoAperturaPeriodoActual;
-                    var SALDO_APERTURA_2 = SaldoAperturaPeriodoActual;
+                    saldoAntesExpensas += saldoApertura;
+                    saldoAntesExpensas -= sumaImporte;
+                    linea.SaldoAntesExpensas = saldoAntesExpensas;
+                    var saldoCierre = saldoAntesExpensas;
                     var ListCbtesUnidad = listCbtes.Where(x => x.ID_UNIDAD == linea.idUnidad).ToList();
                     // Only receipts of type LI and PP count as expenses. The value is exposed as a
                     // column and does not enter the closing balance.
@@ -233,21 +233,21 @@ namespace ServicioDatos.Azure
                     linea["SumaExpensas"] = SumaExpensas;
                     // Closing balance = balance before expenses + receipt cash + (debitos - moved
                     // unconfigured amount) + creditos + period interest.
-                    SALDO_APERTURA_2 += ListCbtesUnidad.Sum(x => x.VL_EFECTIVO_RECIBO);
+                    saldoCierre += ListCbtesUnidad.Sum(x => x.VL_EFECTIVO_RECIBO);
                     // The amounts of unconfigured concepts were already added into debitos in the
                     // first pass, so their sum recorded for the unit in sumasPorLinea is taken
                     // back out here.
-                    SALDO_APERTURA_2 += d - (sumasPorLinea.ContainsKey(linea.idUnidad) ? sumasPorLinea[linea.idUnidad] : decimal.Zero);
-                    SALDO_APERTURA_2 += c;
-                    SALDO_APERTURA_2 += m;
-                    linea.SaldoAlCierre = SALDO_APERTURA_2;
+                    saldoCierre += debitos - (sumasPorLinea.ContainsKey(linea.idUnidad) ? sumasPorLinea[linea.idUnidad] : decimal.Zero);
+                    saldoCierre += creditos;
+                    saldoCierre += interesesPeriodo;
+                    linea.SaldoAlCierre = saldoCierre;
                     // The rounding is shown per unit and is not added to SaldoAlCierre. Units
                     // missing from resultset 9, or the resultset itself missing, get 0.
                     linea["redondeo_solo"] = redondeos != null ? (redondeos.ContainsKey(linea.idUnidad) ? redondeos[linea.idUnidad] : 0) : 0;
                     decimal interesSegundoVencimientoCalculado = default;
-                    if (SALDO_APERTURA_2 > 0 && Distribucion.Periodo.vencimiento2 != null && Distribucion.Periodo.vencimiento2 > Distribucion.Periodo.vencimiento)
+                    if (saldoCierre > 0 && Distribucion.Periodo.vencimiento2 != null && Distribucion.Periodo.vencimiento2 > Distribucion.Periodo.vencimiento)
                         interesSegundoVencimientoCalculado = ComposicionSaldoPeriodo(schema, linea.idUnidad, idPeriodo, false).Sum(x => x.VL_TOTAL) / 100m * interesSegundoVencimiento;
-                    linea["SaldoSegundoVencimiento"] = SALDO_APERTURA_2 + interesSegundoVencimientoCalculado;
+                    linea["SaldoSegundoVencimiento"] = saldoCierre + interesSegundoVencimientoCalculado;
                 }
 
                 // Diagnostico solo informativo: valores resultantes de la linea de la unidad de diagnostico.
