@@ -44,13 +44,13 @@ namespace ServicioDatos.Azure
                 foreach (var orden in ordenesPago)
                 {
                     {
-                        var ordenes_comprobantess = modelo.ordenes_comprobantes.Where(c => c.id_orden == orden.IdOrden);
+                        var comprobantesOrden = modelo.ordenes_comprobantes.Where(c => c.id_orden == orden.IdOrden);
 
                         // Sum over an empty query would fail on a non-nullable column, so when an
                         // order has no vouchers TotalComprobantes keeps whatever value it came in
                         // with.
-                        if (ordenes_comprobantess.Count() > 0)
-                            orden.TotalComprobantes = ordenes_comprobantess.Sum(c => c.importe);
+                        if (comprobantesOrden.Count() > 0)
+                            orden.TotalComprobantes = comprobantesOrden.Sum(c => c.importe);
 
                         // Example: TotalPago 1000 and vouchers of 700 give an amount on account of
                         // 300; vouchers above the payment make it negative.
@@ -84,13 +84,13 @@ namespace ServicioDatos.Azure
                                 {
                                     if (cbte.tipo_cbte != (short)TNegocio.TIPO_COMPROBANTE.Orden_de_Pago)
                                     {
-                                        var cbteaux = modelo.proveed_cbtes_detalle.FirstOrDefault(c => c.ID_CBTE == cbte.id_cbte && c.NO_LINEA == cbte.linea_cbte);
+                                        var detalleCbte = modelo.proveed_cbtes_detalle.FirstOrDefault(c => c.ID_CBTE == cbte.id_cbte && c.NO_LINEA == cbte.linea_cbte);
 
                                         // An invoice is overdrawn when its balance fell below the
                                         // amount applied; a credit note when its balance rose
                                         // above it.
-                                        if ((cbte.tipo_cbte == (int)TNegocio.TIPO_COMPROBANTE.Factura && cbteaux.VL_SALDO < cbte.importe)
-                                            || (cbte.tipo_cbte == (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito && cbteaux.VL_SALDO > cbte.importe))
+                                        if ((cbte.tipo_cbte == (int)TNegocio.TIPO_COMPROBANTE.Factura && detalleCbte.VL_SALDO < cbte.importe)
+                                            || (cbte.tipo_cbte == (int)TNegocio.TIPO_COMPROBANTE.Nota_de_Crédito && detalleCbte.VL_SALDO > cbte.importe))
                                         {
                                             EstablecerEstadoOrdenPago(schema, orden.IdOrden, orden.Estado, -2, -1);
                                             orden.Estado = -2;
