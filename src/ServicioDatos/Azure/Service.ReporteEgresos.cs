@@ -53,15 +53,15 @@ namespace ServicioDatos.Azure
                     TotalLinea = gasto.importe.GetValueOrDefault()
                 });
             // Keeps lines whose account is in neither grouping list.
-            var list1 = list.Where(gasto => !ctasAgruparPorCuenta.Contains(gasto.IdCuenta)&& !ctasAgruparPorProveedor.Contains(gasto.IdCuenta));
+            var sinSubtotales = list.Where(gasto => !ctasAgruparPorCuenta.Contains(gasto.IdCuenta)&& !ctasAgruparPorProveedor.Contains(gasto.IdCuenta));
             // Lines whose account is in ctasAgruparPorCuenta are left out of both sets.
-            var conSubtotalesPorCuenta = list.Where(gasto => !ctasAgruparPorCuenta.Contains(gasto.IdCuenta) && ctasAgruparPorProveedor.Contains(gasto.IdCuenta));
-            var con = conSubtotalesPorCuenta.Concat(list1);
+            var conSubtotalesPorProveedor = list.Where(gasto => !ctasAgruparPorCuenta.Contains(gasto.IdCuenta) && ctasAgruparPorProveedor.Contains(gasto.IdCuenta));
+            var lineas = conSubtotalesPorProveedor.Concat(sinSubtotales);
 
             // Accounts in ctasAgruparAmbas are keyed by account and supplier, others by account
             // alone. Flattening keeps every line but puts same-key lines next to each other, in
             // order of first appearance.
-            var resultado = con.GroupBy(gasto => ctasAgruparAmbas.Contains(gasto.IdCuenta)?
+            var resultado = lineas.GroupBy(gasto => ctasAgruparAmbas.Contains(gasto.IdCuenta)?
                 new Tuple<int, int>(gasto.IdCuenta, gasto.IdProveedor): 
                 new Tuple<int, int>(gasto.IdCuenta, -1)
                 ).SelectMany(l => l.ToList());
