@@ -517,14 +517,14 @@ namespace ServicioDatos.Azure
                         var cbtes = ComprobantesParaCobranzas(schema, cons.ID, "", DateTime.Today,false);
                         //  Devolucion de anticipos por unidad
                         // recorro las unidades de saldo neagativo 
-                        foreach (var uni in cbtes.Where(c => c.saldoSumado < 0).Select(c => c.ID_UNIDAD).Distinct())
+                        foreach (var idUnidad in cbtes.Where(c => c.saldoSumado < 0).Select(c => c.ID_UNIDAD).Distinct())
                         {
-                            var unidadesPorConsorcio = cbtes.Where(c => c.ID_UNIDAD == uni).ToList();
+                            var cbtesUnidad = cbtes.Where(c => c.ID_UNIDAD == idUnidad).ToList();
 
                             // guardo total de la unidad 
-                            var saldoDeLaUnidad = unidadesPorConsorcio.Sum(c => c.saldoSumado);
+                            var saldoDeLaUnidad = cbtesUnidad.Sum(c => c.saldoSumado);
                             // guardo total de negativos
-                            var totalNegativos = unidadesPorConsorcio.Where(c => c.saldoSumado < 0).Sum(s => s.saldoSumado);
+                            var totalNegativos = cbtesUnidad.Where(c => c.saldoSumado < 0).Sum(s => s.saldoSumado);
 
                             //si ambos dan iguales no se hace nada (no se devuelve, no se apica pago de anticipo posterior )
                             if (saldoDeLaUnidad == totalNegativos)
@@ -536,7 +536,7 @@ namespace ServicioDatos.Azure
                             // Si el importe de la unidad es 0 (o lo que es lo mismo positivos = negativos) aplico la devolucion del anticipo desde el minimo hasta maximo 
                             if (saldoDeLaUnidad == 0)
                             {
-                                foreach (var o in unidadesPorConsorcio)
+                                foreach (var o in cbtesUnidad)
                                 {
                                     o.aPagar = o.saldoSumado;
                                     cobranza.Add(o);
@@ -548,7 +548,7 @@ namespace ServicioDatos.Azure
                                 // sigo con la logica de si la suma dio positivo 
                                 saldoAnticipos = -totalNegativos;
 
-                                foreach (var pendiente in unidadesPorConsorcio)
+                                foreach (var pendiente in cbtesUnidad)
                                 {
                                     // si el saldo de una devolucion es menor a lo pendiente me aplica toda la devolucion del anticipo 
                                     if (pendiente.saldoSumado < saldoAnticipos)
@@ -575,7 +575,7 @@ namespace ServicioDatos.Azure
                             { 
                                 //devolucion de anticipos por saldo positivo 
                                 //recorro las unidades aplicando la devolucion mientras si los positivos son menores o mayores
-                                foreach (var o in unidadesPorConsorcio)
+                                foreach (var o in cbtesUnidad)
                                 {
                                     if (o.saldoSumado > 0)
                                     {
