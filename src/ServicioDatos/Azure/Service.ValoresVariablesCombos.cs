@@ -38,14 +38,14 @@ namespace ServicioDatos.Azure
                 var bancos = contexto.bancos.ToList();
                 var cuentas = contexto.bancos_cuentas.ToList();
 
-                foreach (var idm in ids)
+                foreach (var idMovimiento in ids)
                 {
-                    var r = movs.Where(d => d.idMovimiento == idm);
-                    var rd = r.Select(d => d.idRecibo).Distinct();
-                    if (rd.Count() == 1)
+                    var detallesMovimiento = movs.Where(d => d.idMovimiento == idMovimiento);
+                    var recibosMovimiento = detallesMovimiento.Select(d => d.idRecibo).Distinct();
+                    if (recibosMovimiento.Count() == 1)
                     {
                         //valores
-                        foreach (var valor in valoresContexto.Where(v => v.ID_MOVIM == idm).ToList())
+                        foreach (var valor in valoresContexto.Where(v => v.ID_MOVIM == idMovimiento).ToList())
                         {
                             var vcb = new ValorConBanco
                             {
@@ -73,8 +73,8 @@ namespace ServicioDatos.Azure
                                 Usuario = "ND",
                                 Vencimiento = valor.DT_VENCE,
                                 IdCheque = valor.id_cheque,
-                                IdRecibo = r.First().idRecibo,
-                                IdMovimiento = idm
+                                IdRecibo = detallesMovimiento.First().idRecibo,
+                                IdMovimiento = idMovimiento
                             };
 
                             valores.Add(vcb);
@@ -255,14 +255,14 @@ namespace ServicioDatos.Azure
 
                 var values = cuentas.Union(cajas).OrderBy(v => v.Id).ThenBy(v => v.Nombre).ToList();
 
-                var cajasenv = values.Select((value, index) => new { value, index }).FirstOrDefault(x => String.Compare(x.value.Id, "CJ") > 0);
-                if (cajasenv == null)
+                var primeraTrasCajas = values.Select((value, index) => new { value, index }).FirstOrDefault(x => String.Compare(x.value.Id, "CJ") > 0);
+                if (primeraTrasCajas == null)
                 {
                     values.Add(new ComboItemValoresCuentas { IdCuenta = -1, Id = "CH", Nombre = "Valores" });
                 }
                 else
                 {
-                    values.Insert(cajasenv.index, new ComboItemValoresCuentas { IdCuenta = -1, Id = "CH", Nombre = "Valores" });
+                    values.Insert(primeraTrasCajas.index, new ComboItemValoresCuentas { IdCuenta = -1, Id = "CH", Nombre = "Valores" });
                 }
 
                 if (mostrarTodos)
