@@ -36,14 +36,14 @@ namespace ServicioDatos.Azure
         {
             try
             {
-                using (var d = Modelo.ObtenerContexto(schema))
+                using (var contexto = Modelo.ObtenerContexto(schema))
                 {
                     var peri = ObtenerPeriodoActualConsorcio(schema, idConsorcio);
 
                     // Only rounding receipts (TP_INGRESO "R") of the building's current period are
                     // considered. The list is materialized so entities can be changed while
                     // iterating.
-                    foreach (var item in d.unidades_cbtes.Where(c => c.CD_CONSORCIO == idConsorcio && c.TP_INGRESO == "R" && c.ID_PERIODO == peri.periodo).ToList())
+                    foreach (var item in contexto.unidades_cbtes.Where(c => c.CD_CONSORCIO == idConsorcio && c.TP_INGRESO == "R" && c.ID_PERIODO == peri.periodo).ToList())
                     {
                         var vlSaldo = item.VL_SALDO;
                         var vlTotal = item.VL_TOTAL;
@@ -65,11 +65,11 @@ namespace ServicioDatos.Azure
                     anulacion.idAnulado = idConsorcio;
                     anulacion.idUsuario = idUsuario;
                     anulacion.tipo = 4;
-                    d.anulaciones.Add(anulacion);
+                    contexto.anulaciones.Add(anulacion);
 
                     // A single SaveChanges, so the annulled flags and the audit record are
                     // committed together.
-                    d.SaveChanges();
+                    contexto.SaveChanges();
 
                     return true;
                 }
@@ -89,18 +89,18 @@ namespace ServicioDatos.Azure
             // The thread culture is set to invariant so dates and decimals are formatted the same
             // way whatever the server's locale.
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                return Modelo.EjecutarFuncion<TRelacionListado>(d, "listado_relaciones", new Dictionary<string, object>() { { "_id_administracion", idAdministracion } }, true, true).ToList();
+                return Modelo.EjecutarFuncion<TRelacionListado>(contexto, "listado_relaciones", new Dictionary<string, object>() { { "_id_administracion", idAdministracion } }, true, true).ToList();
             }
         }
 
         public relaciones CargarRelacion(string schema, int idAdministracion, int idConsorcio, int idProveedor)
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                var result = d.relaciones.Include("horarios").FirstOrDefault(r => r.id_administracion == idAdministracion && r.id_consorcio == idConsorcio && r.id_empleado == idProveedor);
+                var result = contexto.relaciones.Include("horarios").FirstOrDefault(r => r.id_administracion == idAdministracion && r.id_consorcio == idConsorcio && r.id_empleado == idProveedor);
 
                 if (result != null && result.horarios != null)
                 {
@@ -123,22 +123,22 @@ namespace ServicioDatos.Azure
             { return null; }
 
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                var result = d.relaciones.FirstOrDefault(r => r.id == id);
+                var result = contexto.relaciones.FirstOrDefault(r => r.id == id);
                 if (result == null)
                 { return null; }
 
                 // The category is loaded separately, and its reverse collection is cleared to keep
                 // the returned object free of cycles.
-                result.categoria = d.categoria.FirstOrDefault(c => c.id == result.id_categoria);
+                result.categoria = contexto.categoria.FirstOrDefault(c => c.id == result.id_categoria);
                 if (result?.categoria?.relaciones != null)
                 { result.categoria.relaciones = null; }
 
                 // Schedules are loaded instead of through Include; EF's fix-up puts each one in
                 // result.horarios. Each back-reference is cleared for the same serialization reason.
                 result.horarios = new List<horarios>();
-                foreach (var horario in d.horarios.Where(h => h.id_relacion == id))
+                foreach (var horario in contexto.horarios.Where(h => h.id_relacion == id))
                 {
                     horario.relaciones = null;
                 }
@@ -149,23 +149,23 @@ namespace ServicioDatos.Azure
 
         public IList<relaciones> ListaRelacionesPorId(string schema, int[] ids)
         {
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
                 Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
                 // An empty ids array yields an empty list.
-                return d.relaciones.Where(r => ids.Contains(r.id)).ToList();
+                return contexto.relaciones.Where(r => ids.Contains(r.id)).ToList();
             }
         }
 
         public string GuardarRelacion(string schema, relaciones relacionOriginal, relaciones relacionNueva)
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
                 try
                 {
-                    var relacion = d.relaciones.FirstOrDefault(r => r.id == relacionOriginal.id);
+                    var relacion = contexto.relaciones.FirstOrDefault(r => r.id == relacionOriginal.id);
 
                     if (relacion != null)
                     {
@@ -178,24 +178,24 @@ namespace ServicioDatos.Azure
                                 // marks the row for deletion. Anything else is inserted as new.
                                 if (horario.id > 0 && horario.id_relacion > 0)
                                 {
-                                    var horarioEdicion = d.horarios.FirstOrDefault(h => h.id == horario.id);
-                                    d.Entry(horarioEdicion).CurrentValues.SetValues(horario);
+                                    var horarioEdicion = contexto.horarios.FirstOrDefault(h => h.id == horario.id);
+                                    contexto.Entry(horarioEdicion).CurrentValues.SetValues(horario);
                                 }
                                 else if (horario.id_relacion == -2)
                                 {
-                                    var horarioEliminar = d.horarios.FirstOrDefault(h => h.id == horario.id);
-                                    d.horarios.Remove(horarioEliminar);
+                                    var horarioEliminar = contexto.horarios.FirstOrDefault(h => h.id == horario.id);
+                                    contexto.horarios.Remove(horarioEliminar);
                                 }
                                 else
                                 {
-                                    d.horarios.Add(horario);
+                                    contexto.horarios.Add(horario);
                                 }
                             }
                         }
 
                         // The stored relation takes its values from relacionNueva, the edited
                         // relation, which also supplies the schedules in this branch.
-                        d.Entry(relacion).CurrentValues.SetValues(relacionNueva);
+                        contexto.Entry(relacion).CurrentValues.SetValues(relacionNueva);
                     }
                     else
                     {
@@ -204,7 +204,7 @@ namespace ServicioDatos.Azure
                         // and nothing is saved.
                         if (relacionNueva.id <= 0)
                         {
-                            var relacionExistente = d.relaciones.FirstOrDefault(r => r.id_administracion == relacionNueva.id_administracion
+                            var relacionExistente = contexto.relaciones.FirstOrDefault(r => r.id_administracion == relacionNueva.id_administracion
                                                                               && r.id_consorcio == relacionNueva.id_consorcio
                                                                               && r.id_empleado == relacionNueva.id_empleado);
 
@@ -214,7 +214,7 @@ namespace ServicioDatos.Azure
                             }
                         }
 
-                        d.relaciones.Add(relacionNueva);
+                        contexto.relaciones.Add(relacionNueva);
                         if (relacionNueva.horarios != null)
                         {
                             foreach (var horario in relacionNueva.horarios)
@@ -225,14 +225,14 @@ namespace ServicioDatos.Azure
                                 if (horario.id == -1)
                                 {
                                     horario.relaciones = relacionNueva;
-                                    d.horarios.Add(horario);
+                                    contexto.horarios.Add(horario);
                                 }
                             }
                         }
                     }
                     // Relation and schedule changes share one SaveChanges, so either all of them
                     // are persisted or none.
-                    d.SaveChanges();
+                    contexto.SaveChanges();
 
                     return "Relación guardada con éxito";
                 }
@@ -293,9 +293,9 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                return Modelo.EjecutarFuncion<ReporteFinanciero>(d, "estado_financiero").ToList();
+                return Modelo.EjecutarFuncion<ReporteFinanciero>(contexto, "estado_financiero").ToList();
             }
         }
 
@@ -303,9 +303,9 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                return Modelo.EjecutarFuncion<TReporteCuentasContables>(d
+                return Modelo.EjecutarFuncion<TReporteCuentasContables>(contexto
                     , "select_reporte_cuentas"
                     , paramsILA: new Dictionary<string, object>() { { "paramPeriodo", periodo }
                         , { "fechaDesde", (desde ?? new DateTime(1900, 1, 1)).ToString("yyyy-MM-dd") }
@@ -325,11 +325,11 @@ namespace ServicioDatos.Azure
         public decimal SaldoAnteriorCuentaContable(string schema, string periodo, DateTime? desde, int consorcio, int cuenta, int categoria)
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
                 // A null desde is passed through unchanged. How it is handled is left to the
                 // database function.
-                return Modelo.EjecutarFuncionEscalar<Decimal>(d, "SaldoAnteriorCuentaContable", new Dictionary<string, object>() { { "_consorcio", consorcio }, { "cuenta", cuenta }, { "_fecha", desde }, { "_periodo", periodo }, { "categoria", categoria } });
+                return Modelo.EjecutarFuncionEscalar<Decimal>(contexto, "SaldoAnteriorCuentaContable", new Dictionary<string, object>() { { "_consorcio", consorcio }, { "cuenta", cuenta }, { "_fecha", desde }, { "_periodo", periodo }, { "categoria", categoria } });
             }
         }
 
@@ -337,12 +337,12 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
                 try
                 {
                     // Only the first row of the function result is used. No row gives null.
-                    return Modelo.EjecutarFuncion<TBalancePatrimonialConsorcio>(d, "BalancePatrimonialConsorcio", new Dictionary<string, object>() { { "consorcio", idConsorcio }, { "periodo", idPeriodo } }).FirstOrDefault();
+                    return Modelo.EjecutarFuncion<TBalancePatrimonialConsorcio>(contexto, "BalancePatrimonialConsorcio", new Dictionary<string, object>() { { "consorcio", idConsorcio }, { "periodo", idPeriodo } }).FirstOrDefault();
                 }
                 catch { return null; }
             }
@@ -352,9 +352,9 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                return Modelo.EjecutarFuncion<TNombreSaldo>(d, "SaldoCuentaExclusivaConsorcio", new Dictionary<string, object>() { { "consorcio", idConsorcio } }).ToList();
+                return Modelo.EjecutarFuncion<TNombreSaldo>(contexto, "SaldoCuentaExclusivaConsorcio", new Dictionary<string, object>() { { "consorcio", idConsorcio } }).ToList();
             }
         }
 
@@ -362,9 +362,9 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                return Modelo.EjecutarFuncion<TNombreSaldo>(d, "SaldoCuentasActivo", new Dictionary<string, object>() { { "_consorcio", idConsorcio }, { "_periodo", idPeriodo } }).ToList();
+                return Modelo.EjecutarFuncion<TNombreSaldo>(contexto, "SaldoCuentasActivo", new Dictionary<string, object>() { { "_consorcio", idConsorcio }, { "_periodo", idPeriodo } }).ToList();
             }
         }
 
@@ -372,9 +372,9 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                return Modelo.EjecutarFuncion<TNombreSaldo>(d, "SaldoCuentasPasivo", new Dictionary<string, object>() { { "_consorcio", idConsorcio }, { "_periodo", idPeriodo } }).ToList();
+                return Modelo.EjecutarFuncion<TNombreSaldo>(contexto, "SaldoCuentasPasivo", new Dictionary<string, object>() { { "_consorcio", idConsorcio }, { "_periodo", idPeriodo } }).ToList();
             }
         }
 
@@ -382,9 +382,9 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                return Modelo.EjecutarFuncion<TNombreSaldo>(d, "SaldoCuentasPositivo", new Dictionary<string, object>() { { "_consorcio", idConsorcio }, { "_periodo", idPeriodo } }).ToList();
+                return Modelo.EjecutarFuncion<TNombreSaldo>(contexto, "SaldoCuentasPositivo", new Dictionary<string, object>() { { "_consorcio", idConsorcio }, { "_periodo", idPeriodo } }).ToList();
             }
         }
 
@@ -392,9 +392,9 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                return Modelo.EjecutarFuncion<TReporteCuentasContables>(d, "movimientos_cuentas_activo_periodo", new Dictionary<string, object>() { { "paramPeriodo", periodo  }, { "consorcio", consorcio }, { "categoria", categoria } }).ToList();
+                return Modelo.EjecutarFuncion<TReporteCuentasContables>(contexto, "movimientos_cuentas_activo_periodo", new Dictionary<string, object>() { { "paramPeriodo", periodo  }, { "consorcio", consorcio }, { "categoria", categoria } }).ToList();
             }
         }
 
@@ -402,12 +402,12 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
                 // The unused filters are sent as empty strings, the user as -1 and the movement
                 // type fixed at 1, sorted by date. Only the period and the building restrict the
                 // result.
-                return Modelo.EjecutarFuncion<TSelectEgresosPeriodo>(d, "select_egresos_periodo", new Dictionary<string, object>() { { "paramPeriodo", idPeriodo }, { "fechaDesde", ""}, { "fechaHasta", ""}, { "cdValor", ""}, { "tipoMov", 1}, { "paramSort", "fecha"}
+                return Modelo.EjecutarFuncion<TSelectEgresosPeriodo>(contexto, "select_egresos_periodo", new Dictionary<string, object>() { { "paramPeriodo", idPeriodo }, { "fechaDesde", ""}, { "fechaHasta", ""}, { "cdValor", ""}, { "tipoMov", 1}, { "paramSort", "fecha"}
                         , { "origenMov", ""}, { "idUsuario", -1}, { "idConsorcio", idConsorcio} }).ToList();
             }
         }
@@ -416,31 +416,31 @@ namespace ServicioDatos.Azure
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            using (var d = Modelo.ObtenerContexto(schema))
+            using (var contexto = Modelo.ObtenerContexto(schema))
             {
                 // The summary is assembled from four separate function calls on the same context:
                 // expenses, opening balances, income totals and the income list. Each one is
                 // materialized before the next call runs.
                 ModeloDatos.Tipos.TResumenEgresosConSaldo resultado = new ModeloDatos.Tipos.TResumenEgresosConSaldo();
-                var egresos = Modelo.EjecutarFuncion<ModeloDatos.Tipos.TSelectResumenEgresos>(d, "select_resumen_egresos", new Dictionary<string, object>() 
+                var egresos = Modelo.EjecutarFuncion<ModeloDatos.Tipos.TSelectResumenEgresos>(contexto, "select_resumen_egresos", new Dictionary<string, object>() 
                 { { "periodoDesde", idPeriodoDesde}
                   , { "periodoHasta", idPeriodoHasta}                
                   , { "idConsorcio", idConsorcio} }, false);
                 resultado.Egresos = egresos.ToList();
 
-                var saldos = Modelo.EjecutarFuncion<ModeloDatos.Tipos.TSaldoPeriodo>(d, "obtener_saldos_iniciales_consorcio", new Dictionary<string, object>() {
+                var saldos = Modelo.EjecutarFuncion<ModeloDatos.Tipos.TSaldoPeriodo>(contexto, "obtener_saldos_iniciales_consorcio", new Dictionary<string, object>() {
                     { "consorcio", idConsorcio }
                   , { "periodo_desde", idPeriodoDesde}
                   , { "periodo_hasta", idPeriodoHasta}});
                 resultado.Saldos = saldos.ToList();
 
-                var ingresos = Modelo.EjecutarFuncion<ModeloDatos.Tipos.TIngresosConsorcioPeriodo>(d, "obtener_ingresos_consorcio_periodo", new Dictionary<string, object>() {
+                var ingresos = Modelo.EjecutarFuncion<ModeloDatos.Tipos.TIngresosConsorcioPeriodo>(contexto, "obtener_ingresos_consorcio_periodo", new Dictionary<string, object>() {
                     { "consorcio", idConsorcio }
                   , { "periodo_desde", idPeriodoDesde}
                   , { "periodo_hasta", idPeriodoHasta}});
                 resultado.Ingresos = ingresos.ToList();
 
-                var listaingresos = Modelo.EjecutarFuncion<ModeloDatos.Tipos.TSelectResumenIngresos>(d, "select_resumen_ingresos", new Dictionary<string, object>() 
+                var listaingresos = Modelo.EjecutarFuncion<ModeloDatos.Tipos.TSelectResumenIngresos>(contexto, "select_resumen_ingresos", new Dictionary<string, object>() 
                 { { "periodoDesde", idPeriodoDesde}
                   , { "periodoHasta", idPeriodoHasta}
                   , { "idConsorcio", idConsorcio} }, false);
