@@ -272,7 +272,7 @@ namespace ServicioDatos.Azure
                                             _cbtes.FirstOrDefault(c => c.ID_CBTE == cbte.ID_CBTE).DT_ALTA > periodos.FirstOrDefault(p => p.idConsorcio == cbte.CD_CONSORCIO).apertura)
                                     {
 
-                                        decimal todos = _cbteGuardado.VL_IMPORTE ?? decimal.Zero;
+                                        decimal importeAnterior = _cbteGuardado.VL_IMPORTE ?? decimal.Zero;
                                         _cbteGuardado.VL_IMPORTE = cbte.VL_IMPORTE ?? decimal.Zero;
                                         _cbteGuardado.VL_SALDO = (cbte.VL_IMPORTE ?? decimal.Zero);
                                         //reacomodo todas las lineas de la imputaci�n
@@ -280,7 +280,7 @@ namespace ServicioDatos.Azure
                                         {
                                             foreach (var mpg in context.movimientos_por_grupo.Where(m => m.idMovimiento == cbte.ID_CBTE && m.nroLinea == cbte.NO_LINEA && m.tipo == (int)TipoImputacion.Comprobantes).ToList())
                                             {
-                                                decimal porcGrupo = mpg.importe / todos;
+                                                decimal porcGrupo = mpg.importe / importeAnterior;
                                                 mpg.importe = (cbte.VL_IMPORTE ?? decimal.Zero) * porcGrupo;
                                             }
                                         }
@@ -316,13 +316,13 @@ namespace ServicioDatos.Azure
                                     //recorro todas las l�neas que recibido
                                     foreach (var linea in lineas)
                                     {
-                                        var _imp = guardadas.FirstOrDefault(m => m.idGrupo == linea.idGrupo);
+                                        var imputacionGuardada = guardadas.FirstOrDefault(m => m.idGrupo == linea.idGrupo);
 
-                                        if ((_imp != null))
+                                        if ((imputacionGuardada != null))
                                         {
-                                            if (_imp.importe != linea.importe)
+                                            if (imputacionGuardada.importe != linea.importe)
                                             {
-                                                _imp.importe = linea.importe;
+                                                imputacionGuardada.importe = linea.importe;
                                             }
                                         }
                                         else if (manual)
