@@ -486,23 +486,23 @@ namespace ServicioDatos.Azure
             List<movimientos_por_grupo> movsPorGrupo = this.context.movimientos_por_grupo.ToList();
             List<liquida_grupos> grupos = this.GruposAIncluir();
 
-            foreach(var d in gastosDetalle)
+            foreach(var gasto in gastosDetalle)
             {
                 // Group rows are matched on movement and line number. Cuenta_Detalle acts as the
                 // line number here.
-                movimientos_por_grupo m = movsPorGrupo.FirstOrDefault(g => g.idMovimiento == d.IdMovimiento && g.nroLinea == d.Cuenta_Detalle);
+                movimientos_por_grupo movGrupo = movsPorGrupo.FirstOrDefault(g => g.idMovimiento == gasto.IdMovimiento && g.nroLinea == gasto.Cuenta_Detalle);
                 // A movement counts as converted when its total divided by the rate (1 when
                 // missing), rounded to 2 places, does not exceed the line total. Example: total
                 // 10000, rate 100 gives 100.00, so a line of 100 or more qualifies. Without a
                 // group row this is false.
-                bool esUsdOPesos = m != null && Math.Round(m.total.Value/ (m.cotizacion ?? 1), 2) <= d.TotalLinea;
+                bool esUsdOPesos = movGrupo != null && Math.Round(movGrupo.total.Value/ (movGrupo.cotizacion ?? 1), 2) <= gasto.TotalLinea;
                 // Unit of measure "P" marks the line as pesos whether or not a group row exists.
-                d.EnPesos = d.UnidadMedida == "P" || esUsdOPesos;
-                d.GastosPorGrupo = new GastosPorGrupo(grupos.Select(grupo => new { grupo, monto = movsPorGrupo.FirstOrDefault(g => g.idMovimiento == d.IdMovimiento && g.nroLinea == d.Cuenta_Detalle && g.idGrupo == grupo.id) })
+                gasto.EnPesos = gasto.UnidadMedida == "P" || esUsdOPesos;
+                gasto.GastosPorGrupo = new GastosPorGrupo(grupos.Select(grupo => new { grupo, monto = movsPorGrupo.FirstOrDefault(g => g.idMovimiento == gasto.IdMovimiento && g.nroLinea == gasto.Cuenta_Detalle && g.idGrupo == grupo.id) })
                     .Select(a => new PagoGrupo {
                         IdGrupo = a.grupo.id,
                         Monto = a.monto != null ? this.context.TSelectEgresosPeriodos.FirstOrDefault(tse => tse.idMovimiento == a.monto.idMovimiento && tse.nroLinea == a.monto.nroLinea).esDolares == 1 ? 
-                                                      a.monto.total / a.monto.cotizacion ?? d.TotalLinea : a.monto.total ?? d.TotalLinea : 0,
+                                                      a.monto.total / a.monto.cotizacion ?? gasto.TotalLinea : a.monto.total ?? gasto.TotalLinea : 0,
                         Nombre = a.grupo.DS_LIQUIDA_GRUPO })
                 );
             }
