@@ -137,14 +137,14 @@ namespace ServicioDatos.Azure
             {
                 // Kept outside the loop so the error message can name the concept id of the line
                 // that failed.
-                string idcon = "";
+                string idConcepto = "";
                 // edita concepto
                 try
                 {
                     foreach (var line in data)
                     {
                         string[] valores = line.Split('|');
-                        idcon = valores[0];
+                        idConcepto = valores[0];
                         var ed = new ExtraDataConceptosSalariales
                         {
                             AporteSipa = valores[6] == "1",
@@ -165,7 +165,7 @@ namespace ServicioDatos.Azure
                             IdAfip = int.Parse(valores[2])
                         };
 
-                        var concepto = conceptos.Where(c => c.id == int.Parse(idcon)).FirstOrDefault();
+                        var concepto = conceptos.Where(c => c.id == int.Parse(idConcepto)).FirstOrDefault();
                         if (concepto != null)
                         {
                             // The whole Data JSON is replaced, so any other extra data on the
@@ -178,7 +178,7 @@ namespace ServicioDatos.Azure
                 catch (Exception e)
                 {
                     new TelemetryClient().TrackException(e);
-                    return "Hubo un error al guardar el concepto: " + idcon + "error" + e.Message;
+                    return "Hubo un error al guardar el concepto: " + idConcepto + "error" + e.Message;
                 }
 
                 // Nothing is written if any line fails, since SaveChanges runs only after every
@@ -417,9 +417,9 @@ namespace ServicioDatos.Azure
                         // Each movement is matched by movement id, value id and bank account
                         // together; if any match is missing the call returns false and nothing is
                         // saved.
-                        var caja_movim_valores = context.caja_movim_valores.FirstOrDefault(c => c.ID_MOVIM == conciliacion.Id && c.ID_VALOR == conciliacion.IdValor && c.CD_BANCO_CUENTA == cuenta);
-                        caja_movim_valores.conciliado = conciliacion.Conciliado;
-                        caja_movim_valores.comentario = conciliacion.Comentario;
+                        var valorMovimiento = context.caja_movim_valores.FirstOrDefault(c => c.ID_MOVIM == conciliacion.Id && c.ID_VALOR == conciliacion.IdValor && c.CD_BANCO_CUENTA == cuenta);
+                        valorMovimiento.conciliado = conciliacion.Conciliado;
+                        valorMovimiento.comentario = conciliacion.Comentario;
                     }
                     // All reconciliation flags and comments are saved in one SaveChanges, so the
                     // update is all or nothing.
