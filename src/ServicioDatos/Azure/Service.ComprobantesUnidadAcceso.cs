@@ -125,8 +125,8 @@ namespace ServicioDatos.Azure {
 
 		public usuarios IniciarSesion(string nombre, string clave) {
 			using (var contexto = Modelo.ObtenerContexto("adminglobal")) {
-				var _clave = Password.HexString(clave);
-				var user = contexto.usuarios.SingleOrDefault(u => u.CD_USUARIO == nombre && u.DS_PASS == _clave && !u.LG_ANULADO);
+				var claveHex = Password.HexString(clave);
+				var user = contexto.usuarios.SingleOrDefault(u => u.CD_USUARIO == nombre && u.DS_PASS == claveHex && !u.LG_ANULADO);
 				if (user != null) {
 					var confs = from c in contexto.configuracion_escritorio where c.id_usuario == user.ID_USUARIO select c;
 					user.configuracion_escritorio = new List<configuracion_escritorio>();
@@ -147,17 +147,17 @@ namespace ServicioDatos.Azure {
 					if (!saved) contexto.SaveChanges();
 
 					if (user.nivel != 5) {
-						using(var contexto2 = Modelo.ObtenerContexto(user.dbAdmin)) {
+						using(var contextoAdministracion = Modelo.ObtenerContexto(user.dbAdmin)) {
 							if(user.nivel == 1) {
-								var prov = contexto2.proveed.FirstOrDefault(p => p.CD_PROVEEDOR == user.idProeevdor);
+								var prov = contextoAdministracion.proveed.FirstOrDefault(p => p.CD_PROVEEDOR == user.idProeevdor);
 								if(prov == null || prov.CD_PROVEED_ESTADO == "A"/*esta dado de baja*/)
 									return null;
 							} else if(user.nivel == 2) {
-								var cons = contexto2.consorcios.FirstOrDefault(c => c.CD_CONSORCIO == user.idConsorcio);
+								var cons = contextoAdministracion.consorcios.FirstOrDefault(c => c.CD_CONSORCIO == user.idConsorcio);
 								if(cons == null || !cons.activo)
 									return null;
 							}
-							foreach(var uc in contexto2.usuarios_caja.Where(uc => uc.ID_USUARIO == user.ID_USUARIO)) {
+							foreach(var uc in contextoAdministracion.usuarios_caja.Where(uc => uc.ID_USUARIO == user.ID_USUARIO)) {
 								user.usuarios_caja.Add(uc);
 							}
 						}
