@@ -247,7 +247,7 @@ namespace ServicioDatos.Azure
                         mov.anulado = true;
 
                         // Crear el contracomprobante
-                        var movimiento = new ModeloDatos.movimientos
+                        var movimientoAnulacion = new ModeloDatos.movimientos
                         {
                             anulado = false,
                             descripcion = "Egreso por anulación de cobranza",
@@ -262,7 +262,7 @@ namespace ServicioDatos.Azure
                             total = mov.total
                         };
 
-                        contextoDatos.movimientos.Add(movimiento);
+                        contextoDatos.movimientos.Add(movimientoAnulacion);
                         // Saved here so the counter-entry gets its generated id, which the copied
                         // cash values below store in ID_MOVIM and the voiding record stores in
                         // idContra.
@@ -333,7 +333,7 @@ namespace ServicioDatos.Azure
                             // Each original detail is mirrored on the counter-entry with
                             // aplicacionPago -1 and the same amount, keeping both sides traceable
                             // by receipt and line.
-                            movimiento.movimientos_detalle.Add(new ModeloDatos.movimientos_detalle
+                            movimientoAnulacion.movimientos_detalle.Add(new ModeloDatos.movimientos_detalle
                             {
                                 aplicacionPago = -1,
                                 idCbteDetalle = det.idCbteDetalle,
@@ -380,7 +380,7 @@ namespace ServicioDatos.Azure
                                 DT_EMISION = DateTime.Now,
                                 DT_VENCE = DateTime.Now,
                                 ID_CAJA = valor.ID_CAJA,
-                                ID_MOVIM = movimiento.id,
+                                ID_MOVIM = movimientoAnulacion.id,
                                 ID_VALOR = valor.ID_VALOR,
                                 NO_VALOR = valor.NO_VALOR,
                                 VL_IMPORTE = valor.VL_IMPORTE,
@@ -443,7 +443,7 @@ namespace ServicioDatos.Azure
                             idAnulado = mov.id,
                             idUsuario = idUsuario,
                             tipo = 0,
-                            idContra = movimiento.id
+                            idContra = movimientoAnulacion.id
                         };
 
                         // Only one voiding record may exist per voided movement and type; a second
