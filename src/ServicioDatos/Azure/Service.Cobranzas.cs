@@ -247,7 +247,7 @@ namespace ServicioDatos.Azure
                         mov.anulado = true;
 
                         // Crear el contracomprobante
-                        var movimiento = new ModeloDatos.movimientos
+                        var movimientoAnulacion = new ModeloDatos.movimientos
                         {
                             anulado = false,
                             descripcion = "Egreso por anulación de cobranza",
@@ -262,7 +262,7 @@ namespace ServicioDatos.Azure
                             total = mov.total
                         };
 
-                        contextoDatos.movimientos.Add(movimiento);
+                        contextoDatos.movimientos.Add(movimientoAnulacion);
                         // Saved here so the counter-entry gets its generated id, which the copied
                         // cash values below store in ID_MOVIM and the voiding record stores in
                         // idContra.
@@ -333,7 +333,7 @@ namespace ServicioDatos.Azure
                             // Each original detail is mirrored on the counter-entry with
                             // aplicacionPago -1 and the same amount, keeping both sides traceable
                             // by receipt and line.
-                            movimiento.movimientos_detalle.Add(new ModeloDatos.movimientos_detalle
+                            movimientoAnulacion.movimientos_detalle.Add(new ModeloDatos.movimientos_detalle
                             {
                                 aplicacionPago = -1,
                                 idCbteDetalle = det.idCbteDetalle,
@@ -380,7 +380,7 @@ namespace ServicioDatos.Azure
                                 DT_EMISION = DateTime.Now,
                                 DT_VENCE = DateTime.Now,
                                 ID_CAJA = valor.ID_CAJA,
-                                ID_MOVIM = movimiento.id,
+                                ID_MOVIM = movimientoAnulacion.id,
                                 ID_VALOR = valor.ID_VALOR,
                                 NO_VALOR = valor.NO_VALOR,
                                 VL_IMPORTE = valor.VL_IMPORTE,
@@ -443,7 +443,7 @@ namespace ServicioDatos.Azure
                             idAnulado = mov.id,
                             idUsuario = idUsuario,
                             tipo = 0,
-                            idContra = movimiento.id
+                            idContra = movimientoAnulacion.id
                         };
 
                         // Only one voiding record may exist per voided movement and type; a second
@@ -517,14 +517,14 @@ namespace ServicioDatos.Azure
                         var cbtes = ComprobantesParaCobranzas(schema, cons.ID, "", DateTime.Today,false);
                         //  Devolucion de anticipos por unidad
                         // recorro las unidades de saldo neagativo 
-                        foreach (var uni in cbtes.Where(c => c.saldoSumado < 0).Select(c => c.ID_UNIDAD).Distinct())
+                        foreach (var idUnidad in cbtes.Where(c => c.saldoSumado < 0).Select(c => c.ID_UNIDAD).Distinct())
                         {
-                            var unidadesPorConsorcio = cbtes.Where(c => c.ID_UNIDAD == uni).ToList();
+                            var cbtesUnidad = cbtes.Where(c => c.ID_UNIDAD == idUnidad).ToList();
 
                             // guardo total de la unidad 
-                            var saldoDeLaUnidad = unidadesPorConsorcio.Sum(c => c.saldoSumado);
+                            var saldoDeLaUnidad = cbtesUnidad.Sum(c => c.saldoSumado);
                             // guardo total de negativos
-                            var totalNegativos = unidadesPorConsorcio.Where(c => c.saldoSumado < 0).Sum(s => s.saldoSumado);
+                            var totalNegativos = cbtesUnidad.Where(c => c.saldoSumado < 0).Sum(s => s.saldoSumado);
 
                             //si ambos dan iguales no se hace nada (no se devuelve, no se apica pago de anticipo posterior )
                             if (saldoDeLaUnidad == totalNegativos)
@@ -536,7 +536,7 @@ namespace ServicioDatos.Azure
                             // Si el importe de la unidad es 0 (o lo que es lo mismo positivos = negativos) aplico la devolucion del anticipo desde el minimo hasta maximo 
                             if (saldoDeLaUnidad == 0)
                             {
-                                foreach (var o in unidadesPorConsorcio)
+                                foreach (var o in cbtesUnidad)
                                 {
                                     o.aPagar = o.saldoSumado;
                                     cobranza.Add(o);
@@ -548,7 +548,7 @@ namespace ServicioDatos.Azure
                                 // sigo con la logica de si la suma dio positivo 
                                 saldoAnticipos = -totalNegativos;
 
-                                foreach (var pendiente in unidadesPorConsorcio)
+                                foreach (var pendiente in cbtesUnidad)
                                 {
                                     // si el saldo de una devolucion es menor a lo pendiente me aplica toda la devolucion del anticipo 
                                     if (pendiente.saldoSumado < saldoAnticipos)
@@ -575,7 +575,7 @@ namespace ServicioDatos.Azure
                             { 
                                 //devolucion de anticipos por saldo positivo 
                                 //recorro las unidades aplicando la devolucion mientras si los positivos son menores o mayores
-                                foreach (var o in unidadesPorConsorcio)
+                                foreach (var o in cbtesUnidad)
                                 {
                                     if (o.saldoSumado > 0)
                                     {
