@@ -79,21 +79,21 @@ namespace ModeloDatos
         }
 
         /// <summary>
-        /// Calls a function with the named arguments of paramsILA (a dictionary, or the properties of
+        /// Calls a function with the named arguments of parametros (a dictionary, or the properties of
         /// an object; a leading '@' of a name is dropped) and returns its rows as T, or as the
         /// materializer makes them.
         /// </summary>
-        public static IEnumerable<T> EjecutarFuncion<T>(this ModeloDatosContext contexto, string nombre, object paramsILA = null, bool cerrarConexion = true, bool usarTransaccion = false,
+        public static IEnumerable<T> EjecutarFuncion<T>(this ModeloDatosContext contexto, string nombre, object parametros = null, bool cerrarConexion = true, bool usarTransaccion = false,
             Materializer<T> materializer = null, bool singleColumn = false, bool singleRow = false)
         {
-            return EjecutarFuncionAsync(contexto, nombre, paramsILA, cerrarConexion, usarTransaccion, materializer, singleColumn, singleRow).GetAwaiter().GetResult();
+            return EjecutarFuncionAsync(contexto, nombre, parametros, cerrarConexion, usarTransaccion, materializer, singleColumn, singleRow).GetAwaiter().GetResult();
         }
 
-        public static async Task<IEnumerable<T>> EjecutarFuncionAsync<T>(ModeloDatosContext contexto, string nombre, object paramsILA = null, bool cerrarConexion = true, bool usarTransaccion = false,
+        public static async Task<IEnumerable<T>> EjecutarFuncionAsync<T>(ModeloDatosContext contexto, string nombre, object parametros = null, bool cerrarConexion = true, bool usarTransaccion = false,
             Materializer<T> materializer = null, bool singleColumn = false, bool singleRow = false)
         {
             var comando = contexto.Database.Connection.CreateCommand();
-            foreach (var par in Pares(paramsILA))
+            foreach (var par in Pares(parametros))
                 comando.Parameters.Add(new NpgsqlParameter(par.Key.TrimStart('@'), par.Value ?? DBNull.Value));
             comando.CommandText = LlamadaFuncion(nombre, comando.Parameters, singleColumn);
             return await Ejecutar(contexto, comando, cerrarConexion, usarTransaccion, r =>
@@ -104,9 +104,9 @@ namespace ModeloDatos
         }
 
         /// <summary>The first column of the function's first row.</summary>
-        public static T EjecutarFuncionEscalar<T>(this ModeloDatosContext contexto, string nombre, object paramsILA = null, bool cerrarConexion = true, bool usarTransaccion = false)
+        public static T EjecutarFuncionEscalar<T>(this ModeloDatosContext contexto, string nombre, object parametros = null, bool cerrarConexion = true, bool usarTransaccion = false)
         {
-            return EjecutarFuncion<T>(contexto, nombre, paramsILA, cerrarConexion, usarTransaccion, null, false, true).FirstOrDefault();
+            return EjecutarFuncion<T>(contexto, nombre, parametros, cerrarConexion, usarTransaccion, null, false, true).FirstOrDefault();
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace ModeloDatos
         /// (text) and tipo (a TIPO_BUSQUEDA_*). An entry gives them as {"OID_TABLA": x, "tipo": t}
         /// or, shorter, as {x: t}.
         /// </summary>
-        public static async Task<IList<IList<IDictionary<string, object>>>> EjecutarFuncionConMultiplesResultados(ModeloDatosContext contexto, string nombre, object paramsILA,
+        public static async Task<IList<IList<IDictionary<string, object>>>> EjecutarFuncionConMultiplesResultados(ModeloDatosContext contexto, string nombre, object parametros,
             IEnumerable<IDictionary<string, object>> resultados)
         {
             var conexion = contexto.Database.Connection;
@@ -130,7 +130,7 @@ namespace ModeloDatos
                     foreach (var resultado in resultados)
                     {
                         var especificacion = resultado.ContainsKey("OID_TABLA") ? new KeyValuePair<string, object>(Convert.ToString(resultado["OID_TABLA"]), resultado["tipo"]) : resultado.First();
-                        var argumentos = Pares(paramsILA).ToDictionary(p => p.Key, p => p.Value);
+                        var argumentos = Pares(parametros).ToDictionary(p => p.Key, p => p.Value);
                         argumentos["oid_tabla"] = especificacion.Key;
                         argumentos["tipo"] = especificacion.Value;
                         conjuntos.Add((await EjecutarFuncionAsync<IDictionary<string, object>>(contexto, nombre, argumentos).ConfigureAwait(false)).ToList());

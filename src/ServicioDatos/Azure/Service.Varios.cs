@@ -307,7 +307,7 @@ namespace ServicioDatos.Azure
             {
                 return Modelo.EjecutarFuncion<TReporteCuentasContables>(contexto
                     , "select_reporte_cuentas"
-                    , paramsILA: new Dictionary<string, object>() { { "paramPeriodo", periodo }
+                    , parametros: new Dictionary<string, object>() { { "paramPeriodo", periodo }
                         , { "fechaDesde", (desde ?? new DateTime(1900, 1, 1)).ToString("yyyy-MM-dd") }
                         , { "fechaHasta", (hasta ?? new DateTime(3000, 12, 30)).AddDays(1).ToString("yyyy-MM-dd") }
                         , { "cdValor", cdValor }
