@@ -43,8 +43,8 @@ namespace ServicioDatos.Azure
                 if (grupo.NO_ORDEN == null || grupo.NO_ORDEN > _Grupos.Count - 1 || grupo.NO_ORDEN < 0) grupo.NO_ORDEN = sonuevo ? _Grupos.Count : _Grupos.Count - 1;
                 // The target position for the drag-and-drop reorder; after the clamp above it is
                 // never null here.
-                var _DragDropPosPrevia = grupo.NO_ORDEN ?? _Grupos.Count;
-                var _LogicTo = _Grupos.Count - 1;
+                var _PosicionDestino = grupo.NO_ORDEN ?? _Grupos.Count;
+                var _PosicionAnterior = _Grupos.Count - 1;
                 // When the building has no main group yet, the saved group becomes main, so there
                 // is always one main group after saving.
                 if (!_Grupos.Any(g => g.principal.GetValueOrDefault())) grupo.principal = true;
@@ -61,7 +61,7 @@ namespace ServicioDatos.Azure
                 else
                 {
                     //MODIFICAR
-                    _LogicTo = _Grupos.FirstOrDefault(g => g.id == grupo.id).NO_ORDEN ?? _Grupos.Count - 1;
+                    _PosicionAnterior = _Grupos.FirstOrDefault(g => g.id == grupo.id).NO_ORDEN ?? _Grupos.Count - 1;
                     // The checks run only when the group goes from active to deactivated, not when
                     // it was already deactivated.
                     if (grupo.LG_ANULADO && !_Grupos.FirstOrDefault(g => g.id == grupo.id).LG_ANULADO)
@@ -117,12 +117,12 @@ namespace ServicioDatos.Azure
                         _Grupo.principal = false;
                     }
 
-                    if (sonuevo || _DragDropPosPrevia != _LogicTo)
+                    if (sonuevo || _PosicionDestino != _PosicionAnterior)
                     {
                         if (_Grupo.id != grupo.id)
                         {
                             // Example: target 1 with three other groups gives them 0, 2 and 3.
-                            if (_DragDropPosFinal == _DragDropPosPrevia) _DragDropPosFinal++;
+                            if (_DragDropPosFinal == _PosicionDestino) _DragDropPosFinal++;
                             _Grupo.NO_ORDEN = _DragDropPosFinal++;
                         }
                     }
