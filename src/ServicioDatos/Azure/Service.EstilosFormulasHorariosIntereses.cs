@@ -36,8 +36,7 @@ namespace ServicioDatos.Azure
         {
             // Invariant culture keeps decimal margins from being formatted with a locale-specific
             // separator on this thread.
-            CultureInfo culture = CultureInfo.InvariantCulture;
-            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
 
             
@@ -98,8 +97,7 @@ namespace ServicioDatos.Azure
         /// </summary>
         public string GuardarEstilosGrilla(string schema, int idAdministracion, EstilosGrilla estilosGrilla)
         {
-            CultureInfo culture = CultureInfo.InvariantCulture;
-            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
             try
             {
@@ -188,8 +186,7 @@ namespace ServicioDatos.Azure
         /// </summary>
         public int GuardarFormula(string schema, int id, string formula, decimal monto)
         {
-            CultureInfo culture = CultureInfo.InvariantCulture;
-            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
             using (var biz = Modelo.ObtenerContexto(schema))
             {
@@ -239,8 +236,7 @@ namespace ServicioDatos.Azure
         /// </summary>
         public decimal VerificarFormula(string schema, string formula, int idConcepto)
         {
-            CultureInfo culture = CultureInfo.InvariantCulture;
-            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             MathFunctions.MathParser parser = new MathFunctions.MathParser();
             // Spaces are removed first so the placeholders match exactly. The five fixed variables
             // are mapped to parser parameters A to E, in the same order in which VariablesFormulas
