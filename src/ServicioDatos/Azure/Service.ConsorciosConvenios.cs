@@ -134,7 +134,7 @@ namespace ServicioDatos.Azure
         {
             using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                var convenios = contexto
+                return contexto
           .convenios
           .Where(convenio => mostrarNinguno ? true : convenio.id > 0)
                .Select(convenio => new ListaConvenios
@@ -145,8 +145,6 @@ namespace ServicioDatos.Azure
                    Activo = convenio.activo
                })
           .ToList();
-
-                return convenios;
             }
         }
 
@@ -212,7 +210,7 @@ namespace ServicioDatos.Azure
         {
             using (var contexto = Modelo.ObtenerContexto(schema))
             {
-                var conveniosCombo = contexto
+                return contexto
                                   .convenios
                                   .Where(convenio => convenio.activo == true)
                                        .Select(convenio => new ModeloDatos.Tipos.ComboItem
@@ -222,7 +220,6 @@ namespace ServicioDatos.Azure
                                            Nombre = convenio.numero
                                        })
                                   .ToList();
-                return conveniosCombo;
             }
         }
 
