@@ -554,23 +554,23 @@ namespace ServicioDatos.Azure
 
                             ModeloDatos.caja_movim_valores cmv = new ModeloDatos.caja_movim_valores();
 
-                            foreach (var dgr in lineasPago)
+                            foreach (var lineaPago in lineasPago)
                             {
-                                var valor = dgr.CodigoValor;
+                                var valor = lineaPago.CodigoValor;
                                 int numeroValor;
-                                int.TryParse(dgr.NumeroValor, out numeroValor);
+                                int.TryParse(lineaPago.NumeroValor, out numeroValor);
                                 if (valor != "MB")
                                 {
                                     cmv = new ModeloDatos.caja_movim_valores();
                                     cmv.CD_VALOR = valor;
-                                    cmv.DS_TITULAR = !string.IsNullOrEmpty(dgr.TitularValor) ? dgr.TitularValor : "EF";
+                                    cmv.DS_TITULAR = !string.IsNullOrEmpty(lineaPago.TitularValor) ? lineaPago.TitularValor : "EF";
                                     cmv.DT_EMISION = DateTime.Now;
                                     cmv.CD_BANCO = "000";
                                     cmv.CD_BANCO_CUENTA = -1;
-                                    cmv.DT_VENCE = dgr.VencimientoValor;
+                                    cmv.DT_VENCE = lineaPago.VencimientoValor;
                                     cmv.ID_CAJA = (short?)idCaja;
                                     cmv.ID_VALOR = cmv.CD_VALOR + "-";
-                                    cmv.VL_IMPORTE = dgr.MontoValor;
+                                    cmv.VL_IMPORTE = lineaPago.MontoValor;
                                     cmv.NO_VALOR = numeroValor != 0 ? numeroValor : movimiento.id;
                                     cmv.id_cheque = -1;
                                     if (valor != "CH")
@@ -580,16 +580,16 @@ namespace ServicioDatos.Azure
                                     }
                                 }
 
-                                if (dgr.DatosValor != null)
+                                if (lineaPago.DatosValor != null)
                                 {
                                     caja_valores cv = new caja_valores();
 
                                     switch (valor)
                                     {
                                         case "CH":
-                                            var datosChq = dgr.DatosValor;
+                                            var datosChq = lineaPago.DatosValor;
                                             var idValStr = "CH-" + datosChq.CodigoBanco + "-" + cmv.NO_VALOR;
-                                            var cheque = contex.caja_valores.FirstOrDefault(c => c.id == dgr.IdCheque);
+                                            var cheque = contex.caja_valores.FirstOrDefault(c => c.id == lineaPago.IdCheque);
                                             cmv.CD_BANCO = datosChq.CodigoBanco;
                                             if (cheque == null)
                                             {
@@ -627,20 +627,20 @@ namespace ServicioDatos.Azure
                                             contex.caja_movim_valores.Add(cmv);
                                             break;
                                         case "BD":
-                                            var datosBd = dgr.DatosValor;
+                                            var datosBd = lineaPago.DatosValor;
                                             cmv.CD_BANCO = datosBd.CodigoBanco;
                                             cmv.CD_BANCO_CUENTA = datosBd.CodigoBancoCuenta;
                                             cmv.CD_VALOR = "BD";
-                                            cmv.DS_TITULAR = dgr.TitularValor;
+                                            cmv.DS_TITULAR = lineaPago.TitularValor;
                                             cmv.DT_EMISION = DateTime.Now;
                                             cmv.ID_CAJA = (short?)idCaja;
                                             cmv.ID_VALOR = "BD-" + cmv.CD_BANCO + "-" + numeroValor.ToString("00000000");
                                             cmv.NO_VALOR = numeroValor;
-                                            cmv.VL_IMPORTE = dgr.MontoValor;
+                                            cmv.VL_IMPORTE = lineaPago.MontoValor;
                                             break;
 
                                         case "MB":
-                                            var datosMb = dgr.DatosValor.IdValor.Split('-');
+                                            var datosMb = lineaPago.DatosValor.IdValor.Split('-');
                                             var movNoId = new { IdMovimiento = Convert.ToInt32(datosMb[0]), NroLinea = Convert.ToInt32(datosMb[1]) };
                                             var detalleMov = contex.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
                                             if (detalleMov != null)
@@ -823,25 +823,25 @@ namespace ServicioDatos.Azure
 
                             ModeloDatos.caja_movim_valores cmv = new ModeloDatos.caja_movim_valores();
 
-                            foreach (var dgr in lineasPago)
+                            foreach (var lineaPago in lineasPago)
                             {
-                                var valor = dgr.CodigoValor;
+                                var valor = lineaPago.CodigoValor;
                                 int numeroValor = 0;
-                                int.TryParse(dgr.NumeroValor, out numeroValor);
+                                int.TryParse(lineaPago.NumeroValor, out numeroValor);
 
                                 if (valor != "MB")
                                 {
                                     cmv = new ModeloDatos.caja_movim_valores();
                                     cmv.CD_VALOR = valor;
-                                    cmv.DS_TITULAR = !string.IsNullOrEmpty(dgr.TitularValor) ? dgr.TitularValor : "EF";
+                                    cmv.DS_TITULAR = !string.IsNullOrEmpty(lineaPago.TitularValor) ? lineaPago.TitularValor : "EF";
                                     cmv.DT_EMISION = DateTime.Now;
                                     cmv.CD_BANCO = "000";
                                     cmv.CD_BANCO_CUENTA = -1;
-                                    cmv.DT_VENCE = dgr.VencimientoValor;
+                                    cmv.DT_VENCE = lineaPago.VencimientoValor;
                                     cmv.ID_CAJA = (short?)idCaja;
                                     cmv.ID_MOVIM = movimiento.id;
                                     cmv.ID_VALOR = cmv.CD_VALOR + "-";
-                                    cmv.VL_IMPORTE = dgr.MontoValor;
+                                    cmv.VL_IMPORTE = lineaPago.MontoValor;
                                     cmv.NO_VALOR = numeroValor != 0 ? numeroValor : movimiento.id;
                                     cmv.id_cheque = -1;
 
@@ -852,16 +852,16 @@ namespace ServicioDatos.Azure
                                     }
                                 }
 
-                                if (dgr.DatosValor != null)
+                                if (lineaPago.DatosValor != null)
                                 {
                                     caja_valores cv = new caja_valores();
 
                                     switch (valor)
                                     {
                                         case "CH":
-                                            var datosChq = dgr.DatosValor;
+                                            var datosChq = lineaPago.DatosValor;
                                             var idValStr = "CH-" + datosChq.CodigoBanco + "-" + cmv.NO_VALOR;
-                                            var cheque = contex.caja_valores.FirstOrDefault(c => c.id == dgr.IdCheque);
+                                            var cheque = contex.caja_valores.FirstOrDefault(c => c.id == lineaPago.IdCheque);
                                             cmv.CD_BANCO = datosChq.CodigoBanco;
                                             if (cheque == null)
                                             {
@@ -900,20 +900,20 @@ namespace ServicioDatos.Azure
                                             contex.caja_movim_valores.Add(cmv);
                                             break;
                                         case "BD":
-                                            var datosBd = dgr.DatosValor;
+                                            var datosBd = lineaPago.DatosValor;
                                             cmv.CD_BANCO = datosBd.CodigoBanco;
                                             cmv.CD_BANCO_CUENTA = datosBd.CodigoBancoCuenta;
                                             cmv.CD_VALOR = "BD";
-                                            cmv.DS_TITULAR = dgr.TitularValor;
+                                            cmv.DS_TITULAR = lineaPago.TitularValor;
                                             cmv.DT_EMISION = DateTime.Now;
                                             cmv.ID_CAJA = (short?)idCaja;
                                             cmv.ID_VALOR = "BD-" + cmv.CD_BANCO + "-" + numeroValor.ToString("00000000");
                                             cmv.NO_VALOR = numeroValor;
-                                            cmv.VL_IMPORTE = dgr.MontoValor;
+                                            cmv.VL_IMPORTE = lineaPago.MontoValor;
                                             break;
 
                                         case "MB":
-                                            var datosMb = dgr.DatosValor.IdValor.Split('-');
+                                            var datosMb = lineaPago.DatosValor.IdValor.Split('-');
                                             var movNoId = new { IdMovimiento = Convert.ToInt32(datosMb[0]), NroLinea = Convert.ToInt32(datosMb[1]) };
                                             var detalleMov = contex.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
 
