@@ -227,10 +227,10 @@ namespace ServicioDatos.Azure
                     var _Grupos = _Db.liquida_grupos.Where(g => g.CD_CONSORCIO == conso.ID).ToList();
                     var _periodoviejo = _Anio.ToString() + "-" + _Mes.ToString("00");
                     var _Ultimos = _Db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == conso.ID && l.ID_PERIODO == _periodoviejo).ToList();
-                    var _Periodos2 = _Db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == conso.ID && l.ID_PERIODO == _Periodo.periodo).ToList();
+                    var _Actuales = _Db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == conso.ID && l.ID_PERIODO == _Periodo.periodo).ToList();
                     foreach (var concepto in _Gastos)
                     {
-                        var _Monto = (decimal)0;
+                        var _MontoAnterior = 0M;
                         var _P = _Ultimos.FirstOrDefault(l => l.id_concepto == concepto.id);
 
                         var _G = _Grupos.FirstOrDefault(g => g.id == concepto.idgrupo);
@@ -238,10 +238,10 @@ namespace ServicioDatos.Azure
                         {
                             // MontoAnterior takes the amount liquidated for this concept in the
                             // previous period, or 0 if there is none.
-                            _Monto = _P.VL_LIQUIDA ?? 0;
+                            _MontoAnterior = _P.VL_LIQUIDA ?? 0;
                         }
-                        var _Actual = _Periodos2.FirstOrDefault(l => l.id_concepto == concepto.id);
-                        decimal _MontoOriginal = 0;
+                        var _Actual = _Actuales.FirstOrDefault(l => l.id_concepto == concepto.id);
+                        decimal _MontoActual = 0;
                         DateTime? _Emision = null;
                         DateTime _NuevoVto = _Vencimiento, _NuevoVto2 = _Vencimiento2;
                         if (_Actual != null)
@@ -251,7 +251,7 @@ namespace ServicioDatos.Azure
                             // Otherwise the line uses the requested due dates with an amount of 0.
                             if (_Actual.VL_LIQUIDA > 0)
                             {
-                                _MontoOriginal = _Actual.VL_LIQUIDA ?? 0;
+                                _MontoActual = _Actual.VL_LIQUIDA ?? 0;
                                 _Emision = _Actual.DT_EMISION;
                                 _NuevoVto = _Actual.DT_VENCE.Value;
                                 _NuevoVto2 = _Actual.vencimiento2.Value;
@@ -268,8 +268,8 @@ namespace ServicioDatos.Azure
                             IdPeriodo = _Periodo.periodo,
                             Vencimiento = _NuevoVto,
                             Vencimiento2 = _NuevoVto2,
-                            MontoAnterior = _Monto,
-                            Monto = _MontoOriginal,
+                            MontoAnterior = _MontoAnterior,
+                            Monto = _MontoActual,
                             Emision = _Emision
                         });
                     }
