@@ -84,10 +84,9 @@ namespace ServicioDatos.Azure
                             ModeloDatos.unidades_recibos cbteDeRecibo = new unidades_recibos();
                             movimientos_detalle mdetalle = new movimientos_detalle();
 
-                            foreach (var cbte in cbtes)
+                            foreach (var cbteCambiado in cbtes)
                             {
                                 sw2.Restart();
-                                var cbteCambiado = cbte;
                                 var pagoInteres = cbteCambiado.intereses + (cbteCambiado.interesCalculado > 0 ? cbteCambiado.interesCalculado : 0);
                                 var saldoAnt = cbteCambiado.saldoSumado;
                                 decimal aPagar = Math.Round(cbteCambiado.aPagar, 2);
