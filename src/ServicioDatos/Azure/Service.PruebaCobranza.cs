@@ -32,24 +32,24 @@ namespace ServicioDatos.Azure
 
 
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            using (ModeloDatosContext contex = Modelo.ObtenerContexto(schema))
+            using (ModeloDatosContext contexto = Modelo.ObtenerContexto(schema))
             {
                 if (!fecha.HasValue || fecha.Value.Date >= DateTime.Today)
                 {
                     fecha = DateTime.Now;
                 }
-                contex.Database.Connection.Open();
+                contexto.Database.Connection.Open();
 
                 /* TRANSACCIÓN CON MÉTODO APLICACIÓN */
-                using (var tran = contex.Database.BeginTransaction(IsolationLevel.ReadCommitted))
+                using (var tran = contexto.Database.BeginTransaction(IsolationLevel.ReadCommitted))
                 {
                     try
                     {
                         var detalles = new List<movimientos_detalle>();
 
-                        var periodoActual = contex.periodos.FirstOrDefault(p => p.idConsorcio == consorcioId && p.enCurso == true);
+                        var periodoActual = contexto.periodos.FirstOrDefault(p => p.idConsorcio == consorcioId && p.enCurso == true);
 
-                        var nombreUsuario = contex.usuarios.FirstOrDefault(u => u.ID_USUARIO == usuarioId).CD_USUARIO;
+                        var nombreUsuario = contexto.usuarios.FirstOrDefault(u => u.ID_USUARIO == usuarioId).CD_USUARIO;
 
                         var consor = CargarConsorcio(schema, consorcioId);
 
@@ -57,9 +57,9 @@ namespace ServicioDatos.Azure
                         {
                             var ids = cbtes.Select(u => u.ID_CBTE).ToList();
 
-                            var listaCbtes = contex.unidades_cbtes.Where(c => ids.Contains(c.ID_CBTE)).ToList();
+                            var listaCbtes = contexto.unidades_cbtes.Where(c => ids.Contains(c.ID_CBTE)).ToList();
 
-                            var listaIntereses = contex.intereses.Where(i => ids.Contains(i.idCbte)).ToList();
+                            var listaIntereses = contexto.intereses.Where(i => ids.Contains(i.idCbte)).ToList();
 
                             traza += string.Format("{0} Cargamos comprobantes e intereses...{1}", sw.Elapsed, Environment.NewLine);
 
@@ -70,12 +70,12 @@ namespace ServicioDatos.Azure
 
                             var movimiento = ModeloDatos.movimientos.Createmovimientos(-3, 0, DateTime.Now, "Cobranza", DateTime.Now.ToString("yyyy-MM"), totalValores + totalEfectivo, DateTime.Now, false, idCaja, usuarioId, 0, 0);
 
-                            contex.movimientos.Add(movimiento);
+                            contexto.movimientos.Add(movimiento);
 
                             ModeloDatos.unidades_recibo unidadRecibo = ModeloDatos.unidades_recibo.Createunidades_recibo(-3, consorcioBdId, unidadActual, fecha ?? DateTime.Now, 0, 0, movimiento.id, false);
                             unidadRecibo.movimientos = movimiento;
-                            contex.unidades_recibo.Add(unidadRecibo);
-                            contex.SaveChanges();
+                            contexto.unidades_recibo.Add(unidadRecibo);
+                            contexto.SaveChanges();
                             var reciboId = unidadRecibo.idRecibo;
                             result = reciboId.ToString();
 
@@ -118,7 +118,7 @@ namespace ServicioDatos.Azure
 
                                     if (cbteCambiado.intereses > 0 && interesesComp.Count == 0)
                                     {
-                                        interesesComp = contex.intereses
+                                        interesesComp = contexto.intereses
                                                                        .Where(i => i.idConsorcio == cbteCambiado.CD_CONSORCIO
                                                                                     && i.idUnidad == cbteCambiado.ID_UNIDAD
                                                                                     && i.idConcepto == cbteCambiado.CD_CBTE_CONCEPTO
@@ -141,7 +141,7 @@ namespace ServicioDatos.Azure
                                             porcentaje = periodoActual.interes ?? 0,
                                             saldo = cbteCambiado.interesCalculado
                                         };
-                                        contex.intereses.Add(calc);
+                                        contexto.intereses.Add(calc);
                                         interesesComp.Add(calc);
                                     }
 
@@ -158,8 +158,8 @@ namespace ServicioDatos.Azure
                                             idMovimiento = movimiento.id,
                                             anulado = false
                                         };
-                                        contex.unidades_recibo.Add(unidadRecibo);
-                                        contex.SaveChanges();
+                                        contexto.unidades_recibo.Add(unidadRecibo);
+                                        contexto.SaveChanges();
                                         noLinea = 0;
                                         result += "," + unidadRecibo.idRecibo;
                                     }
@@ -483,13 +483,13 @@ namespace ServicioDatos.Azure
                                     else if( cbteCambiado.CD_CBTE_CONCEPTO != "NC" && cbteCambiado.idConcepto <= 0)
                                     {
                                         // Es un pago de cuenta si no es una NC
-                                        var recibo = contex.unidades_recibo.FirstOrDefault(r => r.idRecibo == cbteCambiado.ID_CBTE);
+                                        var recibo = contexto.unidades_recibo.FirstOrDefault(r => r.idRecibo == cbteCambiado.ID_CBTE);
                                         if (recibo != null && recibo.aCuenta != 0)
                                         {
                                             recibo.aCuenta += pagoComprobante;
                                         }
                                         periodoDelComprobante = periodoDelComprobante ?? cbteCambiado.ID_PERIODO;
-                                        var cbtePC = contex.unidades_recibos.FirstOrDefault(r => r.ID_RECIBO == cbteCambiado.ID_CBTE
+                                        var cbtePC = contexto.unidades_recibos.FirstOrDefault(r => r.ID_RECIBO == cbteCambiado.ID_CBTE
                                                                                                  && r.CD_CBTE_CONCEPTO == "PC"
                                                                                                  && r.ID_PERIODO_CAJA == periodoDelComprobante
                                                                                                  && r.ID_UNIDAD == cbteCambiado.ID_UNIDAD
@@ -548,7 +548,7 @@ namespace ServicioDatos.Azure
                                 var idsCheques = lineasPago.Where(l => l.CodigoValor == "CH")
                                                            .Select(l => l.IdCheque).ToList();
 
-                                var cheques = contex.caja_valores.Where(c => idsCheques.Contains(c.id)).ToList();
+                                var cheques = contexto.caja_valores.Where(c => idsCheques.Contains(c.id)).ToList();
                             }
 
                             ModeloDatos.caja_movim_valores cmv = new ModeloDatos.caja_movim_valores();
@@ -575,7 +575,7 @@ namespace ServicioDatos.Azure
                                     if (valor != "CH")
                                     {
                                         cmv.movimientos = movimiento;
-                                        contex.caja_movim_valores.Add(cmv);
+                                        contexto.caja_movim_valores.Add(cmv);
                                     }
                                 }
 
@@ -588,7 +588,7 @@ namespace ServicioDatos.Azure
                                         case "CH":
                                             var datosChq = lineaPago.DatosValor;
                                             var idValStr = "CH-" + datosChq.CodigoBanco + "-" + cmv.NO_VALOR;
-                                            var cheque = contex.caja_valores.FirstOrDefault(c => c.id == lineaPago.IdCheque);
+                                            var cheque = contexto.caja_valores.FirstOrDefault(c => c.id == lineaPago.IdCheque);
                                             cmv.CD_BANCO = datosChq.CodigoBanco;
                                             if (cheque == null)
                                             {
@@ -609,9 +609,9 @@ namespace ServicioDatos.Azure
                                                     VL_IMPORTE = cmv.VL_IMPORTE,
                                                     DT_ALTA = DateTime.Now
                                                 };
-                                                contex.caja_valores.Add(cv);
+                                                contexto.caja_valores.Add(cv);
                                                 cmv.ID_VALOR = cv.ID_VALOR;
-                                                contex.SaveChanges();
+                                                contexto.SaveChanges();
                                                 cmv.id_cheque = cv.id;
                                             }
                                             else
@@ -623,7 +623,7 @@ namespace ServicioDatos.Azure
                                                 cmv.id_cheque = cheque.id;
                                             }
                                             cmv.movimientos = movimiento;
-                                            contex.caja_movim_valores.Add(cmv);
+                                            contexto.caja_movim_valores.Add(cmv);
                                             break;
                                         case "BD":
                                             var datosBd = lineaPago.DatosValor;
@@ -641,7 +641,7 @@ namespace ServicioDatos.Azure
                                         case "MB":
                                             var datosMb = lineaPago.DatosValor.IdValor.Split('-');
                                             var movNoId = new { IdMovimiento = Convert.ToInt32(datosMb[0]), NroLinea = Convert.ToInt32(datosMb[1]) };
-                                            var detalleMov = contex.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
+                                            var detalleMov = contexto.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
                                             if (detalleMov != null)
                                             {
                                                 detalleMov.idConsorcio = -1;
@@ -649,7 +649,7 @@ namespace ServicioDatos.Azure
                                                 detalleMov.idRecibo = movimiento.id;
                                             }
 
-                                            foreach (var can in contex.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
+                                            foreach (var can in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
                                             {
                                                 can.conciliado = true;
                                                 can.comentario = "Conciliado con aplicación en cobranza.";
@@ -734,10 +734,10 @@ namespace ServicioDatos.Azure
                                 traza += string.Format("{0} Agregamos el pago a cuenta...{1}", sw.Elapsed, Environment.NewLine);
 
                             }
-                            contex.movimientos_detalle.AddRange(detalles);
+                            contexto.movimientos_detalle.AddRange(detalles);
 
                             traza += string.Format("{0} Agregamos los detalles del movimiento al contexto...({1}){2}", sw.Elapsed, detalles.Count, Environment.NewLine);
-                            contex.SaveChanges();
+                            contexto.SaveChanges();
 
                             traza += string.Format("{0} Guardamos...{1}", sw.Elapsed, Environment.NewLine);
 
@@ -775,7 +775,7 @@ namespace ServicioDatos.Azure
                             movimiento.idDoc = 0;
                             movimiento.total = Math.Round(totalEfectivo + totalValores, 2);
 
-                            contex.movimientos.Add(movimiento);
+                            contexto.movimientos.Add(movimiento);
 
                             mdetalle.anulado = false;
                             mdetalle.idCbteDetalle = -1;
@@ -793,8 +793,8 @@ namespace ServicioDatos.Azure
 
                             unidadRecibo.movimientos = movimiento;
                             unidadRecibo.anulado = false;
-                            contex.unidades_recibo.Add(unidadRecibo);
-                            contex.SaveChanges();
+                            contexto.unidades_recibo.Add(unidadRecibo);
+                            contexto.SaveChanges();
                             var reciboId = unidadRecibo.idRecibo;
                             result = reciboId.ToString();
                             mdetalle.idRecibo = unidadRecibo.idRecibo;
@@ -847,7 +847,7 @@ namespace ServicioDatos.Azure
                                     if (valor != "CH")
                                     {
                                         cmv.movimientos = movimiento;
-                                        contex.caja_movim_valores.Add(cmv);
+                                        contexto.caja_movim_valores.Add(cmv);
                                     }
                                 }
 
@@ -860,7 +860,7 @@ namespace ServicioDatos.Azure
                                         case "CH":
                                             var datosChq = lineaPago.DatosValor;
                                             var idValStr = "CH-" + datosChq.CodigoBanco + "-" + cmv.NO_VALOR;
-                                            var cheque = contex.caja_valores.FirstOrDefault(c => c.id == lineaPago.IdCheque);
+                                            var cheque = contexto.caja_valores.FirstOrDefault(c => c.id == lineaPago.IdCheque);
                                             cmv.CD_BANCO = datosChq.CodigoBanco;
                                             if (cheque == null)
                                             {
@@ -882,9 +882,9 @@ namespace ServicioDatos.Azure
                                                     DT_ALTA = DateTime.Now
                                                 };
 
-                                                contex.caja_valores.Add(cv);
+                                                contexto.caja_valores.Add(cv);
                                                 cmv.ID_VALOR = cv.ID_VALOR;
-                                                contex.SaveChanges();
+                                                contexto.SaveChanges();
                                                 cmv.id_cheque = cv.id;
                                             }
                                             else
@@ -896,7 +896,7 @@ namespace ServicioDatos.Azure
                                                 cmv.id_cheque = cheque.id;
                                             }
                                             cmv.movimientos = movimiento;
-                                            contex.caja_movim_valores.Add(cmv);
+                                            contexto.caja_movim_valores.Add(cmv);
                                             break;
                                         case "BD":
                                             var datosBd = lineaPago.DatosValor;
@@ -914,17 +914,17 @@ namespace ServicioDatos.Azure
                                         case "MB":
                                             var datosMb = lineaPago.DatosValor.IdValor.Split('-');
                                             var movNoId = new { IdMovimiento = Convert.ToInt32(datosMb[0]), NroLinea = Convert.ToInt32(datosMb[1]) };
-                                            var detalleMov = contex.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
+                                            var detalleMov = contexto.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
 
                                             if (detalleMov != null)
                                             {
                                                 detalleMov.idConsorcio = -1;
                                                 detalleMov.idCbteDetalle = movimiento.id;
                                                 detalleMov.idRecibo = movimiento.id;
-                                                contex.SaveChanges();
+                                                contexto.SaveChanges();
                                             }
 
-                                            foreach (var can in contex.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
+                                            foreach (var can in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
                                             {
                                                 can.conciliado = true;
                                                 can.comentario = "Conciliado con aplicación en cobranza.";
@@ -939,7 +939,7 @@ namespace ServicioDatos.Azure
                                 }
                             }
 
-                            contex.SaveChanges();
+                            contexto.SaveChanges();
                             tran.Commit();
                         }
                     }
