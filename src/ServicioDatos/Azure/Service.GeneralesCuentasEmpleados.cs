@@ -241,8 +241,8 @@ namespace ServicioDatos.Azure
                 if (cuenta.CD_LIQUIDA_SUBRUBRO == -1)
                 {
                     //definimos si id + 1 o 1 según si hay ya algo guardado
-                    int LastCtaId = (context.cuentas.Where(c => c.CD_LIQUIDA_SUBRUBRO != 10002).Max(c => (int?)c.CD_LIQUIDA_SUBRUBRO) ?? 0) + 1;
-                    cuenta.CD_LIQUIDA_SUBRUBRO = LastCtaId > 0 ? LastCtaId : 1;
+                    int nuevoIdCuenta = (context.cuentas.Where(c => c.CD_LIQUIDA_SUBRUBRO != 10002).Max(c => (int?)c.CD_LIQUIDA_SUBRUBRO) ?? 0) + 1;
+                    cuenta.CD_LIQUIDA_SUBRUBRO = nuevoIdCuenta > 0 ? nuevoIdCuenta : 1;
                     context.cuentas.Add(cuenta);
                     context.SaveChanges();
                     return 0;
