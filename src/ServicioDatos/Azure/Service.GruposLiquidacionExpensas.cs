@@ -231,14 +231,14 @@ namespace ServicioDatos.Azure
                     foreach (var concepto in _Gastos)
                     {
                         var _MontoAnterior = 0M;
-                        var _P = _Ultimos.FirstOrDefault(l => l.id_concepto == concepto.id);
+                        var _Ultimo = _Ultimos.FirstOrDefault(l => l.id_concepto == concepto.id);
 
                         var _G = _Grupos.FirstOrDefault(g => g.id == concepto.idgrupo);
-                        if (_P != null)
+                        if (_Ultimo != null)
                         {
                             // MontoAnterior takes the amount liquidated for this concept in the
                             // previous period, or 0 if there is none.
-                            _MontoAnterior = _P.VL_LIQUIDA ?? 0;
+                            _MontoAnterior = _Ultimo.VL_LIQUIDA ?? 0;
                         }
                         var _Actual = _Actuales.FirstOrDefault(l => l.id_concepto == concepto.id);
                         decimal _MontoActual = 0;
