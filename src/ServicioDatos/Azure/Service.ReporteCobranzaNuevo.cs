@@ -70,25 +70,25 @@ namespace ServicioDatos.Azure
 
                 //Unificar las consultas anteriores
                 var data = movimientos.Join(unidadesInfo, grupo => grupo.Key.idUnidad, unidadInfo => unidadInfo.ID_UNIDAD, (grupo, unidadInfo) => new { grupo, unidadInfo }
-                ).Join(recibosInfo, a => a.grupo.Key.idRecibo, recibo => recibo.idRecibo, (a, recibo) => new { a, recibo }
+                ).Join(recibosInfo, movimientoUnidad => movimientoUnidad.grupo.Key.idRecibo, recibo => recibo.idRecibo, (movimientoUnidad, recibo) => new { movimientoUnidad, recibo }
                 ).Select(a => new TReporteCobranza()
                 {
-                    IdMovimiento = a.a.grupo.Key.idMovimiento,
-                    IdRecibo = a.a.grupo.Key.idRecibo,
+                    IdMovimiento = a.movimientoUnidad.grupo.Key.idMovimiento,
+                    IdRecibo = a.movimientoUnidad.grupo.Key.idRecibo,
                     IdConsorcio = idConsorcio,
-                    IdUnidad = a.a.grupo.Key.idUnidad,
-                    Importe = a.a.grupo.Sum(d => d.importe),
-                    Anulado = a.a.grupo.First().anulado ?? false,
-                    Tipo = a.a.grupo.First().tipo,
+                    IdUnidad = a.movimientoUnidad.grupo.Key.idUnidad,
+                    Importe = a.movimientoUnidad.grupo.Sum(d => d.importe),
+                    Anulado = a.movimientoUnidad.grupo.First().anulado ?? false,
+                    Tipo = a.movimientoUnidad.grupo.First().tipo,
                     FechaRecibo = a.recibo.fecha,
-                    FechaMovimiento = a.a.grupo.First().fecha,
-                    Descripcion = a.a.grupo.First().descripcion,
-                    FechaAlta = a.a.grupo.First().fechaAlta,
-                    IdCaja = a.a.grupo.First().idCaja,
-                    IdUsuario = a.a.grupo.First().idUsuario,
-                    TipoDoc = a.a.grupo.First().tipoDoc,
-                    IdDoc = a.a.grupo.First().idDoc,
-                    NombreUnidad = a.a.unidadInfo.NO_UNIDAD + "-" + (a.a.unidadInfo.DS_PISO ?? "") + " " + (a.a.unidadInfo.DS_LETRA ?? "") + " " + (a.a.unidadInfo.DS_LIQUIDACION_NOMBRE ?? "")
+                    FechaMovimiento = a.movimientoUnidad.grupo.First().fecha,
+                    Descripcion = a.movimientoUnidad.grupo.First().descripcion,
+                    FechaAlta = a.movimientoUnidad.grupo.First().fechaAlta,
+                    IdCaja = a.movimientoUnidad.grupo.First().idCaja,
+                    IdUsuario = a.movimientoUnidad.grupo.First().idUsuario,
+                    TipoDoc = a.movimientoUnidad.grupo.First().tipoDoc,
+                    IdDoc = a.movimientoUnidad.grupo.First().idDoc,
+                    NombreUnidad = a.movimientoUnidad.unidadInfo.NO_UNIDAD + "-" + (a.movimientoUnidad.unidadInfo.DS_PISO ?? "") + " " + (a.movimientoUnidad.unidadInfo.DS_LETRA ?? "") + " " + (a.movimientoUnidad.unidadInfo.DS_LIQUIDACION_NOMBRE ?? "")
                 }
                 ).ToList();
 
