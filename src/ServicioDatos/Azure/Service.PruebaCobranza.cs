@@ -649,10 +649,10 @@ namespace ServicioDatos.Azure
                                                 detalleMov.idRecibo = movimiento.id;
                                             }
 
-                                            foreach (var can in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
+                                            foreach (var valorMovimiento in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
                                             {
-                                                can.conciliado = true;
-                                                can.comentario = "Conciliado con aplicación en cobranza.";
+                                                valorMovimiento.conciliado = true;
+                                                valorMovimiento.comentario = "Conciliado con aplicación en cobranza.";
                                             }
 
                                             break;
@@ -924,10 +924,10 @@ namespace ServicioDatos.Azure
                                                 contexto.SaveChanges();
                                             }
 
-                                            foreach (var can in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
+                                            foreach (var valorMovimiento in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
                                             {
-                                                can.conciliado = true;
-                                                can.comentario = "Conciliado con aplicación en cobranza.";
+                                                valorMovimiento.conciliado = true;
+                                                valorMovimiento.comentario = "Conciliado con aplicación en cobranza.";
                                             }
 
                                             break;
