@@ -484,11 +484,11 @@ namespace ServicioDatos.Azure
                             {
                                 // An existing row is left alone if the caller's list covers it,
                                 // because the second pass handles it.
-                                bool interesNuevoPeriodo = intereses != null && intereses.FirstOrDefault(i => i.ID == interesDB.idCbte && i.ID_PERIODO == cbte.ID_PERIODO) != null;
+                                bool interesEnLista = intereses != null && intereses.FirstOrDefault(i => i.ID == interesDB.idCbte && i.ID_PERIODO == cbte.ID_PERIODO) != null;
                                 // A saldo that differs from interes means part of the interest has
                                 // been paid, so the row must not be rewritten.
                                 bool interesEnPago = interesDB.saldo != interesDB.interes;
-                                if (!interesNuevoPeriodo
+                                if (!interesEnLista
                                     && !interesEnPago
                                     && (interesDB.montoDeuda != item.VL_SALDO
                                     || interesDB.interes != item.Interes
