@@ -43,8 +43,8 @@ namespace ServicioDatos.Azure
                 if (grupo.NO_ORDEN == null || grupo.NO_ORDEN > _Grupos.Count - 1 || grupo.NO_ORDEN < 0) grupo.NO_ORDEN = sonuevo ? _Grupos.Count : _Grupos.Count - 1;
                 // The target position for the drag-and-drop reorder; after the clamp above it is
                 // never null here.
-                var _DragDropPosPrevia = grupo.NO_ORDEN ?? _Grupos.Count;
-                var _LogicTo = _Grupos.Count - 1;
+                var _PosicionDestino = grupo.NO_ORDEN ?? _Grupos.Count;
+                var _PosicionAnterior = _Grupos.Count - 1;
                 // When the building has no main group yet, the saved group becomes main, so there
                 // is always one main group after saving.
                 if (!_Grupos.Any(g => g.principal.GetValueOrDefault())) grupo.principal = true;
@@ -61,7 +61,7 @@ namespace ServicioDatos.Azure
                 else
                 {
                     //MODIFICAR
-                    _LogicTo = _Grupos.FirstOrDefault(g => g.id == grupo.id).NO_ORDEN ?? _Grupos.Count - 1;
+                    _PosicionAnterior = _Grupos.FirstOrDefault(g => g.id == grupo.id).NO_ORDEN ?? _Grupos.Count - 1;
                     // The checks run only when the group goes from active to deactivated, not when
                     // it was already deactivated.
                     if (grupo.LG_ANULADO && !_Grupos.FirstOrDefault(g => g.id == grupo.id).LG_ANULADO)
@@ -117,12 +117,12 @@ namespace ServicioDatos.Azure
                         _Grupo.principal = false;
                     }
 
-                    if (sonuevo || _DragDropPosPrevia != _LogicTo)
+                    if (sonuevo || _PosicionDestino != _PosicionAnterior)
                     {
                         if (_Grupo.id != grupo.id)
                         {
                             // Example: target 1 with three other groups gives them 0, 2 and 3.
-                            if (_DragDropPosFinal == _DragDropPosPrevia) _DragDropPosFinal++;
+                            if (_DragDropPosFinal == _PosicionDestino) _DragDropPosFinal++;
                             _Grupo.NO_ORDEN = _DragDropPosFinal++;
                         }
                     }
@@ -227,21 +227,21 @@ namespace ServicioDatos.Azure
                     var _Grupos = _Db.liquida_grupos.Where(g => g.CD_CONSORCIO == conso.ID).ToList();
                     var _periodoviejo = _Anio.ToString() + "-" + _Mes.ToString("00");
                     var _Ultimos = _Db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == conso.ID && l.ID_PERIODO == _periodoviejo).ToList();
-                    var _Periodos2 = _Db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == conso.ID && l.ID_PERIODO == _Periodo.periodo).ToList();
+                    var _Actuales = _Db.liquida_grupo_periodos.Where(l => l.CD_CONSORCIO == conso.ID && l.ID_PERIODO == _Periodo.periodo).ToList();
                     foreach (var concepto in _Gastos)
                     {
-                        var _Monto = (decimal)0;
-                        var _P = _Ultimos.FirstOrDefault(l => l.id_concepto == concepto.id);
+                        var _MontoAnterior = 0M;
+                        var _Ultimo = _Ultimos.FirstOrDefault(l => l.id_concepto == concepto.id);
 
                         var _G = _Grupos.FirstOrDefault(g => g.id == concepto.idgrupo);
-                        if (_P != null)
+                        if (_Ultimo != null)
                         {
                             // MontoAnterior takes the amount liquidated for this concept in the
                             // previous period, or 0 if there is none.
-                            _Monto = _P.VL_LIQUIDA ?? 0;
+                            _MontoAnterior = _Ultimo.VL_LIQUIDA ?? 0;
                         }
-                        var _Actual = _Periodos2.FirstOrDefault(l => l.id_concepto == concepto.id);
-                        decimal _MontoOriginal = 0;
+                        var _Actual = _Actuales.FirstOrDefault(l => l.id_concepto == concepto.id);
+                        decimal _MontoActual = 0;
                         DateTime? _Emision = null;
                         DateTime _NuevoVto = _Vencimiento, _NuevoVto2 = _Vencimiento2;
                         if (_Actual != null)
@@ -251,7 +251,7 @@ namespace ServicioDatos.Azure
                             // Otherwise the line uses the requested due dates with an amount of 0.
                             if (_Actual.VL_LIQUIDA > 0)
                             {
-                                _MontoOriginal = _Actual.VL_LIQUIDA ?? 0;
+                                _MontoActual = _Actual.VL_LIQUIDA ?? 0;
                                 _Emision = _Actual.DT_EMISION;
                                 _NuevoVto = _Actual.DT_VENCE.Value;
                                 _NuevoVto2 = _Actual.vencimiento2.Value;
@@ -268,8 +268,8 @@ namespace ServicioDatos.Azure
                             IdPeriodo = _Periodo.periodo,
                             Vencimiento = _NuevoVto,
                             Vencimiento2 = _NuevoVto2,
-                            MontoAnterior = _Monto,
-                            Monto = _MontoOriginal,
+                            MontoAnterior = _MontoAnterior,
+                            Monto = _MontoActual,
                             Emision = _Emision
                         });
                     }

@@ -32,24 +32,24 @@ namespace ServicioDatos.Azure
 
 
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            using (ModeloDatosContext contex = Modelo.ObtenerContexto(schema))
+            using (ModeloDatosContext contexto = Modelo.ObtenerContexto(schema))
             {
                 if (!fecha.HasValue || fecha.Value.Date >= DateTime.Today)
                 {
                     fecha = DateTime.Now;
                 }
-                contex.Database.Connection.Open();
+                contexto.Database.Connection.Open();
 
                 /* TRANSACCIÓN CON MÉTODO APLICACIÓN */
-                using (var tran = contex.Database.BeginTransaction(IsolationLevel.ReadCommitted))
+                using (var tran = contexto.Database.BeginTransaction(IsolationLevel.ReadCommitted))
                 {
                     try
                     {
                         var detalles = new List<movimientos_detalle>();
 
-                        var periodoActual = contex.periodos.FirstOrDefault(p => p.idConsorcio == consorcioId && p.enCurso == true);
+                        var periodoActual = contexto.periodos.FirstOrDefault(p => p.idConsorcio == consorcioId && p.enCurso == true);
 
-                        var nombreUsuario = contex.usuarios.FirstOrDefault(u => u.ID_USUARIO == usuarioId).CD_USUARIO;
+                        var nombreUsuario = contexto.usuarios.FirstOrDefault(u => u.ID_USUARIO == usuarioId).CD_USUARIO;
 
                         var consor = CargarConsorcio(schema, consorcioId);
 
@@ -57,9 +57,9 @@ namespace ServicioDatos.Azure
                         {
                             var ids = cbtes.Select(u => u.ID_CBTE).ToList();
 
-                            var listaCbtes = contex.unidades_cbtes.Where(c => ids.Contains(c.ID_CBTE)).ToList();
+                            var listaCbtes = contexto.unidades_cbtes.Where(c => ids.Contains(c.ID_CBTE)).ToList();
 
-                            var listaIntereses = contex.intereses.Where(i => ids.Contains(i.idCbte)).ToList();
+                            var listaIntereses = contexto.intereses.Where(i => ids.Contains(i.idCbte)).ToList();
 
                             traza += string.Format("{0} Cargamos comprobantes e intereses...{1}", sw.Elapsed, Environment.NewLine);
 
@@ -70,12 +70,12 @@ namespace ServicioDatos.Azure
 
                             var movimiento = ModeloDatos.movimientos.Createmovimientos(-3, 0, DateTime.Now, "Cobranza", DateTime.Now.ToString("yyyy-MM"), totalValores + totalEfectivo, DateTime.Now, false, idCaja, usuarioId, 0, 0);
 
-                            contex.movimientos.Add(movimiento);
+                            contexto.movimientos.Add(movimiento);
 
                             ModeloDatos.unidades_recibo unidadRecibo = ModeloDatos.unidades_recibo.Createunidades_recibo(-3, consorcioBdId, unidadActual, fecha ?? DateTime.Now, 0, 0, movimiento.id, false);
                             unidadRecibo.movimientos = movimiento;
-                            contex.unidades_recibo.Add(unidadRecibo);
-                            contex.SaveChanges();
+                            contexto.unidades_recibo.Add(unidadRecibo);
+                            contexto.SaveChanges();
                             var reciboId = unidadRecibo.idRecibo;
                             result = reciboId.ToString();
 
@@ -84,10 +84,9 @@ namespace ServicioDatos.Azure
                             ModeloDatos.unidades_recibos cbteDeRecibo = new unidades_recibos();
                             movimientos_detalle mdetalle = new movimientos_detalle();
 
-                            foreach (var cbte in cbtes)
+                            foreach (var cbteCambiado in cbtes)
                             {
                                 sw2.Restart();
-                                var cbteCambiado = cbte;
                                 var pagoInteres = cbteCambiado.intereses + (cbteCambiado.interesCalculado > 0 ? cbteCambiado.interesCalculado : 0);
                                 var saldoAnt = cbteCambiado.saldoSumado;
                                 decimal aPagar = Math.Round(cbteCambiado.aPagar, 2);
@@ -119,7 +118,7 @@ namespace ServicioDatos.Azure
 
                                     if (cbteCambiado.intereses > 0 && interesesComp.Count == 0)
                                     {
-                                        interesesComp = contex.intereses
+                                        interesesComp = contexto.intereses
                                                                        .Where(i => i.idConsorcio == cbteCambiado.CD_CONSORCIO
                                                                                     && i.idUnidad == cbteCambiado.ID_UNIDAD
                                                                                     && i.idConcepto == cbteCambiado.CD_CBTE_CONCEPTO
@@ -142,7 +141,7 @@ namespace ServicioDatos.Azure
                                             porcentaje = periodoActual.interes ?? 0,
                                             saldo = cbteCambiado.interesCalculado
                                         };
-                                        contex.intereses.Add(calc);
+                                        contexto.intereses.Add(calc);
                                         interesesComp.Add(calc);
                                     }
 
@@ -159,8 +158,8 @@ namespace ServicioDatos.Azure
                                             idMovimiento = movimiento.id,
                                             anulado = false
                                         };
-                                        contex.unidades_recibo.Add(unidadRecibo);
-                                        contex.SaveChanges();
+                                        contexto.unidades_recibo.Add(unidadRecibo);
+                                        contexto.SaveChanges();
                                         noLinea = 0;
                                         result += "," + unidadRecibo.idRecibo;
                                     }
@@ -484,13 +483,13 @@ namespace ServicioDatos.Azure
                                     else if( cbteCambiado.CD_CBTE_CONCEPTO != "NC" && cbteCambiado.idConcepto <= 0)
                                     {
                                         // Es un pago de cuenta si no es una NC
-                                        var recibo = contex.unidades_recibo.FirstOrDefault(r => r.idRecibo == cbteCambiado.ID_CBTE);
+                                        var recibo = contexto.unidades_recibo.FirstOrDefault(r => r.idRecibo == cbteCambiado.ID_CBTE);
                                         if (recibo != null && recibo.aCuenta != 0)
                                         {
                                             recibo.aCuenta += pagoComprobante;
                                         }
                                         periodoDelComprobante = periodoDelComprobante ?? cbteCambiado.ID_PERIODO;
-                                        var cbtePC = contex.unidades_recibos.FirstOrDefault(r => r.ID_RECIBO == cbteCambiado.ID_CBTE
+                                        var cbtePC = contexto.unidades_recibos.FirstOrDefault(r => r.ID_RECIBO == cbteCambiado.ID_CBTE
                                                                                                  && r.CD_CBTE_CONCEPTO == "PC"
                                                                                                  && r.ID_PERIODO_CAJA == periodoDelComprobante
                                                                                                  && r.ID_UNIDAD == cbteCambiado.ID_UNIDAD
@@ -549,47 +548,47 @@ namespace ServicioDatos.Azure
                                 var idsCheques = lineasPago.Where(l => l.CodigoValor == "CH")
                                                            .Select(l => l.IdCheque).ToList();
 
-                                var cheques = contex.caja_valores.Where(c => idsCheques.Contains(c.id)).ToList();
+                                var cheques = contexto.caja_valores.Where(c => idsCheques.Contains(c.id)).ToList();
                             }
 
                             ModeloDatos.caja_movim_valores cmv = new ModeloDatos.caja_movim_valores();
 
-                            foreach (var dgr in lineasPago)
+                            foreach (var lineaPago in lineasPago)
                             {
-                                var valor = dgr.CodigoValor;
+                                var valor = lineaPago.CodigoValor;
                                 int numeroValor;
-                                int.TryParse(dgr.NumeroValor, out numeroValor);
+                                int.TryParse(lineaPago.NumeroValor, out numeroValor);
                                 if (valor != "MB")
                                 {
                                     cmv = new ModeloDatos.caja_movim_valores();
                                     cmv.CD_VALOR = valor;
-                                    cmv.DS_TITULAR = !string.IsNullOrEmpty(dgr.TitularValor) ? dgr.TitularValor : "EF";
+                                    cmv.DS_TITULAR = !string.IsNullOrEmpty(lineaPago.TitularValor) ? lineaPago.TitularValor : "EF";
                                     cmv.DT_EMISION = DateTime.Now;
                                     cmv.CD_BANCO = "000";
                                     cmv.CD_BANCO_CUENTA = -1;
-                                    cmv.DT_VENCE = dgr.VencimientoValor;
+                                    cmv.DT_VENCE = lineaPago.VencimientoValor;
                                     cmv.ID_CAJA = (short?)idCaja;
                                     cmv.ID_VALOR = cmv.CD_VALOR + "-";
-                                    cmv.VL_IMPORTE = dgr.MontoValor;
+                                    cmv.VL_IMPORTE = lineaPago.MontoValor;
                                     cmv.NO_VALOR = numeroValor != 0 ? numeroValor : movimiento.id;
                                     cmv.id_cheque = -1;
                                     if (valor != "CH")
                                     {
                                         cmv.movimientos = movimiento;
-                                        contex.caja_movim_valores.Add(cmv);
+                                        contexto.caja_movim_valores.Add(cmv);
                                     }
                                 }
 
-                                if (dgr.DatosValor != null)
+                                if (lineaPago.DatosValor != null)
                                 {
                                     caja_valores cv = new caja_valores();
 
                                     switch (valor)
                                     {
                                         case "CH":
-                                            var datosChq = dgr.DatosValor;
+                                            var datosChq = lineaPago.DatosValor;
                                             var idValStr = "CH-" + datosChq.CodigoBanco + "-" + cmv.NO_VALOR;
-                                            var cheque = contex.caja_valores.FirstOrDefault(c => c.id == dgr.IdCheque);
+                                            var cheque = contexto.caja_valores.FirstOrDefault(c => c.id == lineaPago.IdCheque);
                                             cmv.CD_BANCO = datosChq.CodigoBanco;
                                             if (cheque == null)
                                             {
@@ -610,9 +609,9 @@ namespace ServicioDatos.Azure
                                                     VL_IMPORTE = cmv.VL_IMPORTE,
                                                     DT_ALTA = DateTime.Now
                                                 };
-                                                contex.caja_valores.Add(cv);
+                                                contexto.caja_valores.Add(cv);
                                                 cmv.ID_VALOR = cv.ID_VALOR;
-                                                contex.SaveChanges();
+                                                contexto.SaveChanges();
                                                 cmv.id_cheque = cv.id;
                                             }
                                             else
@@ -624,25 +623,25 @@ namespace ServicioDatos.Azure
                                                 cmv.id_cheque = cheque.id;
                                             }
                                             cmv.movimientos = movimiento;
-                                            contex.caja_movim_valores.Add(cmv);
+                                            contexto.caja_movim_valores.Add(cmv);
                                             break;
                                         case "BD":
-                                            var datosBd = dgr.DatosValor;
+                                            var datosBd = lineaPago.DatosValor;
                                             cmv.CD_BANCO = datosBd.CodigoBanco;
                                             cmv.CD_BANCO_CUENTA = datosBd.CodigoBancoCuenta;
                                             cmv.CD_VALOR = "BD";
-                                            cmv.DS_TITULAR = dgr.TitularValor;
+                                            cmv.DS_TITULAR = lineaPago.TitularValor;
                                             cmv.DT_EMISION = DateTime.Now;
                                             cmv.ID_CAJA = (short?)idCaja;
                                             cmv.ID_VALOR = "BD-" + cmv.CD_BANCO + "-" + numeroValor.ToString("00000000");
                                             cmv.NO_VALOR = numeroValor;
-                                            cmv.VL_IMPORTE = dgr.MontoValor;
+                                            cmv.VL_IMPORTE = lineaPago.MontoValor;
                                             break;
 
                                         case "MB":
-                                            var datosMb = dgr.DatosValor.IdValor.Split('-');
+                                            var datosMb = lineaPago.DatosValor.IdValor.Split('-');
                                             var movNoId = new { IdMovimiento = Convert.ToInt32(datosMb[0]), NroLinea = Convert.ToInt32(datosMb[1]) };
-                                            var detalleMov = contex.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
+                                            var detalleMov = contexto.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
                                             if (detalleMov != null)
                                             {
                                                 detalleMov.idConsorcio = -1;
@@ -650,10 +649,10 @@ namespace ServicioDatos.Azure
                                                 detalleMov.idRecibo = movimiento.id;
                                             }
 
-                                            foreach (var can in contex.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
+                                            foreach (var valorMovimiento in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
                                             {
-                                                can.conciliado = true;
-                                                can.comentario = "Conciliado con aplicación en cobranza.";
+                                                valorMovimiento.conciliado = true;
+                                                valorMovimiento.comentario = "Conciliado con aplicación en cobranza.";
                                             }
 
                                             break;
@@ -735,10 +734,10 @@ namespace ServicioDatos.Azure
                                 traza += string.Format("{0} Agregamos el pago a cuenta...{1}", sw.Elapsed, Environment.NewLine);
 
                             }
-                            contex.movimientos_detalle.AddRange(detalles);
+                            contexto.movimientos_detalle.AddRange(detalles);
 
                             traza += string.Format("{0} Agregamos los detalles del movimiento al contexto...({1}){2}", sw.Elapsed, detalles.Count, Environment.NewLine);
-                            contex.SaveChanges();
+                            contexto.SaveChanges();
 
                             traza += string.Format("{0} Guardamos...{1}", sw.Elapsed, Environment.NewLine);
 
@@ -776,7 +775,7 @@ namespace ServicioDatos.Azure
                             movimiento.idDoc = 0;
                             movimiento.total = Math.Round(totalEfectivo + totalValores, 2);
 
-                            contex.movimientos.Add(movimiento);
+                            contexto.movimientos.Add(movimiento);
 
                             mdetalle.anulado = false;
                             mdetalle.idCbteDetalle = -1;
@@ -794,8 +793,8 @@ namespace ServicioDatos.Azure
 
                             unidadRecibo.movimientos = movimiento;
                             unidadRecibo.anulado = false;
-                            contex.unidades_recibo.Add(unidadRecibo);
-                            contex.SaveChanges();
+                            contexto.unidades_recibo.Add(unidadRecibo);
+                            contexto.SaveChanges();
                             var reciboId = unidadRecibo.idRecibo;
                             result = reciboId.ToString();
                             mdetalle.idRecibo = unidadRecibo.idRecibo;
@@ -823,45 +822,45 @@ namespace ServicioDatos.Azure
 
                             ModeloDatos.caja_movim_valores cmv = new ModeloDatos.caja_movim_valores();
 
-                            foreach (var dgr in lineasPago)
+                            foreach (var lineaPago in lineasPago)
                             {
-                                var valor = dgr.CodigoValor;
+                                var valor = lineaPago.CodigoValor;
                                 int numeroValor = 0;
-                                int.TryParse(dgr.NumeroValor, out numeroValor);
+                                int.TryParse(lineaPago.NumeroValor, out numeroValor);
 
                                 if (valor != "MB")
                                 {
                                     cmv = new ModeloDatos.caja_movim_valores();
                                     cmv.CD_VALOR = valor;
-                                    cmv.DS_TITULAR = !string.IsNullOrEmpty(dgr.TitularValor) ? dgr.TitularValor : "EF";
+                                    cmv.DS_TITULAR = !string.IsNullOrEmpty(lineaPago.TitularValor) ? lineaPago.TitularValor : "EF";
                                     cmv.DT_EMISION = DateTime.Now;
                                     cmv.CD_BANCO = "000";
                                     cmv.CD_BANCO_CUENTA = -1;
-                                    cmv.DT_VENCE = dgr.VencimientoValor;
+                                    cmv.DT_VENCE = lineaPago.VencimientoValor;
                                     cmv.ID_CAJA = (short?)idCaja;
                                     cmv.ID_MOVIM = movimiento.id;
                                     cmv.ID_VALOR = cmv.CD_VALOR + "-";
-                                    cmv.VL_IMPORTE = dgr.MontoValor;
+                                    cmv.VL_IMPORTE = lineaPago.MontoValor;
                                     cmv.NO_VALOR = numeroValor != 0 ? numeroValor : movimiento.id;
                                     cmv.id_cheque = -1;
 
                                     if (valor != "CH")
                                     {
                                         cmv.movimientos = movimiento;
-                                        contex.caja_movim_valores.Add(cmv);
+                                        contexto.caja_movim_valores.Add(cmv);
                                     }
                                 }
 
-                                if (dgr.DatosValor != null)
+                                if (lineaPago.DatosValor != null)
                                 {
                                     caja_valores cv = new caja_valores();
 
                                     switch (valor)
                                     {
                                         case "CH":
-                                            var datosChq = dgr.DatosValor;
+                                            var datosChq = lineaPago.DatosValor;
                                             var idValStr = "CH-" + datosChq.CodigoBanco + "-" + cmv.NO_VALOR;
-                                            var cheque = contex.caja_valores.FirstOrDefault(c => c.id == dgr.IdCheque);
+                                            var cheque = contexto.caja_valores.FirstOrDefault(c => c.id == lineaPago.IdCheque);
                                             cmv.CD_BANCO = datosChq.CodigoBanco;
                                             if (cheque == null)
                                             {
@@ -883,9 +882,9 @@ namespace ServicioDatos.Azure
                                                     DT_ALTA = DateTime.Now
                                                 };
 
-                                                contex.caja_valores.Add(cv);
+                                                contexto.caja_valores.Add(cv);
                                                 cmv.ID_VALOR = cv.ID_VALOR;
-                                                contex.SaveChanges();
+                                                contexto.SaveChanges();
                                                 cmv.id_cheque = cv.id;
                                             }
                                             else
@@ -897,38 +896,38 @@ namespace ServicioDatos.Azure
                                                 cmv.id_cheque = cheque.id;
                                             }
                                             cmv.movimientos = movimiento;
-                                            contex.caja_movim_valores.Add(cmv);
+                                            contexto.caja_movim_valores.Add(cmv);
                                             break;
                                         case "BD":
-                                            var datosBd = dgr.DatosValor;
+                                            var datosBd = lineaPago.DatosValor;
                                             cmv.CD_BANCO = datosBd.CodigoBanco;
                                             cmv.CD_BANCO_CUENTA = datosBd.CodigoBancoCuenta;
                                             cmv.CD_VALOR = "BD";
-                                            cmv.DS_TITULAR = dgr.TitularValor;
+                                            cmv.DS_TITULAR = lineaPago.TitularValor;
                                             cmv.DT_EMISION = DateTime.Now;
                                             cmv.ID_CAJA = (short?)idCaja;
                                             cmv.ID_VALOR = "BD-" + cmv.CD_BANCO + "-" + numeroValor.ToString("00000000");
                                             cmv.NO_VALOR = numeroValor;
-                                            cmv.VL_IMPORTE = dgr.MontoValor;
+                                            cmv.VL_IMPORTE = lineaPago.MontoValor;
                                             break;
 
                                         case "MB":
-                                            var datosMb = dgr.DatosValor.IdValor.Split('-');
+                                            var datosMb = lineaPago.DatosValor.IdValor.Split('-');
                                             var movNoId = new { IdMovimiento = Convert.ToInt32(datosMb[0]), NroLinea = Convert.ToInt32(datosMb[1]) };
-                                            var detalleMov = contex.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
+                                            var detalleMov = contexto.movimientos_detalle.FirstOrDefault(d => d.idMovimiento == movNoId.IdMovimiento && d.nroLinea == movNoId.NroLinea);
 
                                             if (detalleMov != null)
                                             {
                                                 detalleMov.idConsorcio = -1;
                                                 detalleMov.idCbteDetalle = movimiento.id;
                                                 detalleMov.idRecibo = movimiento.id;
-                                                contex.SaveChanges();
+                                                contexto.SaveChanges();
                                             }
 
-                                            foreach (var can in contex.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
+                                            foreach (var valorMovimiento in contexto.caja_movim_valores.Where(c => c.ID_MOVIM == movNoId.IdMovimiento).ToList())
                                             {
-                                                can.conciliado = true;
-                                                can.comentario = "Conciliado con aplicación en cobranza.";
+                                                valorMovimiento.conciliado = true;
+                                                valorMovimiento.comentario = "Conciliado con aplicación en cobranza.";
                                             }
 
                                             break;
@@ -940,7 +939,7 @@ namespace ServicioDatos.Azure
                                 }
                             }
 
-                            contex.SaveChanges();
+                            contexto.SaveChanges();
                             tran.Commit();
                         }
                     }
